@@ -1,0 +1,6 @@
+/// <summary>
+/// Button whose type is given by LevelSelectButtonType.
+/// </summary>
+public sealed class LevelSelectButton : PalazzoButton<LevelSelectButtonType>
+{
+}

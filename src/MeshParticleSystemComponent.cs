@@ -1,0 +1,5 @@
+using UnityEngine;
+[DisallowMultipleComponent]
+public class MeshParticleSystemComponent : MonoBehaviour {
+    public ParticleSystemRenderer particleSystemRenderer;
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Adds nothing to WorldTracker.
+/// </summary>
+public sealed class SteamVRWorldTracker : WorldTracker
+{
+
+}
