@@ -1,0 +1,12 @@
+using UnityEngine;
+
+/// <summary>
+/// One per world scene: the environment to place under the level root, where the player starts,
+/// and the world colliders that report impacts.
+/// </summary>
+[DisallowMultipleComponent]
+public sealed class PalazzoPlatformVR : EvbeDex.SingleInstanceBehavior<PalazzoPlatformVR> {
+    public Transform enviromentTransform;
+    public Transform startPosition;
+    public ImpactComponent[] impactComponents;
+}

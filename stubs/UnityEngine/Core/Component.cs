@@ -1,0 +1,204 @@
+// Stand-in for the engine's Component, Behaviour and MonoBehaviour (UnityEngine): owner object, lookups, enabled, coroutines.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Component : Object
+    {
+        [NonSerialized] internal GameObject go;
+
+        public GameObject gameObject
+        {
+            get { return go; }
+        }
+
+        public Transform transform
+        {
+            get { return go == null ? null : go.transform; }
+        }
+
+        public override string name
+        {
+            get { return go == null ? base.name : go.name; }
+            set
+            {
+                if (go != null)
+                {
+                    go.name = value;
+                }
+                else
+                {
+                    base.name = value;
+                }
+            }
+        }
+
+        public string tag
+        {
+            get { return go.tag; }
+            set { go.tag = value; }
+        }
+
+        public bool CompareTag(string tag)
+        {
+            return go.CompareTag(tag);
+        }
+
+        public T GetComponent<T>()
+        {
+            return go.GetComponent<T>();
+        }
+
+        public Component GetComponent(Type type)
+        {
+            return go.GetComponent(type);
+        }
+
+        public T[] GetComponents<T>()
+        {
+            return go.GetComponents<T>();
+        }
+
+        public void GetComponents<T>(List<T> results)
+        {
+            go.GetComponents<T>(results);
+        }
+
+        public T GetComponentInChildren<T>()
+        {
+            return go.GetComponentInChildren<T>(false);
+        }
+
+        public T GetComponentInChildren<T>(bool includeInactive)
+        {
+            return go.GetComponentInChildren<T>(includeInactive);
+        }
+
+        public T[] GetComponentsInChildren<T>()
+        {
+            return go.GetComponentsInChildren<T>(false);
+        }
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive)
+        {
+            return go.GetComponentsInChildren<T>(includeInactive);
+        }
+
+        public void GetComponentsInChildren<T>(List<T> results)
+        {
+            go.GetComponentsInChildren<T>(false, results);
+        }
+
+        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
+        {
+            go.GetComponentsInChildren<T>(includeInactive, results);
+        }
+
+        public T GetComponentInParent<T>()
+        {
+            return go.GetComponentInParent<T>();
+        }
+
+        public T[] GetComponentsInParent<T>()
+        {
+            return go.GetComponentsInParent<T>(false);
+        }
+
+        public T[] GetComponentsInParent<T>(bool includeInactive)
+        {
+            return go.GetComponentsInParent<T>(includeInactive);
+        }
+
+        public void SendMessage(string methodName)
+        {
+            go.SendMessage(methodName);
+        }
+
+        public void SendMessage(string methodName, object value)
+        {
+            go.SendMessage(methodName, value);
+        }
+    }
+
+    public class Behaviour : Component
+    {
+        private bool enabledField = true;
+        [NonSerialized] internal bool awoken;
+        [NonSerialized] internal bool started;
+        [NonSerialized] internal bool onEnableCalled;
+
+        public bool enabled
+        {
+            get { return enabledField; }
+            set
+            {
+                if (enabledField == value)
+                {
+                    return;
+                }
+                enabledField = value;
+                if (go != null && awoken && go.activeInHierarchy && !destroyed)
+                {
+                    if (value)
+                    {
+                        Engine.CallEnable(this);
+                    }
+                    else
+                    {
+                        Engine.CallDisable(this);
+                    }
+                }
+            }
+        }
+
+        public bool isActiveAndEnabled
+        {
+            get { return enabledField && go != null && go.activeInHierarchy; }
+        }
+    }
+
+    public class MonoBehaviour : Behaviour
+    {
+        public MonoBehaviour()
+        {
+        }
+
+        public bool useGUILayout { get; set; }
+
+        public Coroutine StartCoroutine(IEnumerator routine)
+        {
+            if (routine == null)
+            {
+                throw new NullReferenceException("routine is null");
+            }
+            if (go == null || !go.activeInHierarchy || destroyed)
+            {
+                Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+                return null;
+            }
+            return Coroutines.Start(this, routine);
+        }
+
+        public void StopCoroutine(Coroutine routine)
+        {
+            Coroutines.Stop(this, routine);
+        }
+
+        public void StopCoroutine(IEnumerator routine)
+        {
+            Coroutines.Stop(this, routine);
+        }
+
+        public void StopAllCoroutines()
+        {
+            Coroutines.StopAll(this);
+        }
+
+        public static void print(object message)
+        {
+            Debug.Log(message);
+        }
+    }
+}

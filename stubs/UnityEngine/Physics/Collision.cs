@@ -1,0 +1,63 @@
+// Stand-in for the engine's Collision and ContactPoint (UnityEngine): one side's view of a contact with another collider.
+using System;
+
+namespace UnityEngine
+{
+    public struct ContactPoint
+    {
+        private Vector3 m_Point;
+        private Vector3 m_Normal;
+        private Collider m_ThisCollider;
+        private Collider m_OtherCollider;
+        private float m_Separation;
+
+        internal ContactPoint(Vector3 point, Vector3 normal, Collider thisCollider, Collider otherCollider, float separation)
+        {
+            m_Point = point;
+            m_Normal = normal;
+            m_ThisCollider = thisCollider;
+            m_OtherCollider = otherCollider;
+            m_Separation = separation;
+        }
+
+        public Vector3 point { get { return m_Point; } }
+        // Points from the other collider towards this one.
+        public Vector3 normal { get { return m_Normal; } }
+        public Collider thisCollider { get { return m_ThisCollider; } }
+        public Collider otherCollider { get { return m_OtherCollider; } }
+        public float separation { get { return m_Separation; } }
+    }
+
+    // Describes the OTHER side of a contact, as seen by the object receiving OnCollisionEnter/Exit.
+    public class Collision
+    {
+        private readonly Collider m_Collider;
+        private readonly Rigidbody m_Rigidbody;
+        private readonly Vector3 m_Impulse;
+        private readonly Vector3 m_RelativeVelocity;
+        private readonly ContactPoint[] m_Contacts;
+
+        internal Collision(Collider other, Vector3 impulse, Vector3 relativeVelocity, ContactPoint[] contacts)
+        {
+            m_Collider = other;
+            m_Rigidbody = other == null ? null : other.attachedRigidbody;
+            m_Impulse = impulse;
+            m_RelativeVelocity = relativeVelocity;
+            m_Contacts = contacts ?? new ContactPoint[0];
+        }
+
+        public Collider collider { get { return m_Collider; } }
+        public Rigidbody rigidbody { get { return m_Rigidbody; } }
+        public Transform transform { get { return m_Rigidbody != null ? m_Rigidbody.transform : (m_Collider == null ? null : m_Collider.transform); } }
+        public GameObject gameObject { get { return m_Collider == null ? null : m_Collider.gameObject; } }
+        public Vector3 impulse { get { return m_Impulse; } }
+        public Vector3 relativeVelocity { get { return m_RelativeVelocity; } }
+        public ContactPoint[] contacts { get { return m_Contacts; } }
+        public int contactCount { get { return m_Contacts.Length; } }
+
+        public ContactPoint GetContact(int index)
+        {
+            return m_Contacts[index];
+        }
+    }
+}

@@ -1,0 +1,37 @@
+// Stand-in for the engine's SphereCollider (UnityEngine): a local sphere (center, radius) scaled by the largest lossy scale axis.
+namespace UnityEngine
+{
+    public class SphereCollider : Collider
+    {
+        internal Vector3 m_Center = Vector3.zero;
+        internal float m_Radius = 0.5f;
+
+        public Vector3 center
+        {
+            get { return m_Center; }
+            set { m_Center = value; }
+        }
+
+        // Local, unscaled.
+        public float radius
+        {
+            get { return m_Radius; }
+            set { m_Radius = value; }
+        }
+
+        internal override bool GetWorldSphere(out Vector3 worldCenter, out float worldRadius)
+        {
+            worldCenter = transform.TransformPoint(m_Center);
+            worldRadius = m_Radius * MaxAbs(transform.lossyScale);
+            return true;
+        }
+
+        internal override Bounds ComputeWorldBounds()
+        {
+            Vector3 c;
+            float r;
+            GetWorldSphere(out c, out r);
+            return new Bounds(c, new Vector3(r, r, r) * 2f);
+        }
+    }
+}

@@ -1,0 +1,151 @@
+// Stand-in for the engine's Animator (UnityEngine): parameters by name or hash, recorded triggers, and host-given
+// animation facts (a trigger sets a bool or raises an animation event after some seconds); no poses are animated.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Animator : Behaviour
+    {
+        // What the animation assets would do: when `trigger` fires, after `afterSeconds` set `boolName` or raise `animationEvent`.
+        [Serializable]
+        private class Reaction
+        {
+            public string trigger;
+            public float afterSeconds;
+            public string boolName;
+            public string animationEvent;
+        }
+
+        private class Pending
+        {
+            public Reaction reaction;
+            public float remaining;
+        }
+
+        private static readonly Dictionary<int, string> names = new Dictionary<int, string>();
+
+        private float m_Speed = 1f;
+        private List<Reaction> reactions = new List<Reaction>();
+
+        [NonSerialized] private Dictionary<int, bool> bools = new Dictionary<int, bool>();
+        [NonSerialized] private Dictionary<int, float> floats = new Dictionary<int, float>();
+        [NonSerialized] private Dictionary<int, int> ints = new Dictionary<int, int>();
+        [NonSerialized] private List<int> triggers = new List<int>();
+        [NonSerialized] private List<Pending> pending = new List<Pending>();
+        [NonSerialized] private List<string> triggersSet = new List<string>();
+        [NonSerialized] private List<string> statesPlayed = new List<string>();
+
+        // Every trigger set on this animator, in order (read by tests).
+        public IReadOnlyList<string> TriggersSet { get { return triggersSet; } }
+        // Every state started with Play, in order.
+        public IReadOnlyList<string> StatesPlayed { get { return statesPlayed; } }
+
+        public float speed { get { return m_Speed; } set { m_Speed = value; } }
+
+        public static int StringToHash(string name)
+        {
+            int id = StableHash.Of(name);
+            lock (names)
+            {
+                names[id] = name;
+            }
+            return id;
+        }
+
+        private static string NameOf(int id)
+        {
+            lock (names)
+            {
+                string name;
+                return names.TryGetValue(id, out name) ? name : "#" + id;
+            }
+        }
+
+        public void SetBool(string name, bool value) { bools[StringToHash(name)] = value; }
+        public void SetBool(int id, bool value) { bools[id] = value; }
+        public bool GetBool(string name) { return GetBool(StringToHash(name)); }
+        public bool GetBool(int id) { bool value; return bools.TryGetValue(id, out value) && value; }
+
+        public void SetFloat(string name, float value) { floats[StringToHash(name)] = value; }
+        public void SetFloat(int id, float value) { floats[id] = value; }
+        public float GetFloat(string name) { return GetFloat(StringToHash(name)); }
+        public float GetFloat(int id) { float value; return floats.TryGetValue(id, out value) ? value : 0f; }
+
+        public void SetInteger(string name, int value) { ints[StringToHash(name)] = value; }
+        public void SetInteger(int id, int value) { ints[id] = value; }
+        public int GetInteger(string name) { return GetInteger(StringToHash(name)); }
+        public int GetInteger(int id) { int value; return ints.TryGetValue(id, out value) ? value : 0; }
+
+        public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
+
+        // The trigger stays set until the animator's next update consumes it (or ResetTrigger clears it).
+        public void SetTrigger(int id)
+        {
+            triggersSet.Add(NameOf(id));
+            if (!triggers.Contains(id))
+            {
+                triggers.Add(id);
+            }
+        }
+
+        public void ResetTrigger(string name) { ResetTrigger(StringToHash(name)); }
+        public void ResetTrigger(int id) { triggers.Remove(id); }
+
+        public void Play(string stateName)
+        {
+            statesPlayed.Add(stateName);
+        }
+
+        // Scene data: when `trigger` fires, `boolName` becomes true after `afterSeconds` of scaled animator time.
+        public void WhenTriggered(string trigger, string boolName, float afterSeconds)
+        {
+            reactions.Add(new Reaction { trigger = trigger, boolName = boolName, afterSeconds = afterSeconds });
+        }
+
+        // Scene data: when `trigger` fires, the animation event `animationEvent` (a public no-argument method on this
+        // object's scripts) is raised after `afterSeconds` of scaled animator time.
+        public void WhenTriggered(string trigger, float afterSeconds, string animationEvent)
+        {
+            reactions.Add(new Reaction { trigger = trigger, afterSeconds = afterSeconds, animationEvent = animationEvent });
+        }
+
+        private void Update()
+        {
+            foreach (int id in triggers)
+            {
+                foreach (Reaction reaction in reactions)
+                {
+                    if (StableHash.Of(reaction.trigger) == id)
+                    {
+                        pending.Add(new Pending { reaction = reaction, remaining = reaction.afterSeconds });
+                    }
+                }
+            }
+            triggers.Clear();
+
+            float dt = Time.deltaTime * m_Speed;
+            List<Pending> due = new List<Pending>();
+            foreach (Pending p in pending)
+            {
+                p.remaining -= dt;
+                if (p.remaining <= 0f)
+                {
+                    due.Add(p);
+                }
+            }
+            foreach (Pending p in due)
+            {
+                pending.Remove(p);
+                if (p.reaction.boolName != null)
+                {
+                    SetBool(p.reaction.boolName, true);
+                }
+                if (p.reaction.animationEvent != null)
+                {
+                    gameObject.SendMessageToScripts(p.reaction.animationEvent, null);
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,18 @@
+// Stand-in for the engine's GL immediate-mode drawing (UnityEngine): every call is accepted and draws nothing.
+namespace UnityEngine
+{
+    public static class GL
+    {
+        public const int LINES = 1;
+        public const int TRIANGLES = 4;
+        public const int QUADS = 7;
+
+        public static void PushMatrix() { }
+        public static void PopMatrix() { }
+        public static void LoadOrtho() { }
+        public static void Color(Color c) { }
+        public static void Begin(int mode) { }
+        public static void Vertex3(float x, float y, float z) { }
+        public static void End() { }
+    }
+}
