@@ -55,6 +55,34 @@ namespace Example
             ApplyPoses();
         }
 
+        /// <summary>
+        /// A fresh start in this process: resets the engine, and the game's own statics that a
+        /// new process would start with (the splash progress and the one-time shader warm-up).
+        /// </summary>
+        public static void ResetAll()
+        {
+            Engine.Reset();
+            SplashScreenHandler.warmupShaderProgress = 0.0f;
+            SplashScreenHandler.done = false;
+            FieldInfo warmedUp = typeof(PalazzoEntryPoint).GetField("isShaderWarmedUp", BindingFlags.NonPublic | BindingFlags.Static);
+            if (warmedUp != null)
+            {
+                warmedUp.SetValue(null, false);
+            }
+        }
+
+        /// <summary>The entry point's current GameState, by name ("Start", "Play", ...).</summary>
+        public static string GameState()
+        {
+            PalazzoEntryPoint ep = UnityEngine.Object.FindObjectOfType<PalazzoEntryPoint>();
+            if (ep == null)
+            {
+                return null;
+            }
+            FieldInfo f = typeof(PalazzoEntryPoint).GetField("gameState", BindingFlags.NonPublic | BindingFlags.Instance);
+            return f.GetValue(ep).ToString();
+        }
+
         /// <summary>Runs n frames of 1/60 s, stopping early when the game asked to quit.</summary>
         public void Frames(int n)
         {

@@ -31,12 +31,13 @@ public sealed class TeleportationHandler
 
 
     /// <summary>
-    /// Static because the level factory hides every point while spawning and has no handler.
+    /// Static because the level factory hides every point while spawning and has no handler. Only
+    /// the visuals go; the point's object stays active.
     /// </summary>
     public static void HidePoint(TeleportationComponent point)
     {
         point.hidden = true;
-        point.gameObject.SetActive(false);
+        point.visualRoot.SetActive(false);
     }
 
 
@@ -52,7 +53,7 @@ public sealed class TeleportationHandler
             if (point.state != TeleportationPointState.Current)
             {
                 point.hidden = false;
-                point.gameObject.SetActive(true);
+                point.visualRoot.SetActive(true);
             }
         }
     }

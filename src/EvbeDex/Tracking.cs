@@ -173,6 +173,7 @@ namespace EvbeDex
   /// </summary>
   public class HTTPTracking : MonoBehaviour, Tracking.Tracker, Tracking.TrackingEvent
   {
+    [SerializeField] string address = "http://203.0.113.10/events/";
     StringBuilder eventURL;
     Queue<string> outgoingURLs = new Queue<string>();
 
@@ -217,7 +218,7 @@ namespace EvbeDex
 
     public Tracking.TrackingEvent Track(string eventName)
     {
-      eventURL = new StringBuilder("http://203.0.113.10/events/");
+      eventURL = new StringBuilder(address);
       // A fresh GUID path segment makes every event URL distinct.
       eventURL.Append(Guid.NewGuid());
       eventURL.Append('?');

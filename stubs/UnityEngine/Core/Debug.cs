@@ -47,7 +47,26 @@ namespace UnityEngine
 
         public void LogException(Exception exception, Object context)
         {
-            Write(LogType.Exception, exception.ToString());
+            Write(LogType.Exception, Describe(exception));
+        }
+
+        // "Type: message" and the stack frames, without the reflection frames of the loop's calls.
+        internal static string Describe(Exception exception)
+        {
+            System.Text.StringBuilder sb = new System.Text.StringBuilder();
+            sb.Append(exception.GetType().Name).Append(": ").Append(exception.Message);
+            foreach (string line in (exception.StackTrace ?? "").Split('\n'))
+            {
+                if (line.Trim().Length > 0 && !line.Contains("System.Reflection.") && !line.Contains("InvokeStub_"))
+                {
+                    sb.Append('\n').Append(line.TrimEnd('\r'));
+                }
+            }
+            if (exception.InnerException != null)
+            {
+                sb.Append("\n---> ").Append(Describe(exception.InnerException));
+            }
+            return sb.ToString();
         }
 
         internal static void Write(LogType type, string text)

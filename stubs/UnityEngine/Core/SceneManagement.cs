@@ -308,10 +308,6 @@ namespace UnityEngine.SceneManagement
             {
                 builder();
             }
-            catch (Exception e)
-            {
-                Debug.LogException(e);
-            }
             finally
             {
                 building = previous;
