@@ -52,7 +52,7 @@ namespace Example
             p.tnt = Plain(holder, p, "TntBlock", BlockType.Tnt, V(0.4f, 0.4f, 0.4f), new Color(0.8f, 0.1f, 0.1f), "tnt");
             var explosion = Add<ExplosionComponent>(p.tnt.gameObject);
             explosion.explosionRadius = 2.0f;
-            explosion.explosionDamage = 1000.0f;
+            explosion.explosionDamage = 100.0f;
             explosion.explosionForce = 3000.0f;
             p.tnt.optionalExplosionComponent = explosion;
 
@@ -287,6 +287,7 @@ namespace Example
             bird.prefabSpecialAbilityFx = p.effects["SpecialAbilityFX"];
             bird.optionalSkinnedMeshRenderer = skin;
             bird.birdStartScale = 1.0f;
+            bird.stayAliveForSeconds = 8.0f;
             block.optionalBirdComponent = bird;
             Wind(block, 0.2f);
             return block;

@@ -34,7 +34,7 @@ namespace Example
                 };
             }
 
-            public LevelBlockProxy Block(PalazzoComponentLevelBlock prefab, float x, float y, float z, float yaw = 0f, float roll = 0f)
+            public LevelBlockProxy Block(PalazzoComponentLevelBlock prefab, float x, float y, float z, float yaw = 180f, float roll = 0f)
             {
                 GameObject go = Go(prefab.name + "_" + (++count), level.transform, V(x, y, z), V(0f, yaw, roll));
                 var proxy = go.AddComponent<LevelBlockProxy>();
@@ -109,13 +109,13 @@ namespace Example
             LevelBlockProxy fan = c1.Block(p.fan, -1.5f, 0.31f, 0f, 90f);
             var fanData = fan.gameObject.AddComponent<LevelBlockProxyFan>();
             fanData.range = 4.0f;
-            fanData.speed = 60.0f;
+            fanData.speed = 3.0f;
             LevelBlockProxy plank = c1.Block(p.wood, 2.0f, 0.11f, 0.8f);
             LevelBlockProxy balloon = c1.Block(p.balloon, 2.0f, 1.4f, 0.8f);
             balloon.gameObject.AddComponent<LevelBlockProxyBalloon>().buoyancyMultiplier = 1.2f;
             var rope = balloon.gameObject.AddComponent<LevelBlockProxyAttachment>();
             rope.connectedBlock = plank;
-            rope.connectedAnchor = V(0f, 0.1f, 0f);
+            rope.connectedAnchor = V(0.4f, 0.1f, 0f);
             c1.Teleport(0f, -8f);
             c1.Teleport(4f, -7f);
             c1.Birds(p.blue, p.blue, p.red);

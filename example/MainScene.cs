@@ -28,10 +28,11 @@ namespace Example
             Prefabs p = BuildPrefabs(holder.transform);
             CurrentPrefabs = p;
 
-            // The AR rig: the camera root and the menus stand in the world root; the level root
-            // holds the level and the world scene's environment.
+            // The AR rig: the camera root and the menus stand in the world root, which placing the
+            // level turns; the level root beside it (unturned, as the birds' world-space turning
+            // needs) holds the level and the world scene's environment.
             GameObject worldRoot = Go("ARWorldRoot", root.transform);
-            GameObject levelRoot = Go("ARLevelRoot", worldRoot.transform);
+            GameObject levelRoot = Go("ARLevelRoot", root.transform);
             GameObject cameraRoot = Go("ARCameraRoot", worldRoot.transform);
             GameObject head = Go("arCamera", cameraRoot.transform, V(0f, 1.7f, 0f));
             var camera = Add<Camera>(head);
@@ -143,9 +144,9 @@ namespace Example
                 birdAirDragMul = 0.001f,
                 yellowDashVelocityMul = 30.0f,
                 yellowDashDensityMul = 2.0f,
-                fanAirDragMul = 0.5f,
-                balloonBuoyancyStartHeight = 0.5f,
-                balloonAirDensityMul = 1.2f,
+                fanAirDragMul = 0.05f,
+                balloonBuoyancyStartHeight = 3.0f,
+                balloonAirDensityMul = 100.0f,
                 balloonAirDragMul = 0.5f,
             };
             var damageSettings = new DamageSettings { scoreMultiplier = 10 };

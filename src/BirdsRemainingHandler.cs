@@ -56,7 +56,7 @@ public sealed class BirdsRemainingHandler
 		{
 			var bird = birds[i];
 
-			if (bird.flightState != BirdFlightState.InFlight && bird.flightState != BirdFlightState.OnPlatform)
+			if (bird.flightState != BirdFlightState.OnGround && bird.flightState != BirdFlightState.OnPlatform)
 			{
 				continue;
 			}
@@ -85,7 +85,7 @@ public sealed class BirdsRemainingHandler
 				++deadBirds;
 			}
 
-			if (bird.flightState != BirdFlightState.InFlight && bird.flightState != BirdFlightState.OnPlatform)
+			if (bird.flightState != BirdFlightState.OnGround && bird.flightState != BirdFlightState.OnPlatform)
 			{
 				continue;
 			}

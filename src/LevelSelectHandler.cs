@@ -300,6 +300,14 @@ public sealed class LevelSelectHandler {
 
                 break;
 
+            case State.TransitionOutToPlaceLevel:
+                transitionOutTimer -= dt;
+                if (transitionOutTimer < 0.0f) {
+                    Reset();
+                    onClickPlaceLevel();
+                }
+                break;
+
             case State.TransitionOutToWorldSelect:
                 transitionOutTimer -= dt;
                 if (transitionOutTimer < 0.0f) {
@@ -328,9 +336,6 @@ public sealed class LevelSelectHandler {
     enum State {
         Init,
         WaitForInput,
-        /// <summary>
-        /// No case in Tick handles this state, so once it is set nothing further happens here.
-        /// </summary>
         TransitionOutToPlaceLevel,
         TransitionOutToSpawnLevel,
         TransitionOutToWorldSelect

@@ -17,6 +17,8 @@ public sealed class PauseScreenHandler {
     readonly List<string> levelGuids;
     readonly Action<ScoreboardButton> onClick;
 
+    readonly ButtonHandler<ScoreboardButton> buttonHandler;
+
     public PauseScreenHandler(ARTransforms arTransforms, InputHandler inputHandler, PalazzoTriggers palazzoTriggers, TrajectoryHandler trajectoryHandler, LevelContext levelContext, PauseScreen pauseScreen, PalazzoGameDataPersistent gameDataPersistent, MenuSettings menuSettings, PalazzoWorld[] worldPrefabs, List<string> levelGuids, Action<ScoreboardButton> onClick) {
         this.arTransforms = arTransforms;
         this.inputHandler = inputHandler;
@@ -29,17 +31,54 @@ public sealed class PauseScreenHandler {
         this.worldPrefabs = worldPrefabs;
         this.levelGuids = levelGuids;
         this.onClick = onClick;
+
+        pauseScreen.menuTitle.text = EvbeDex.Singleton<EvbeDex.Locale>.Instance.GetString("Menu-Pause");
+        // The entry point's Close path never hides the screen, so the click does.
+        buttonHandler = new ButtonHandler<ScoreboardButton>(inputHandler, palazzoTriggers, trajectoryHandler, pauseScreen.buttons, (i) => {
+            pauseScreen.gameObject.SetActive(false);
+            onClick(pauseScreen.buttons[i]);
+        }, null);
     }
 
+    /// <summary>
+    /// As the lose screen: places the menu and disables Next Level while the current level has no
+    /// stars.
+    /// </summary>
     public void PositionGui() {
+        pauseScreen.transform.localPosition = PalazzoAux.CalcLevelGuiPosition(arTransforms, inputHandler, menuSettings);
+        pauseScreen.transform.localRotation = PalazzoAux.CalcLevelGuiRotation(arTransforms, inputHandler);
+        buttonHandler.ResetButtons();
+
+        var guid = levelGuids[levelContext.levelIndex];
+        var guidIndex = gameDataPersistent.levelGuid.IndexOf(guid);
+        var starCount = guidIndex < 0 ? 0 : gameDataPersistent.levelStarCount[guidIndex];
+        if (starCount == 0) {
+            for (int i = 0; i < pauseScreen.buttons.Length; i++) {
+                var button = pauseScreen.buttons[i];
+                if (button.buttonType == ScoreBoardButtonType.NextLevel) {
+                    button.isEnabled = false;
+                    break;
+                }
+            }
+        }
     }
 
     public void Show() {
+        PositionGui();
+        pauseScreen.gameObject.SetActive(true);
+        pauseScreen.levelName.text = PalazzoAux.CalcVisibleLevelName(levelContext.levelIndex, levelContext.level.levelSettings.levelNameId, worldPrefabs);
+        pauseScreen.levelDescription.text = PalazzoAux.GetLocalizedString(levelContext.level.levelSettings.levelDescriptionId);
     }
 
     public void Hide() {
+        pauseScreen.gameObject.SetActive(false);
     }
 
+    /// <summary>
+    /// The menu button resumes the game here (the entry point handles it), so it does not re-place
+    /// the screen.
+    /// </summary>
     public void Tick() {
+        buttonHandler.TickButtons();
     }
 }

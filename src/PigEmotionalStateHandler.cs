@@ -1,13 +1,25 @@
+using System.Collections.Generic;
+using UnityEngine;
+
 /// <summary>
-/// Makes the pigs react to what happens in the level.
+/// Makes the pigs react to what happens in the level: scared while the player aims, a flinch and
+/// then anger when a bird hits near them, joy when a bird misses them all, and a taunt once every
+/// bird is spent. Reactions are delayed a little at random so pigs do not act in unison.
 /// </summary>
 public sealed class PigEmotionalStateHandler
 {
+    const float NEAR_HIT_DISTANCE = 1.5f;
+    const float MAX_REACTION_DELAY = 0.3f;
+
     readonly LevelContext levelContext;
     readonly PalazzoTriggers palazzoTriggers;
     readonly InputHandler inputHandler;
     readonly PalazzoComponentSlingshot slingshot;
     readonly TrajectoryHandler trajectoryHandler;
+    /// <summary>
+    /// Birds whose first hit, or whose end without one, the pigs have already reacted to.
+    /// </summary>
+    readonly List<PalazzoComponentBird> judgedBirds = new List<PalazzoComponentBird>(16);
 
 
     public PigEmotionalStateHandler(LevelContext levelContext, PalazzoTriggers palazzoTriggers, InputHandler inputHandler, PalazzoComponentSlingshot slingshot, TrajectoryHandler trajectoryHandler)
@@ -22,10 +34,97 @@ public sealed class PigEmotionalStateHandler
 
     public void Tick()
     {
+        var pigs = levelContext.pigs;
+        var birds = levelContext.birds;
+        var birdsSpent = true;
+        for (int i = 0, ni = birds.Count; i < ni; i++)
+        {
+            var bird = birds[i];
+            birdsSpent &= bird.flightState == BirdFlightState.Dead;
+            if (bird.flightState < BirdFlightState.InFlight || !bird.hasImpacted && bird.flightState != BirdFlightState.Dead || judgedBirds.Contains(bird))
+            {
+                continue;
+            }
+            judgedBirds.Add(bird);
+
+            var missed = true;
+            for (int j = 0, nj = pigs.Count; j < nj; j++)
+            {
+                var pig = pigs[j];
+                if (bird.hasImpacted && Vector3.Distance(pig.transform.localPosition, bird.transform.localPosition) < NEAR_HIT_DISTANCE)
+                {
+                    missed = false;
+                    ChangeState(pig, PigReactionState.Flinch);
+                    palazzoTriggers.OnPigFlinchReaction(pig, Random.Range(0.0f, MAX_REACTION_DELAY));
+                }
+            }
+            for (int j = 0, nj = pigs.Count; missed && j < nj; j++)
+            {
+                ChangeState(pigs[j], PigReactionState.Happy);
+                palazzoTriggers.OnPigHappyReaction(pigs[j], Random.Range(0.0f, MAX_REACTION_DELAY));
+            }
+        }
+
+        for (int i = 0, ni = pigs.Count; i < ni; i++)
+        {
+            var pig = pigs[i];
+            // A pending reaction has played once the triggers no longer hold it.
+            var reactionPlayed = pig.animationToPlayAfterDelay == null;
+            switch (pig.reactionState)
+            {
+            case PigReactionState.Wait:
+                if (birdsSpent)
+                {
+                    pig.reactionState = PigReactionState.Taunt;
+                    palazzoTriggers.OnPigSurviveAtLevelEnd(pig, Random.Range(0.0f, MAX_REACTION_DELAY));
+                }
+                else if (slingshot.isAiming)
+                {
+                    pig.reactionState = PigReactionState.Scared;
+                    pig.scaredParticleSystem.Play();
+                    palazzoTriggers.OnPigScaredReaction(pig, Random.Range(0.0f, MAX_REACTION_DELAY));
+                }
+                break;
+
+            case PigReactionState.Scared:
+                if (!slingshot.isAiming)
+                {
+                    ChangeState(pig, PigReactionState.Wait);
+                }
+                break;
+
+            case PigReactionState.Flinch:
+                if (reactionPlayed)
+                {
+                    pig.reactionState = PigReactionState.Mad;
+                    palazzoTriggers.OnPigMadReaction(pig, Random.Range(0.0f, MAX_REACTION_DELAY));
+                }
+                break;
+
+            case PigReactionState.Happy:
+            case PigReactionState.Mad:
+                if (reactionPlayed)
+                {
+                    pig.reactionState = PigReactionState.Wait;
+                }
+                break;
+            }
+        }
     }
 
 
     public void Reset()
     {
+        judgedBirds.Clear();
+    }
+
+
+    static void ChangeState(PalazzoComponentPig pig, PigReactionState state)
+    {
+        if (pig.reactionState == PigReactionState.Scared)
+        {
+            pig.scaredParticleSystem.Stop();
+        }
+        pig.reactionState = state;
     }
 }

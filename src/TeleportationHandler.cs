@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -7,6 +8,12 @@ using UnityEngine;
 /// </summary>
 public sealed class TeleportationHandler
 {
+    /// <summary>
+    /// Where the bird platform stands from a point without custom placement: front left.
+    /// </summary>
+    static readonly Vector3 DEFAULT_BIRD_PLATFORM_OFFSET = new Vector3(-0.7f, 0f, 0.6f);
+    const float BIRD_HIT_POINT_MAX_SQR_DISTANCE = 0.5f * 0.5f;
+
     readonly ARTransforms arTransforms;
     readonly InputHandler inputHandler;
     readonly PalazzoTriggers palazzoTriggers;
@@ -15,6 +22,10 @@ public sealed class TeleportationHandler
     readonly FadeHandler fadeHandler;
     readonly Action onTeleport;
     readonly PalazzoComponentBirdPlatform birdPlatform;
+    readonly HashSet<PalazzoComponentBird> birdsThatHitAPoint = new HashSet<PalazzoComponentBird>();
+
+    LevelBlockProxyTeleportationPoint startPoint;
+    TeleportationComponent pending;
 
 
     public TeleportationHandler(ARTransforms arTransforms, InputHandler inputHandler, PalazzoTriggers palazzoTriggers, WorldContext worldContext, LevelContext levelContext, FadeHandler fadeHandler, Action onTeleport, PalazzoComponentBirdPlatform birdPlatform)
@@ -38,6 +49,7 @@ public sealed class TeleportationHandler
     {
         point.hidden = true;
         point.visualRoot.SetActive(false);
+        point.hoverHighlight.SetActive(false);
     }
 
 
@@ -71,6 +83,36 @@ public sealed class TeleportationHandler
 
     public void Tick()
     {
+        var points = levelContext.teleportationPoints;
+        for (int i = 0, ni = points.Count; i < ni; i++)
+        {
+            var point = points[i];
+            if (point.state != point.prevState)
+            {
+                point.prevState = point.state;
+                point.hoverHighlight.SetActive(point.state == TeleportationPointState.Hover);
+                if (point.state == TeleportationPointState.Hover)
+                {
+                    palazzoTriggers.OnHoverTeleportationPoint(point);
+                }
+                else if (point.state == TeleportationPointState.Selected)
+                {
+                    pending = point;
+                    inputHandler.PlayHapticOnce(HapticType.LaserFire, InputType.MenuHand);
+                    fadeHandler.Fade(0.4f, () => { if (pending == point) TeleportTo(point); });
+                }
+            }
+
+            var birds = levelContext.birds;
+            for (int j = 0, nj = birds.Count; j < nj; j++)
+            {
+                var bird = birds[j];
+                if (bird.flightState == BirdFlightState.InFlight && !point.hidden && Vector3.SqrMagnitude(bird.transform.position - point.transform.position) < BIRD_HIT_POINT_MAX_SQR_DISTANCE && birdsThatHitAPoint.Add(bird))
+                {
+                    palazzoTriggers.OnBirdHitTeleportationPoint(bird);
+                }
+            }
+        }
     }
 
 
@@ -79,11 +121,65 @@ public sealed class TeleportationHandler
     /// </summary>
     public void GoToLevelStartPosition(PalazzoComponentLevel level, bool fade)
     {
+        startPoint = level.levelSettings.startPoint;
+        birdPlatform.gameObject.SetActive(true);
+        if (fade)
+        {
+            fadeHandler.Fade(0.4f, RestartLevel);
+        }
+        else
+        {
+            RestartLevel();
+        }
     }
 
 
     public void SetLocalPositionAndLocalRotation(Vector3 localPosition, Quaternion localRotation)
     {
+        arTransforms.ARCameraRoot.localPosition = localPosition;
+        arTransforms.ARCameraRoot.localRotation = localRotation;
+        Reset();
+    }
+
+
+    void TeleportTo(TeleportationComponent point)
+    {
+        var points = levelContext.teleportationPoints;
+        for (int i = 0, ni = points.Count; i < ni; i++)
+        {
+            if (points[i].state == TeleportationPointState.Current)
+            {
+                points[i].state = TeleportationPointState.Idle;
+                points[i].hidden = false;
+                points[i].visualRoot.SetActive(true);
+            }
+        }
+        point.state = TeleportationPointState.Current;
+        HidePoint(point);
+        pending = null;
+        MoveTo(point.transform.localPosition, point.useCustomPlacement, point.birdPlatformOffset, point.birdPlatformRotation);
+    }
+
+
+    /// <summary>
+    /// Puts the head over a level-local point facing the level centre, and the bird platform beside it.
+    /// </summary>
+    void MoveTo(Vector3 levelPosition, bool useCustomPlacement, Vector3 birdPlatformOffset, Vector3 birdPlatformRotation)
+    {
+        var levelRoot = arTransforms.ARLevelRoot;
+        var cameraRoot = arTransforms.ARCameraRoot;
+        var facing = Quaternion.LookRotation(-PalazzoAux.x0z(levelPosition));
+
+        cameraRoot.rotation = Quaternion.LookRotation(PalazzoAux.x0z(levelRoot.rotation * facing * Vector3.forward));
+        var head = cameraRoot.rotation * PalazzoAux.x0z(inputHandler.GetHeadLocalPosition());
+        cameraRoot.position = PalazzoAux.x0z(levelRoot.TransformPoint(levelPosition) - head) + new Vector3(0.0f, cameraRoot.position.y, 0.0f);
+
+        var offset = useCustomPlacement ? birdPlatformOffset : DEFAULT_BIRD_PLATFORM_OFFSET;
+        var rotation = useCustomPlacement ? Quaternion.Euler(birdPlatformRotation) : Quaternion.identity;
+        birdPlatform.transform.SetPositionAndRotation(levelRoot.TransformPoint(levelPosition + facing * offset), levelRoot.rotation * facing * rotation);
+
+        onTeleport();
+        palazzoTriggers.OnTeleport();
     }
 
 
@@ -92,6 +188,9 @@ public sealed class TeleportationHandler
     /// </summary>
     public void Reset()
     {
+        startPoint = null;
+        pending = null;
+        birdsThatHitAPoint.Clear();
     }
 
 
@@ -100,5 +199,7 @@ public sealed class TeleportationHandler
     /// </summary>
     public void RestartLevel()
     {
+        birdsThatHitAPoint.Clear();
+        MoveTo(startPoint.transform.localPosition, startPoint.useCustomPlacement, startPoint.birdPlatformOffset, startPoint.birdPlatformRotation);
     }
 }

@@ -8,6 +8,7 @@ using UnityEngine;
 public sealed class TrajectoryHandler
 {
     readonly TrajectoryMarkerSettings trajectoryMarkerSettings;
+    readonly GameObject[] markers;
 
     int numberTrajectoryMarkers = int.MaxValue;
     bool doFadeTrajectoryMarkers;
@@ -16,6 +17,7 @@ public sealed class TrajectoryHandler
     public TrajectoryHandler(TrajectoryMarkerSettings trajectoryMarkerSettings)
     {
         this.trajectoryMarkerSettings = trajectoryMarkerSettings;
+        markers = new GameObject[trajectoryMarkerSettings.maxMarkers];
     }
 
 
@@ -26,7 +28,53 @@ public sealed class TrajectoryHandler
     /// </summary>
     public bool UpdateTrajectory(Vector3 position, Vector3 velocity, Vector3 gravity, float drag, Func<Vector3, Vector3, float, bool> isIntersecting)
     {
-        return false;
+        var s = trajectoryMarkerSettings;
+        var markerCount = Mathf.Min(markers.Length, numberTrajectoryMarkers);
+        var placed = 0;
+        var hit = false;
+        for (int step = 0; step < s.maxSteps && !hit; ++step)
+        {
+            if (step % s.stepsPerMarker == 0 && placed < markerCount)
+            {
+                PlaceMarker(placed++, markerCount, position);
+            }
+
+            // Quadratic air drag, as the environment physics applies to birds.
+            velocity += (gravity - drag * velocity.magnitude * velocity) * s.timeStep;
+            var segment = velocity * s.timeStep;
+            hit = isIntersecting(position, segment.normalized, segment.magnitude);
+            position += segment;
+        }
+
+        for (int i = placed; i < markers.Length; ++i)
+        {
+            if (markers[i] != null)
+            {
+                markers[i].SetActive(false);
+            }
+        }
+
+        return hit;
+    }
+
+
+    /// <summary>
+    /// Markers are made on first use and kept across scene changes; with fading they shrink
+    /// towards the end of the arc.
+    /// </summary>
+    void PlaceMarker(int index, int markerCount, Vector3 position)
+    {
+        var marker = markers[index];
+        if (marker == null)
+        {
+            marker = markers[index] = UnityEngine.Object.Instantiate(trajectoryMarkerSettings.markerPrefab);
+            UnityEngine.Object.DontDestroyOnLoad(marker);
+        }
+
+        var scale = doFadeTrajectoryMarkers ? 1.0f - (float)index / markerCount : 1.0f;
+        marker.transform.position = position;
+        marker.transform.localScale = scale * trajectoryMarkerSettings.markerPrefab.transform.localScale;
+        marker.SetActive(true);
     }
 
 

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 
+using UnityEngine;
+
 /// <summary>
 /// Drives the world picker: one button per world plus a settings button.
 /// </summary>
@@ -18,6 +20,17 @@ public sealed class WorldSelectHandler {
     readonly Action<int> onClickWorldSelect;
     readonly Action onClickSettings;
 
+    readonly ButtonHandler<ScoreboardButton> buttonHandler;
+    readonly ButtonHandler<WorldButton> worldButtonHandler;
+
+    State state = State.Init;
+    /// <summary>
+    /// The lock of each world when last shown, null before the first showing.
+    /// </summary>
+    bool[] wasLocked;
+    Vector3? startPosition;
+    float? startRotation;
+
     /// <summary>
     /// onClickWorldSelect receives the WorldType value of the chosen world.
     /// </summary>
@@ -34,8 +47,116 @@ public sealed class WorldSelectHandler {
         this.levelSelectGuids = levelSelectGuids;
         this.onClickWorldSelect = onClickWorldSelect;
         this.onClickSettings = onClickSettings;
+        buttonHandler = new ButtonHandler<ScoreboardButton>(inputHandler, palazzoTriggers, trajectoryHandler, worldSelect.buttons, (i) => {
+            Reset();
+            onClickSettings();
+        }, null);
+        worldButtonHandler = new ButtonHandler<WorldButton>(inputHandler, palazzoTriggers, trajectoryHandler, worldSelect.worldButtons, OnClickWorldButton, null);
+    }
+
+    void Reset() {
+        worldSelect.gameObject.SetActive(false);
+        state = State.Init;
+    }
+
+    void OnClickWorldButton(int buttonIndex) {
+        var button = worldSelect.worldButtons[buttonIndex];
+        if (IsLocked(button.buttonType)) {
+            palazzoTriggers.OnDisabledButtonClick(button);
+        }
+        else {
+            Reset();
+            onClickWorldSelect((int)button.buttonType);
+        }
+    }
+
+    /// <summary>
+    /// Beach is always open; the other worlds open once marked unlocked, as their first level does
+    /// in level select.
+    /// </summary>
+    bool IsLocked(WorldType world) {
+        return world != WorldType.Beach && !gameDataPersistent.worldUnlocked[(int)world];
+    }
+
+    /// <summary>
+    /// Shows each world's lock and its saved stars out of three per level. A world open now but
+    /// locked at the last showing plays the unlock sound.
+    /// </summary>
+    void RefreshWorldButtons() {
+        var isFirstShowing = wasLocked == null;
+        if (isFirstShowing) {
+            wasLocked = new bool[worldPrefabs.Length];
+        }
+
+        // The guid list is indexed by global level position: the worlds' levels in order.
+        var levelIndex = 0;
+        for (int i = 0, n = worldPrefabs.Length; i < n; ++i) {
+            var starCount = 0;
+            var levels = worldPrefabs[i].levels;
+            for (int j = 0; j < levels.Length; ++j, ++levelIndex) {
+                var guidIndex = gameDataPersistent.levelGuid.IndexOf(levelSelectGuids[levelIndex]);
+                starCount += guidIndex < 0 ? 0 : gameDataPersistent.levelStarCount[guidIndex];
+            }
+
+            var button = worldSelect.worldButtons[i];
+            var isLocked = IsLocked(worldPrefabs[i].world);
+            button.worldLock.SetActive(isLocked);
+            button.starCountText.text = string.Format("{0}/{1}", starCount, 3 * levels.Length);
+            if (!isFirstShowing && wasLocked[i] && !isLocked) {
+                palazzoTriggers.OnUnlockWorld();
+            }
+
+            wasLocked[i] = isLocked;
+        }
+    }
+
+    /// <summary>
+    /// As level select: a fixed spot facing the start point in the start scene, otherwise in front
+    /// of the head.
+    /// </summary>
+    void PositionGui() {
+        if (worldContext.activeWorldScene == "AdditiveVRStart") {
+            if (!startPosition.HasValue || !startRotation.HasValue) {
+                var startArgs = EvbeDex.SingleInstanceBehavior<PalazzoPlatformVR>.Instance.startPosition;
+                startRotation = Vector3.Angle(startArgs.forward, worldSelect.transform.TransformVector(menuSettings.startMenuPosition));
+                startPosition = worldSelect.transform.parent.TransformPoint(menuSettings.startMenuPosition);
+            }
+
+            var goalRot = Quaternion.Euler(0, -startRotation.Value, 0);
+            worldSelect.transform.position = goalRot * startPosition.Value;
+            worldSelect.transform.forward = PalazzoAux.x0z(EvbeDex.SingleInstanceBehavior<PalazzoPlatformVR>.Instance.startPosition.position - worldSelect.transform.position);
+        }
+        else {
+            worldSelect.transform.localPosition = PalazzoAux.CalcLevelGuiPosition(arTransforms, inputHandler, menuSettings);
+            worldSelect.transform.localRotation = PalazzoAux.CalcLevelGuiRotation(arTransforms, inputHandler);
+        }
+
+        buttonHandler.ResetButtons();
+        worldButtonHandler.ResetButtons();
     }
 
     public void Tick() {
+        switch (state) {
+            case State.Init:
+                worldSelect.gameObject.SetActive(true);
+                RefreshWorldButtons();
+                PositionGui();
+                state = State.WaitForInput;
+                break;
+
+            case State.WaitForInput:
+                buttonHandler.TickButtons();
+                worldButtonHandler.TickButtons();
+                break;
+        }
+
+        if (inputHandler.MenuPressDown() && PalazzoAux.CalcLevelGuiTransformHasChanged(arTransforms, inputHandler, worldSelect.transform)) {
+            PositionGui();
+        }
+    }
+
+    enum State {
+        Init,
+        WaitForInput
     }
 }

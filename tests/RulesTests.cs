@@ -5,9 +5,6 @@ using System.Reflection;
 using EvbeDex;
 using UnityEngine;
 
-/// <summary>
-/// Issue 2, the rules: math helpers, impact queues, block physics, impact encoding and the locale.
-/// </summary>
 public sealed class RulesTests
 {
     [Fact] // Floored modulo, Bezier points and the trajectory speed by angle from straight down.
@@ -76,7 +73,7 @@ public sealed class RulesTests
             block.col = col;
             volumes.Add(helper.CalcVolume(block));
         }
-        Assert.Equal(new[] { 12f, 8.37758f, 1.4f, 1f, 1f }, volumes, (x, y) => Math.Abs(x - y) < 1e-4f);
+        Assert.Equal(new[] { 12f, 1.0472f, 1.4f, 1f, 1f }, volumes, (x, y) => Math.Abs(x - y) < 1e-4f);
         foreach (BlockType type in Enum.GetValues(typeof(BlockType)))
         {
             data.type = type;

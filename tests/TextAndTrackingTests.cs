@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 
 using EvbeDex;
 using Example;
@@ -9,9 +10,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>
-/// Issue 8: localized text on every text kind, the template demo, and the analytics trackers.
-/// </summary>
 public sealed class TextAndTrackingTests
 {
     [Fact] // LocalizedText shows, switches, fills templates and raw text, and applies the locale font, on all three text kinds.
@@ -81,17 +79,16 @@ public sealed class TextAndTrackingTests
         listener.Start();
         try
         {
-            var accepted = listener.AcceptTcpClientAsync();
             Tracking.RegisterTracker(new GameObject("Firebase").AddComponent<FirebaseTracking>());
             var http = new GameObject("Http").AddComponent<HTTPTracking>();
             Scenes.Set(http, "address", "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/events/");
             Tracking.Track("level_won").AddParameter("level", "Beach & 1").AddParameter("stars", 3).Submit();
-            for (int i = 0; i < 300 && !accepted.IsCompleted; i++)
+            for (int i = 0; i < 300 && !listener.Pending(); i++)
             {
                 Engine.Step(1f / 60f);
-                accepted.Wait(10);
+                Thread.Sleep(10);
             }
-            using TcpClient client = accepted.Result;
+            using TcpClient client = listener.AcceptTcpClient();
             string line = new StreamReader(client.GetStream()).ReadLine();
             Assert.StartsWith("GET /events/", line);
             Assert.Contains("?event_name=level_won&http_device_uid=" + WWW.EscapeURL(SystemInfo.deviceUniqueIdentifier) + "&level=Beach+%26+1&stars=3 ", line);

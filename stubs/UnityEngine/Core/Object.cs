@@ -8,6 +8,8 @@ namespace UnityEngine
     {
         [NonSerialized] internal static readonly List<Object> registry = new List<Object>();
         [NonSerialized] private static int nextId;
+        // The registry's objects of each type AllLive was asked for, kept in step with it (queries stay fast).
+        [NonSerialized] private static readonly Dictionary<Type, List<Object>> byType = new Dictionary<Type, List<Object>>();
 
         [NonSerialized] internal int instanceId;
         [NonSerialized] internal bool destroyed;
@@ -18,6 +20,13 @@ namespace UnityEngine
         {
             instanceId = ++nextId;
             registry.Add(this);
+            foreach (KeyValuePair<Type, List<Object>> pair in byType)
+            {
+                if (pair.Key.IsInstanceOfType(this))
+                {
+                    pair.Value.Add(this);
+                }
+            }
         }
 
         public virtual string name
@@ -82,10 +91,16 @@ namespace UnityEngine
         // Every live object of type T, active or not, in creation order.
         internal static IEnumerable<T> AllLive<T>() where T : Object
         {
-            for (int i = 0; i < registry.Count; i++)
+            List<Object> list;
+            if (!byType.TryGetValue(typeof(T), out list))
             {
-                T t = registry[i] as T;
-                if (t != null && !t.destroyed)
+                list = registry.FindAll(o => o is T);
+                byType[typeof(T)] = list;
+            }
+            for (int i = 0; i < list.Count; i++)
+            {
+                T t = (T)list[i];
+                if (!t.destroyed)
                 {
                     yield return t;
                 }
@@ -95,11 +110,16 @@ namespace UnityEngine
         internal static void PurgeDestroyed()
         {
             registry.RemoveAll(o => o.destroyed);
+            foreach (List<Object> list in byType.Values)
+            {
+                list.RemoveAll(o => o.destroyed);
+            }
         }
 
         internal static void ResetRegistry()
         {
             registry.Clear();
+            byType.Clear();
         }
 
         // ---- Destroy ----

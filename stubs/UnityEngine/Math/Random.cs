@@ -7,7 +7,7 @@ namespace UnityEngine
 
         static Random()
         {
-            Engine.Resetting += () => InitState(System.Environment.TickCount);
+            Engine.Resetting += () => InitState(0);
         }
 
         public static void InitState(int seed)

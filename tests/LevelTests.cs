@@ -1,0 +1,250 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+
+using BrivaTor.Palazzo;
+using Example;
+using UnityEngine;
+
+/// <summary>
+/// Issue 6, playing a level: spawn and despawn, bird abilities, damage and scores, wind and
+/// balloons, pig reactions, health bars and look-at, in the example's levels.
+/// </summary>
+public sealed class LevelTests
+{
+    const BindingFlags Any = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
+    PalazzoEntryPoint ep;
+    Host host;
+    LevelContext lc;
+
+    T Field<T>(string name) { return (T)typeof(PalazzoEntryPoint).GetField(name, Any).GetValue(ep); }
+    void Call(string name, params object[] args) { typeof(PalazzoEntryPoint).GetMethod(name, Any, null, args.Select(a => a.GetType()).ToArray(), null).Invoke(ep, args); }
+
+    void Until(Func<bool> done, int frames = 900)
+    {
+        for (int i = 0; i < frames && !done(); ++i) host.Frames(1);
+        Assert.True(done());
+    }
+
+    // Boots to the start screen as an owner, then picks the level the way level select does.
+    void Enter(int levelIndex, Action beforeSpawn = null)
+    {
+        Host.ResetAll();
+        host = new Host(TextWriter.Null);
+        host.Boot(Path.Combine(Path.GetTempPath(), "palazzo-level-" + Guid.NewGuid().ToString("N")));
+        Steamworks.SteamApps.SetSubscribedForTest(true);
+        Until(() => Host.GameState() == "Start");
+        ep = UnityEngine.Object.FindObjectOfType<PalazzoEntryPoint>();
+        lc = Field<LevelContext>("levelContext");
+        beforeSpawn?.Invoke();
+        Call("OnClickSelectLevel", levelIndex);
+        Until(() => Host.GameState() == "ShowStory" || Host.GameState() == "SpawnLevel");
+        if (Host.GameState() == "ShowStory") Call("OnClickEndPreLevelStory");
+    }
+
+    void Play() { Until(() => Host.GameState() == "Play"); host.Frames(int.Parse(Environment.GetEnvironmentVariable("WAIT") ?? "0")); Console.Error.WriteLine("DBG PLAY+wait t=" + Time.fixedTime); }
+
+    // Launched as the slingshot does it, from a level position.
+    PalazzoComponentBird Launch(BlockType type, Vector3 at, Vector3 velocity)
+    {
+        var bird = lc.birds.First(b => b.levelBlock.BlockType == type && b.flightState < BirdFlightState.Launched);
+        bird.transform.localPosition = at;
+        Field<PalazzoTriggers>("palazzoTriggers").OnBirdLaunch(bird);
+        bird.flightState = BirdFlightState.InFlight;
+        lc.birdCountLaunched++;
+        bird.rb.velocity = velocity;
+        return bird;
+    }
+
+    void Trigger() { host.Run("press trigger right"); host.Frames(1); host.Run("release trigger right"); }
+
+    [Fact]
+    public void SpawnsInOrderThenDespawnsWithoutLeftovers()
+    {
+        Enter(2, () => Field<PalazzoComponentLevel[]>("levelPrefabs")[2].levelSettings.scoreStar1 = 0);
+        var seen = new List<PalazzoComponentLevelBlock>();
+        while (Host.GameState() == "SpawnLevel")
+        {
+            host.Frames(1);
+            seen.AddRange(lc.blocks.Where(b => b.gameObject.activeSelf && b.optionalTeleportationComponent == null && !seen.Contains(b)));
+            bool physicsOn = lc.blocks.Any(b => b.optionalBirdComponent == null && b.optionalTeleportationComponent == null && b.col.enabled);
+            Assert.True(!physicsOn || lc.birds.All(b => b.gameObject.activeSelf));
+            if (lc.birds.Any(b => b.gameObject.activeSelf)) Assert.NotNull(lc.balloons[0].joint.connectedBody);
+        }
+        int Kind(PalazzoComponentLevelBlock b) => b.optionalPigComponent ? 1 : b.optionalBirdComponent ? 2 : 0;
+        Assert.Equal(seen.Select(Kind).OrderBy(k => k), seen.Select(Kind));
+        var plain = seen.Where(b => Kind(b) == 0).Select(b => b.transform.localPosition.sqrMagnitude).ToList();
+        Assert.Equal(plain.OrderBy(d => d), plain);
+        Assert.Equal(12, seen.Count + 2);
+        var fan = lc.fans[0];
+        Assert.Equal((4f, 3f), (fan.range, fan.speed));
+        Assert.Equal(TeleportationPointState.Current, lc.teleportationPoints.Single(p => p.transform.localPosition.z == -8f).state);
+        Assert.Equal(5000, lc.level.levelSettings.scoreStar1);
+        Assert.True(lc.blocks.All(b => b.optionalRigidbody == null || b.optionalBirdComponent || !b.optionalRigidbody.isKinematic));
+
+        Transform level = lc.level.transform;
+        var log = new StringWriter();
+        Console.SetOut(log);
+        var button = new GameObject("b").AddComponent<ScoreboardButton>();
+        button.buttonType = ScoreBoardButtonType.LevelSelect;
+        Call("OnClickLevelGui", button);
+        Until(() => Host.GameState() == "SelectLevel");
+        Console.SetOut(new StreamWriter(Console.OpenStandardOutput()) { AutoFlush = true });
+        Assert.True(level == null && lc.level == null);
+        Assert.DoesNotContain("lingering", log.ToString());
+        Assert.Empty(lc.blocks.Concat<object>(lc.pigs).Concat(lc.birds).Concat(lc.fans).Concat(lc.balloons).Concat(lc.damages));
+        Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<PalazzoComponentLevelBlock>(), b => b.gameObject.activeInHierarchy);
+    }
+
+    [Fact]
+    public void TriggerFiresEachBirdsAbility()
+    {
+        Enter(4);
+        Play();
+        var red = Launch(BlockType.Red, new Vector3(-6f, 4f, -6f), new Vector3(0f, 6f, 0f));
+        host.Frames(2);
+        Trigger();
+        Assert.False(red.hasUsedSpecialAbility);
+        Until(() => red.flightState == BirdFlightState.Dead, 700);
+
+        var yellow = Launch(BlockType.Yellow, new Vector3(-6f, 4f, -6f), new Vector3(0f, 6f, 0f));
+        host.Frames(2);
+        Trigger();
+        Assert.Equal(30f, yellow.rb.velocity.magnitude, 0);
+        Assert.True(yellow.optionalSpeedTrail.gameObject.activeSelf);
+
+        var blue = Launch(BlockType.Blue, new Vector3(6f, 4f, -6f), new Vector3(0f, 6f, 0f));
+        host.Frames(2);
+        Trigger();
+        var split = lc.birds.Where(b => b.levelBlock.BlockType == BlockType.Blue && b.flightState == BirdFlightState.InFlight).ToList();
+        Assert.Equal(3, split.Count);
+        Assert.All(split, b => Assert.Equal(blue.rb.velocity.magnitude, b.rb.velocity.magnitude, 1));
+
+        var black = Launch(BlockType.Black, new Vector3(0f, 4f, -6f), new Vector3(0f, 6f, 0f));
+        host.Frames(2);
+        Trigger();
+        host.Frames(3);
+        Assert.Equal(BirdFlightState.Dead, black.flightState);
+        Assert.Contains("bird/black/destroy", Fabric.EventManager.Instance.Posted);
+    }
+
+    [Fact]
+    public void BirdHitsDamageScoreAndExplode()
+    {
+        Enter(1);
+        Play();
+        var pig = lc.pigs.Single(p => p.transform.localPosition.x > 0f);
+        var damage = pig.levelBlock.optionalDamageComponent;
+        Assert.Equal(1f, damage.optionalHealthBar.mainProgress);
+        var bird = Launch(BlockType.Red, pig.transform.localPosition + new Vector3(1f, 0f, 0f), new Vector3(-3f, 0f, 0f));
+        Until(() => damage.health < damage.maxHealth, 60);
+        host.Frames(1);
+        Assert.True(damage.optionalHealthBar.mainProgress < 1f);
+        Assert.Equal(pig.halfBrokenMaterial, pig.skinnedMeshRenderer.sharedMaterial);
+        Vector3 toHead = lc.level.transform.InverseTransformPoint(Scenes.HeadCamera.position).normalized;
+        Assert.True(Vector3.Angle(-toHead, damage.optionalHealthBar.renderer.transform.forward) < 1f);
+
+        // Into the TNT under the pig: it blows up, kills what is close and hurts and pushes the rest.
+        var tnt = lc.blocks.Single(b => b.BlockType == BlockType.Tnt);
+        var other = lc.pigs.Single(p => p != pig);
+        Vector3 before = other.transform.localPosition;
+        Launch(BlockType.Yellow, tnt.transform.localPosition + new Vector3(1f, 0f, 0f), new Vector3(-30f, 0f, 0f));
+        Until(() => lc.pigs.Count == 1, 60);
+        host.Frames(2);
+        Assert.Equal((3 * 5000, 50000), (lc.blockScore, lc.pigScore));
+        Assert.Contains(UnityEngine.Object.FindObjectsOfType<ScoreEffectComponent>(), e => e.scoreText.text == "50,000" && e.gameObject.activeSelf);
+        Assert.Equal(other.halfBrokenMaterial, other.skinnedMeshRenderer.sharedMaterial);
+        Assert.Contains(lc.damages, d => d.damageState == DamageState.HalfBroken && d.meshFilter.sharedMesh == d.optionalHalfBrokenMesh);
+        Assert.True(other.transform.localPosition.x < before.x);
+
+        // The pig left dropped below the level dies.
+        other.transform.localPosition = new Vector3(0f, -20f, 0f);
+        Until(() => lc.pigs.Count == 0, 10);
+        Assert.Equal(100000, lc.pigScore);
+    }
+
+    [Fact]
+    public void WaterSinksABlockAndTheBlackFuseExplodes()
+    {
+        Enter(3);
+        Play();
+        var black = Launch(BlockType.Black, new Vector3(0f, 1f, 0f), new Vector3(0f, -3f, 0f));
+        var ice = lc.blocks.Single(b => b.BlockType == BlockType.Ice && b.transform.localPosition.z > 0.5f);
+        ice.transform.localPosition = new Vector3(40f, 0.5f, 0f);
+        Until(() => !lc.blocks.Contains(ice), 60);
+        Assert.Equal(5000, lc.blockScore);
+        Until(() => black.hasImpacted, 60);
+        host.Seconds(2.8f);
+        Assert.Equal((2, BirdFlightState.InFlight), (lc.pigs.Count, black.flightState));
+        host.Seconds(0.4f);
+        Assert.Equal((0, BirdFlightState.Dead), (lc.pigs.Count, black.flightState));
+    }
+
+    [Fact]
+    public void FansPushAndMarkPigsWhileBalloonsFloatOnCurvedRopes()
+    {
+        Enter(2);
+        Play();
+        var pig = lc.pigs[0];
+        float x = pig.transform.localPosition.x;
+        Until(() => pig.inFan, 60);
+        host.Frames(10);
+        Assert.True(pig.transform.localPosition.x > x);
+
+        var balloon = lc.balloons[0];
+        float top = balloon.transform.localPosition.y;
+        balloon.transform.localPosition -= new Vector3(0f, 0.4f, 0f);
+        host.Seconds(2f);
+        Assert.True(balloon.transform.localPosition.y > top - 0.05f);
+        var rope = Enumerable.Range(0, 10).Select(balloon.rope.GetPosition).ToArray();
+        Vector3 anchor = balloon.joint.connectedBody.transform.TransformPoint(balloon.joint.connectedAnchor);
+        Assert.Equal(0f, Vector3.Distance(balloon.rb.position, rope[0]), 2);
+        Assert.Equal(0f, Vector3.Distance(anchor, rope[9]), 2);
+        Assert.True(Vector3.Cross(rope[9] - rope[0], rope[4] - rope[0]).magnitude > 0.01f);
+    }
+
+    [Fact]
+    public void PigsFearTheAimLaughAtMissesFlinchThenTaunt()
+    {
+        Enter(0);
+        Play();
+        var pig = lc.pigs[0];
+        // Aiming as the aim handler holds it: a bird in hand and the trigger down.
+        var slingshot = Field<PalazzoComponentSlingshot>("slingshot");
+        typeof(SlingshotAimHandler).GetField("bird", Any).SetValue(Field<SlingshotAimHandler>("slingshotAimHandler"), lc.birds[1]);
+        slingshot.isAiming = true;
+        host.Run("press trigger right");
+        host.Frames(1);
+        Assert.Equal(PigReactionState.Scared, pig.reactionState);
+        Assert.True(pig.scaredParticleSystem.isPlaying);
+        slingshot.isAiming = false;
+        host.Run("release trigger right");
+        host.Frames(2);
+        Assert.Equal(PigReactionState.Wait, pig.reactionState);
+
+        Launch(BlockType.Red, new Vector3(5f, 1f, 0f), new Vector3(2f, 0f, 0f));
+        Until(() => pig.anim.TriggersSet.Contains("Happy"), 120);
+        Launch(BlockType.Red, new Vector3(1f, 1.5f, 0f), new Vector3(0f, -3f, 0f));
+        Until(() => pig.anim.TriggersSet.Contains("Flinch"), 120);
+        Until(() => pig.anim.TriggersSet.Contains("Mad"), 60);
+        Until(() => pig.anim.TriggersSet.Contains("Taunt"), 700);
+    }
+
+    [Fact]
+    public void LookingCharactersTurnEyesAndNeckToTheirTargets()
+    {
+        Enter(0);
+        Play();
+        var character = lc.pigs[0].character;
+        Quaternion eye = character.leftEye.rotation, neck = character.neck.rotation;
+        host.Frames(10);
+        Assert.Equal((eye, neck), (character.leftEye.rotation, character.neck.rotation));
+        character.LookAtPlayer();
+        host.Frames(60);
+        Assert.NotEqual(eye, character.leftEye.rotation);
+        Vector3 toHead = Scenes.HeadCamera.position - character.neck.position;
+        Assert.True(Vector3.Angle(toHead, neck * Vector3.forward) > Vector3.Angle(toHead, character.neck.rotation * Vector3.forward));
+    }
+}

@@ -1,0 +1,240 @@
+using System;
+using System.IO;
+using System.Reflection;
+
+using Example;
+using UnityEngine;
+using UnityEngine.Audio;
+using UnityEngine.SceneManagement;
+
+/// <summary>
+/// Issue 5, the menus: privacy, world select, settings, level select, world change, story, pause.
+/// </summary>
+public sealed class MenuTests : IDisposable
+{
+    readonly string data = Path.Combine(Path.GetTempPath(), "palazzo-menu-" + Guid.NewGuid().ToString("N"));
+    Host host;
+
+    public void Dispose()
+    {
+        Directory.Delete(data, true);
+    }
+
+    /// <summary>Boots with an owned copy (and a saved profile, if given) to the start screen.</summary>
+    void Boot(PalazzoGameDataPersistent saved = null)
+    {
+        Host.ResetAll();
+        Steamworks.SteamApps.SetSubscribedForTest(true);
+        if (saved != null)
+        {
+            Application.persistentDataPath = data;
+            PalazzoLoadSave.TrySave(saved);
+        }
+        host = new Host(TextWriter.Null);
+        host.Boot(data);
+        Until("Start");
+    }
+
+    void Until(string state)
+    {
+        for (int i = 0; i < 600 && Host.GameState() != state; ++i)
+        {
+            host.Frames(1);
+        }
+        Assert.Equal(state, Host.GameState());
+        host.Frames(2);
+    }
+
+    void Click(string button)
+    {
+        Assert.True(host.Run("point " + button));
+        host.Frames(1);
+        host.Run("press trigger");
+        host.Frames(1);
+        host.Run("release trigger");
+        host.Frames(1);
+    }
+
+    void Press(string button)
+    {
+        host.Run("press " + button);
+        host.Frames(1);
+        host.Run("release " + button);
+        host.Frames(1);
+    }
+
+    static T Ep<T>(string field)
+    {
+        var ep = UnityEngine.Object.FindObjectOfType<PalazzoEntryPoint>();
+        return (T)typeof(PalazzoEntryPoint).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ep);
+    }
+
+    static int Posted(string name)
+    {
+        return Fabric.EventManager.Instance.Posted.FindAll(e => e == name).Count;
+    }
+
+    static string Text(string name)
+    {
+        return Scenes.FindActive(name).GetComponent<TMPro.TextMeshPro>().text;
+    }
+
+    static float Volume(string group, string parameter)
+    {
+        Ep<AudioMixerGroup>(group).audioMixer.GetFloat(parameter, out float value);
+        return value;
+    }
+
+    [Fact]
+    public void PrivacyWorldSelectSettingsAndLevelSelect()
+    {
+        Boot();
+        Click("PlayButton");
+        Until("Privacy");
+        Click("AcceptButton");
+        Until("SelectWorld");
+        Assert.True(PalazzoLoadSave.TryLoad(out var saved) && saved.acceptedPrivacyPolicy);
+        Assert.Equal(1, Posted("pigBalloon"));
+
+        // A locked world refuses; settings toggle, apply, save and return.
+        Click("CliffButton");
+        Assert.Equal("SelectWorld", Host.GameState());
+        Assert.Equal(1, Posted("LevelLocked"));
+        Click("SettingsButton");
+        Until("Settings");
+        Click("MusicButton");
+        Click("SoundButton");
+        Assert.Equal(-80f, Volume("musicAudioGroup", "MusicVolume"));
+        Assert.Equal(-80f, Volume("soundAudioGroup", "SoundVolume"));
+        Click("HapticsButton");
+        var pulses = SteamVR_Controller.Input(Host.RightDeviceIndex).HapticPulses.Count + SteamVR_Controller.Input(Host.LeftDeviceIndex).HapticPulses.Count;
+        Click("MusicButton");
+        Assert.Equal(0f, Volume("musicAudioGroup", "MusicVolume"));
+        Assert.Equal(pulses, SteamVR_Controller.Input(Host.RightDeviceIndex).HapticPulses.Count + SteamVR_Controller.Input(Host.LeftDeviceIndex).HapticPulses.Count);
+        Assert.True(PalazzoLoadSave.TryLoad(out saved) && saved.musicEnabled && !saved.soundEnabled && !saved.hapticsEnabled);
+        Click("SettingsBackButton");
+        Until("SelectWorld");
+
+        // Level select: locked levels refuse and show only their number; stars follow the profile.
+        Click("BeachButton");
+        Until("SelectLevel");
+        Click("LevelButton2");
+        Assert.Equal("2. ?????", Text("LevelName"));
+        Assert.Equal(2, Posted("LevelLocked"));
+        var profile = Ep<PalazzoGameDataPersistent>("gameDataPersistent");
+        profile.levelGuid.Add("b7c1a3e0-beach-0001");
+        profile.levelStarCount.Add(2);
+        profile.worldUnlocked[(int)WorldType.Cliff] = true;
+        Click("ExitToWorldSelectButton");
+        Until("SelectWorld");
+        Assert.Equal(1, Posted("UnlockWorld"));
+        Assert.Equal("2/6", Ep<WorldSelect>("worldSelect").worldButtons[0].starCountText.text);
+        Click("BeachButton");
+        Until("SelectLevel");
+        var stars = Ep<LevelSelect>("levelSelect").levelButtons[0].levelStars;
+        Assert.Equal(new[] { "LitStar", "LitStar", "DarkStar" }, Array.ConvertAll(stars, s => s.meshRenderer.sharedMaterial.name));
+        Assert.True(host.Run("point LevelButton2"));
+        host.Frames(2);
+        Assert.Equal("2. Powder Keg", Text("LevelName"));
+        Click("ExitToWorldSelectButton");
+        Until("SelectWorld");
+        Assert.Equal(1, Posted("UnlockWorld"));
+        Click("CliffButton");
+        Until("SelectLevel");
+        Assert.Equal(WorldType.Cliff, Ep<LevelSelect>("levelSelect").world);
+        Click("PlaceLevelButton");
+        Until("Start");
+
+        // The next start does not ask for the policy again.
+        Boot();
+        Click("PlayButton");
+        Until("SelectWorld");
+    }
+
+    [Fact]
+    public void LevelInAnotherWorldWithStoryPauseAndReplacement()
+    {
+        var saved = new PalazzoGameDataPersistent { acceptedPrivacyPolicy = true };
+        saved.levelGuid.Add("b7c1a3e0-beach-0001");
+        saved.levelStarCount.Add(1);
+        Boot(saved);
+        Click("PlayButton");
+        Until("SelectWorld");
+        Click("BeachButton");
+        Until("SelectLevel");
+        Click("LevelButton2");
+
+        // The view fades out, the worlds swap behind the black, and fades in to the story.
+        var fade = UnityEngine.Object.FindObjectOfType<CameraFadeComponent>();
+        bool swappedInBlack = false;
+        for (int i = 0; i < 300 && Host.GameState() != "ShowStory"; ++i)
+        {
+            host.Frames(1);
+            swappedInBlack |= fade.currentAlpha == 1f && !SceneManager.GetSceneByName("AdditiveVRStart").isLoaded && SceneManager.GetSceneByName("AdditiveVRBeach").isLoaded;
+        }
+        Until("ShowStory");
+        Assert.True(swappedInBlack);
+        Assert.Contains("waterloopR", Fabric.EventManager.Instance.Posted);
+        host.Frames(30);
+        Assert.Equal(0f, fade.currentAlpha);
+
+        Assert.Equal("The pigs have been hoarding TNT on the beach!", Text("StoryText"));
+        Click("StoryNextButton");
+        Assert.Equal("Boom? Boom. Hee hee hee.", Text("StoryText"));
+        Assert.Equal("ShowStory", Host.GameState());
+        Click("StoryNextButton");
+        Until("Play");
+
+        // Pause: time stops, the level is named, Next Level is off without stars.
+        Press("menu");
+        Until("Pause");
+        Assert.Equal(0f, Time.timeScale);
+        var pause = Ep<PauseScreen>("pauseScreen");
+        Assert.Equal("2. Powder Keg", pause.levelName.text);
+        Assert.Equal("Hit the TNT to blow the pigs off their perch.", pause.levelDescription.text);
+        Assert.False(Scenes.FindActive("PauseNextLevelButton").GetComponent<ScoreboardButton>().isEnabled);
+        Press("menu");
+        Until("Play");
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Null(Scenes.FindActive("PauseScreen"));
+        Press("menu");
+        Until("Pause");
+        Click("PauseCloseButton");
+        Until("Play");
+        Assert.Null(Scenes.FindActive("PauseScreen"));
+        Press("menu");
+        Until("Pause");
+        Click("PauseRetryButton");
+        Until("SpawnLevel");
+        Until("Play");
+        Press("menu");
+        Until("Pause");
+        Click("PauseLevelSelectButton");
+        Until("SelectLevel");
+
+        // The story was shown in this run, so the level starts straight away.
+        Click("LevelButton2");
+        Until("SpawnLevel");
+        Until("Play");
+        Press("menu");
+        Until("Pause");
+        Click("PauseLevelSelectButton");
+        Until("SelectLevel");
+
+        // The menu button re-places an open menu once the head has moved round the level.
+        Click("ExitToWorldSelectButton");
+        Until("SelectWorld");
+        var menu = Scenes.FindActive("WorldSelect");
+        var before = menu.position;
+        Press("menu");
+        Assert.Equal(before, menu.position);
+        host.Run("head 4 1.7 2");
+        Press("menu");
+        Assert.NotEqual(before, menu.position);
+
+        Click("BeachButton");
+        Until("SelectLevel");
+        host.Run("key P");
+        Until("Start");
+    }
+}

@@ -1,0 +1,143 @@
+using System;
+using System.IO;
+using System.Reflection;
+
+using Example;
+using UnityEngine;
+using UnityEngine.Audio;
+using UnityEngine.Playables;
+using static EngineJobTests;
+using Object = UnityEngine.Object;
+
+// Issue 4: starting the game (entitlement, save data, recenter, focus, head fade, DRM, AR room).
+public sealed class PlatformTests : IDisposable
+{
+    readonly string data = Directory.CreateTempSubdirectory().FullName;
+
+    public void Dispose() => Directory.Delete(data, true);
+
+    Host Boot(bool owned = false, string save = null)
+    {
+        Host.ResetAll();
+        Steamworks.SteamApps.SetSubscribedForTest(owned);
+        if (save != null) File.WriteAllText(Path.Combine(data, "PalazzoGameData.json"), save);
+        var host = new Host(TextWriter.Null);
+        host.Boot(data);
+        for (int i = 0; i < 600 && Host.GameState() != "Start"; ++i) host.Frames(1);
+        host.Frames(5);
+        return host;
+    }
+
+    static void Click(Host host, string button)
+    {
+        foreach (string c in new[] { "point " + button, "wait 2", "press trigger", "wait 2", "release trigger", "wait 2" }) Assert.True(host.Run(c));
+    }
+
+    [Fact]
+    public void PlayWithoutOwnershipQuits()
+    {
+        Host host = Boot();
+        Click(host, "PlayButton");
+        Assert.Equal("NoEntitlement", Host.GameState());
+        Assert.NotNull(Scenes.FindActive("NoEntitlementScreen"));
+        host.Seconds(2.8f);
+        Assert.False(Application.quitRequested);
+        host.Seconds(0.3f);
+        Assert.True(Application.quitRequested);
+    }
+
+    [Fact]
+    public void OwnedPlayAsksPrivacyOnceAndTheSaveIsReadBack()
+    {
+        Host host = Boot(true, "{not json");
+        Click(host, "PlayButton");
+        Assert.Equal("Privacy", Host.GameState());
+        Click(host, "AcceptButton");
+        Assert.Equal("SelectWorld", Host.GameState());
+
+        Click(Boot(true), "PlayButton");
+        Assert.Equal("SelectWorld", Host.GameState());
+    }
+
+    [Fact]
+    public void SecondaryMenuRecenters()
+    {
+        Host host = Boot();
+        int before = Valve.VR.OpenVR.System.RecenterCount;
+        host.Run("press menu2");
+        host.Frames(2);
+        Assert.Equal(before + 1, Valve.VR.OpenVR.System.RecenterCount);
+    }
+
+    [Fact]
+    public void FocusLossMutesAndPausesIntroAndPlay()
+    {
+        Host host = Boot(true, "{\"acceptedPrivacyPolicy\":true}");
+        Click(host, "PlayButton");
+        PlayableDirector intro = Object.FindObjectOfType<IntroComponent>().timeLine;
+        var mixer = Object.FindObjectOfType<AudioMixer>();
+        foreach (bool focus in new[] { false, true })
+        {
+            Engine.SetFocus(focus);
+            host.Frames(1);
+            mixer.GetFloat("MusicVolume", out float music);
+            mixer.GetFloat("SoundVolume", out float sound);
+            Assert.Equal(focus ? (0f, 0f, 1f, PlayState.Playing) : (-70f, -70f, 0f, PlayState.Paused), (music, sound, Time.timeScale, intro.state));
+        }
+        typeof(PalazzoEntryPoint).GetMethod("OnClickSelectLevel", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Object.FindObjectOfType<PalazzoEntryPoint>(), new object[] { 0 });
+        for (int i = 0; i < 600 && Host.GameState() != "Play"; ++i) host.Frames(1);
+        foreach (bool focus in new[] { false, true })
+        {
+            Engine.SetFocus(focus);
+            host.Frames(1);
+            Assert.Equal(focus ? ("Play", 1f) : ("Pause", 0f), (Host.GameState(), Time.timeScale));
+        }
+    }
+
+    [Fact]
+    public void HeadInFadeGeometryFadesOutAndIn()
+    {
+        Host host = Boot();
+        var fade = Object.FindObjectOfType<CameraFadeComponent>();
+        Vector3 rock = Scenes.CameraRoot.InverseTransformPoint(Scenes.FindActive("BigRock").position);
+        host.Run(FormattableString.Invariant($"head {rock.x} {rock.y} {rock.z}"));
+        host.Seconds(0.6f);
+        Assert.Equal(1f, fade.currentAlpha);
+        host.Run("head 0 1.7 0");
+        host.Seconds(0.6f);
+        Assert.Equal(0f, fade.currentAlpha);
+    }
+
+    [Fact]
+    public void CheckDrmLogsAndQuits()
+    {
+        Host.ResetAll();
+        var log = new StringWriter();
+        TextWriter stdout = Console.Out;
+        Console.SetOut(log);
+        new GameObject("drm").AddComponent<DRMHandler>().CheckDRM();
+        Console.SetOut(stdout);
+        Assert.Contains("SteamAPI not initialized", log.ToString());
+        Assert.True(Application.quitRequested);
+    }
+
+    [Fact]
+    public void SteamArRoomMovesUnderWorldRootAndReportsImpacts()
+    {
+        Host.ResetAll();
+        var platform = Add<SteamARPlatform>("platform");
+        var room = Add<BoxCollider>("room", -0.5f);
+        (room.size, room.transform.parent) = (new Vector3(10f, 1f, 10f), platform.transform);
+        Set(platform, "arRoom", room.gameObject.AddComponent<WorldImpactComponent>());
+        var worldRoot = new GameObject("ARWorldRoot").transform;
+        var queue = new WorldImpactQueue(4);
+        platform.CreateWorldTracker(new ARTransforms { ARWorldRoot = worldRoot }, null, queue);
+        Assert.Same(worldRoot, room.transform.parent);
+
+        var block = Add<PalazzoComponentLevelBlock>("block", 2f);
+        block.gameObject.AddComponent<BoxCollider>();
+        block.gameObject.AddComponent<Rigidbody>();
+        Frames(60);
+        Assert.Equal((1, block), (queue.Size, queue.Buffer[0].levelBlock));
+    }
+}

@@ -1,0 +1,182 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Reflection;
+
+using Example;
+using UnityEngine;
+
+/// <summary>
+/// Issue 6, playing a level of the example (Beach-1, the tutorial level): loading, aiming and
+/// launching, teleporting and the tutorial, driven through the host's controllers.
+/// </summary>
+public sealed class PlayTests
+{
+    static readonly BindingFlags Any = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
+
+    PalazzoEntryPoint ep;
+    Host host;
+
+    T Field<T>(string name) { return (T)typeof(PalazzoEntryPoint).GetField(name, Any).GetValue(ep); }
+    LevelContext Level { get { return Field<LevelContext>("levelContext"); } }
+    PalazzoComponentSlingshot Slingshot { get { return Field<PalazzoComponentSlingshot>("slingshot"); } }
+
+    /// <summary>Boots to the start screen and picks the level as level select does.</summary>
+    void Enter(int levelIndex)
+    {
+        Host.ResetAll();
+        host = new Host(TextWriter.Null);
+        host.Boot(Path.Combine(Path.GetTempPath(), "palazzo-play-" + Guid.NewGuid().ToString("N")));
+        for (int i = 0; i < 600 && Host.GameState() != "Start"; ++i) host.Frames(1);
+        ep = UnityEngine.Object.FindObjectOfType<PalazzoEntryPoint>();
+        typeof(PalazzoEntryPoint).GetMethod("OnClickSelectLevel", Any).Invoke(ep, new object[] { levelIndex });
+        for (int i = 0; i < 900 && Host.GameState() != "Play"; ++i) host.Frames(1);
+        Assert.Equal("Play", Host.GameState());
+    }
+
+    void Until(Func<bool> done, int frames = 300)
+    {
+        for (int i = 0; i < frames && !done(); ++i) host.Frames(1);
+        Assert.True(done());
+    }
+
+    void Hand(string side, Vector3 p)
+    {
+        Assert.True(host.Run(string.Format(CultureInfo.InvariantCulture, "hand {0} {1} {2} {3}", side, p.x, p.y, p.z)));
+    }
+
+    static bool Posted(string sound) { return Fabric.EventManager.Instance.Posted.Contains(sound); }
+
+    static string Text(string id) { return EvbeDex.Singleton<EvbeDex.Locale>.Instance.GetString(id); }
+
+    [Fact]
+    public void BirdsTakeThePlatformAndTheFrontOneJumpsIntoTheSlingshot()
+    {
+        Enter(0);
+        var birds = Level.birds;
+        var platform = Field<PalazzoComponentBirdPlatform>("birdPlatform");
+        Until(() => birds[0].flightState == BirdFlightState.InSlingshot);
+        Assert.True(Posted("bird/select"));
+
+        host.Frames(40);
+        Assert.True(Slingshot.isRubberbandInGrabRange);
+        Assert.True(Vector3.Distance(birds[0].transform.position, Slingshot.projectileLocation.position) < 0.01f);
+        Assert.Equal(BirdFlightState.OnGround, birds[1].flightState);
+        Assert.True(Vector3.Distance(birds[1].transform.position, platform.birdPositions[1].position) < 0.06f);
+    }
+
+    [Fact]
+    public void AimDropsAWeakPullAndLaunchesAStrongOne()
+    {
+        Enter(0);
+        var bird = Level.birds[0];
+        var input = Field<InputHandler>("inputHandler");
+        Until(() => Slingshot.isRubberbandInGrabRange);
+        Vector3 grab = input.GetHandLocalPosition(InputType.TensionHand);
+        // Two-handed, the pull point sits below the hand; putting it back on the anchor is no pull.
+        Vector3 pullOffset = input.GetHandLocalPositionWhileAiming(InputType.TensionHand) - grab;
+
+        host.Run("press trigger");
+        host.Frames(2);
+        Assert.True(Slingshot.isAiming);
+        Assert.True(Posted("slingshot/stretch/hard") && Posted("slingshot/grab"));
+        Hand("right", grab - pullOffset);
+        host.Frames(2);
+        Assert.True(Slingshot.tensionMagnitude < 0.01f);
+        host.Run("release trigger");
+        host.Frames(2);
+        Assert.False(Slingshot.isAiming);
+        Assert.Equal(BirdFlightState.InSlingshot, bird.flightState);
+        Assert.True(Posted("woosh"));
+        Assert.Equal(0, Level.birdCountLaunched);
+
+        Hand("right", grab);
+        host.Frames(2);
+        host.Run("press trigger");
+        host.Frames(1);
+        int pulses = SteamVR_Controller.Input(Host.RightDeviceIndex).HapticPulses.Count;
+        Vector3 back = grab + new Vector3(0f, 0f, -0.3f);
+        Hand("right", back);
+        host.Frames(3);
+        Vector3 pull = back + pullOffset - grab;
+        float tension = pull.magnitude / 0.6f;
+        Assert.Equal(tension, Slingshot.tensionMagnitude, 3);
+        Assert.True(SteamVR_Controller.Input(Host.RightDeviceIndex).HapticPulses.Count > pulses);
+        Vector3 birdAt = bird.transform.position;
+        Assert.Equal(Scenes.CameraRoot.TransformPoint(back + pullOffset), birdAt);
+        bool arcFromBird = false;
+        foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
+        {
+            arcFromBird |= t.name.StartsWith("TrajectoryMarker") && t.gameObject.activeInHierarchy && Vector3.Distance(t.position, birdAt) < 0.001f;
+        }
+        Assert.True(arcFromBird, "the aim arc starts at the bird");
+
+        host.Run("release trigger");
+        host.Frames(1);
+        Assert.Equal(BirdFlightState.InFlight, bird.flightState);
+        Assert.Equal(1, Level.birdCountLaunched);
+        Assert.True(Posted("slingshot/fire"));
+        Vector3 expected = 20.0f * tension * Scenes.CameraRoot.TransformDirection(-pull.normalized);
+        Assert.True(Vector3.Distance(expected, bird.rb.velocity) < 0.01f * expected.magnitude, $"{bird.rb.velocity} vs {expected}");
+        Assert.False(bird.rb.isKinematic);
+    }
+
+    [Fact]
+    public void PointingAtATeleportPointAndPressingMovesThePlayerBehindAFade()
+    {
+        Enter(0);
+        var points = Level.teleportationPoints;
+        TeleportationComponent target = points[0].state == TeleportationPointState.Current ? points[1] : points[0];
+        var platform = Field<PalazzoComponentBirdPlatform>("birdPlatform");
+        var fade = Field<CameraFadeComponent>("cameraFadeComponent");
+        Until(() => Level.birds[0].flightState == BirdFlightState.InSlingshot);
+
+        Hand("left", Scenes.CameraRoot.InverseTransformPoint(target.transform.position + 0.3f * Vector3.up));
+        host.Frames(2);
+        Assert.Equal(TeleportationPointState.Hover, target.state);
+        Assert.True(Posted("hoover"));
+        Assert.Equal(Text("Tutorial-Teleport"), Field<TutorialComponent>("tutorialComponent").hintText.text);
+
+        host.Run("press trigger");
+        host.Frames(1);
+        host.Run("release trigger");
+        Assert.False(Slingshot.isAiming);
+        Vector3 start = Scenes.CameraRoot.position;
+        Until(() => Scenes.CameraRoot.position != start, 60);
+        Assert.Equal(1f, fade.currentAlpha, 3);
+        Assert.True(Posted("teleport"));
+        Assert.Equal(TeleportationPointState.Current, target.state);
+        Assert.True(target.hidden);
+
+        Vector3 p = target.transform.position;
+        Vector3 head = Scenes.HeadCamera.position;
+        Assert.True(new Vector2(head.x - p.x, head.z - p.z).magnitude < 0.001f);
+        // Beach-1's second point places the platform itself: 1 m left, 0.5 m ahead, turned 30 degrees.
+        Vector3 expectedPlatform = target.transform.TransformPoint(new Vector3(-1.0f, 0f, 0.5f));
+        Assert.True(Vector3.Distance(expectedPlatform, platform.transform.position) < 0.01f);
+        Assert.Equal(target.transform.eulerAngles.y + 30f, platform.transform.eulerAngles.y, 1);
+        Assert.Equal(platform.birdPositions[1].position, Level.birds[1].transform.position);
+    }
+
+    [Fact]
+    public void TutorialShowsGrabThenPullAndGoesAfterTheFirstLaunch()
+    {
+        Enter(0);
+        var tutorial = Field<TutorialComponent>("tutorialComponent");
+        host.Frames(1);
+        Assert.True(tutorial.gameObject.activeSelf);
+        Assert.True(Posted("tutorialshow"));
+        Assert.Equal(Text("Tutorial-Grab"), tutorial.hintText.text);
+
+        Until(() => Slingshot.isRubberbandInGrabRange);
+        host.Run("press trigger");
+        host.Frames(2);
+        Assert.Equal(Text("Tutorial-Pull"), tutorial.hintText.text);
+        host.Run("hand right 0.25 1.2 -0.2");
+        host.Frames(2);
+        host.Run("release trigger");
+        host.Frames(2);
+        Assert.Equal(1, Level.birdCountLaunched);
+        Assert.False(tutorial.gameObject.activeSelf);
+    }
+}
