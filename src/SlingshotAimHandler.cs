@@ -70,8 +70,9 @@ public sealed class SlingshotAimHandler
             }
 
             bird = waitingBird;
-            // The slingshot stops following the hand while aiming, so the anchor stays where it was grabbed.
-            anchor = inputHandler.GetHandLocalPositionWhileAiming(InputType.SlingshotHand);
+            // The slingshot stops following the hand while aiming; the anchor is where the pull
+            // started (one-handed, that is the slingshot hand frozen at the press).
+            anchor = inputHandler.GetHandLocalPositionWhileAiming(InputType.TensionHand);
             slingshot.isAiming = true;
             palazzoTriggers.OnSlingshotTensionStart(slingshot);
             palazzoTriggers.OnSlingshotTensionStartBird(slingshot, bird);

@@ -44,7 +44,8 @@ public sealed class LevelTests
         if (Host.GameState() == "ShowStory") Call("OnClickEndPreLevelStory");
     }
 
-    void Play() { Until(() => Host.GameState() == "Play"); host.Frames(int.Parse(Environment.GetEnvironmentVariable("WAIT") ?? "0")); Console.Error.WriteLine("DBG PLAY+wait t=" + Time.fixedTime); }
+    // Play, with the level settled and the first bird landed in the slingshot.
+    void Play() { Until(() => Host.GameState() == "Play" && lc.birds[0].anim.TriggersSet.Intersect(new[] { "IdleSlingshot", "IdleInTensionHand" }).Any()); }
 
     // Launched as the slingshot does it, from a level position.
     PalazzoComponentBird Launch(BlockType type, Vector3 at, Vector3 velocity)
@@ -140,6 +141,7 @@ public sealed class LevelTests
         Assert.Equal(1f, damage.optionalHealthBar.mainProgress);
         var bird = Launch(BlockType.Red, pig.transform.localPosition + new Vector3(1f, 0f, 0f), new Vector3(-3f, 0f, 0f));
         Until(() => damage.health < damage.maxHealth, 60);
+        Console.Error.WriteLine("DBG health " + damage.health + "/" + damage.maxHealth);
         host.Frames(1);
         Assert.True(damage.optionalHealthBar.mainProgress < 1f);
         Assert.Equal(pig.halfBrokenMaterial, pig.skinnedMeshRenderer.sharedMaterial);

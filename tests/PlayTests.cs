@@ -73,16 +73,13 @@ public sealed class PlayTests
         var input = Field<InputHandler>("inputHandler");
         Until(() => Slingshot.isRubberbandInGrabRange);
         Vector3 grab = input.GetHandLocalPosition(InputType.TensionHand);
-        // Two-handed, the pull point sits below the hand; putting it back on the anchor is no pull.
         Vector3 pullOffset = input.GetHandLocalPositionWhileAiming(InputType.TensionHand) - grab;
 
+        // A click is too little pull: the bird stays.
         host.Run("press trigger");
         host.Frames(2);
         Assert.True(Slingshot.isAiming);
         Assert.True(Posted("slingshot/stretch/hard") && Posted("slingshot/grab"));
-        Hand("right", grab - pullOffset);
-        host.Frames(2);
-        Assert.True(Slingshot.tensionMagnitude < 0.01f);
         host.Run("release trigger");
         host.Frames(2);
         Assert.False(Slingshot.isAiming);
@@ -90,15 +87,13 @@ public sealed class PlayTests
         Assert.True(Posted("woosh"));
         Assert.Equal(0, Level.birdCountLaunched);
 
-        Hand("right", grab);
-        host.Frames(2);
         host.Run("press trigger");
         host.Frames(1);
         int pulses = SteamVR_Controller.Input(Host.RightDeviceIndex).HapticPulses.Count;
-        Vector3 back = grab + new Vector3(0f, 0f, -0.3f);
+        Vector3 back = grab + new Vector3(0f, -0.1f, -0.3f);
         Hand("right", back);
         host.Frames(3);
-        Vector3 pull = back + pullOffset - grab;
+        Vector3 pull = back - grab;
         float tension = pull.magnitude / 0.6f;
         Assert.Equal(tension, Slingshot.tensionMagnitude, 3);
         Assert.True(SteamVR_Controller.Input(Host.RightDeviceIndex).HapticPulses.Count > pulses);

@@ -17,6 +17,7 @@ public sealed class ZzDbgTests {
     Console.Error.WriteLine("DBG PLAY t=" + Time.fixedTime);
     foreach (var b in lc.blocks) Console.Error.WriteLine("DBG block " + b.name + " " + b.BlockType + " pos=" + b.transform.localPosition + " sleep=" + (b.optionalRigidbody? b.optionalRigidbody.IsSleeping().ToString():"-") + " v=" + (b.optionalRigidbody? b.optionalRigidbody.velocity.ToString():"-"));
     host.Frames(int.Parse(Environment.GetEnvironmentVariable("WAIT") ?? "30"));
+    for (int f=0; f<60; f++) { host.Frames(1); Console.Error.WriteLine("DBG f" + f + " t=" + Time.fixedTime + " awake=" + lc.blocks.Count(b => b.optionalRigidbody && !b.optionalBirdComponent && !b.optionalRigidbody.IsSleeping()) + " birds=" + string.Join(",", lc.birds.Select(b => b.flightState + "/" + b.moveState)) + " trig=" + string.Join(",", lc.birds[0].anim.TriggersSet)); }
     Console.Error.WriteLine("DBG LAUNCH t=" + Time.fixedTime);
     lc.birdCountLaunched++;
     host.Frames(5);

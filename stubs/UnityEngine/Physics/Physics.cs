@@ -168,6 +168,10 @@ namespace UnityEngine
                 if (rb.m_IsKinematic || rb.sleeping)
                 {
                     rb.ClearForces();
+                    // A kinematic body moved by its transform since the last step meets the triggers it now overlaps.
+                    rb.movedByTransform = rb.m_IsKinematic && (rb.transform.position != rb.previousPosition || rb.transform.rotation != rb.previousRotation);
+                    rb.previousPosition = rb.transform.position;
+                    rb.previousRotation = rb.transform.rotation;
                     continue;
                 }
                 List<Collider> own;
@@ -201,7 +205,7 @@ namespace UnityEngine
                 {
                     Collider b = colliders[j];
                     bool bMoving = b.shapeBody != null && b.shapeBody.movedThisStep;
-                    if (!aMoving && !bMoving)
+                    if (!aMoving && !bMoving && !((a.m_IsTrigger || b.m_IsTrigger) && (Shifted(a) || Shifted(b))))
                     {
                         continue;
                     }
@@ -305,6 +309,11 @@ namespace UnityEngine
             long lo = Math.Min(a.instanceId, b.instanceId);
             long hi = Math.Max(a.instanceId, b.instanceId);
             return (hi << 32) | (uint)lo;
+        }
+
+        private static bool Shifted(Collider c)
+        {
+            return c.shapeBody != null && c.shapeBody.movedByTransform;
         }
 
         private static void RefreshShapes(Rigidbody rb, Dictionary<Rigidbody, List<Collider>> bodyColliders)

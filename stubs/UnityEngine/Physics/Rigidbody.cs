@@ -28,6 +28,7 @@ namespace UnityEngine
         [NonSerialized] internal Vector3 angularVelocityChangeSum;
         [NonSerialized] internal bool sleeping;
         [NonSerialized] internal bool movedThisStep;
+        [NonSerialized] internal bool movedByTransform;
         [NonSerialized] internal Vector3 previousPosition;
         [NonSerialized] internal Quaternion previousRotation;
 
