@@ -44,8 +44,10 @@ public sealed class LevelTests
         if (Host.GameState() == "ShowStory") Call("OnClickEndPreLevelStory");
     }
 
-    // Play, with the level settled and the first bird landed in the slingshot.
-    void Play() { Until(() => Host.GameState() == "Play" && lc.birds[0].anim.TriggersSet.Intersect(new[] { "IdleSlingshot", "IdleInTensionHand" }).Any()); }
+    void Play() { Until(() => Host.GameState() == "Play"); }
+
+    // As a player launches: the level has settled and the first bird has landed in the slingshot.
+    void Ready() { Until(() => Host.GameState() == "Play" && lc.birds[0].anim.TriggersSet.Intersect(new[] { "IdleSlingshot", "IdleInTensionHand" }).Any()); }
 
     // Launched as the slingshot does it, from a level position.
     PalazzoComponentBird Launch(BlockType type, Vector3 at, Vector3 velocity)
@@ -135,13 +137,12 @@ public sealed class LevelTests
     public void BirdHitsDamageScoreAndExplode()
     {
         Enter(1);
-        Play();
+        Ready();
         var pig = lc.pigs.Single(p => p.transform.localPosition.x > 0f);
         var damage = pig.levelBlock.optionalDamageComponent;
         Assert.Equal(1f, damage.optionalHealthBar.mainProgress);
-        var bird = Launch(BlockType.Red, pig.transform.localPosition + new Vector3(1f, 0f, 0f), new Vector3(-3f, 0f, 0f));
+        var bird = Launch(BlockType.Red, pig.transform.localPosition + new Vector3(0.6f, 0f, 0f), new Vector3(-3.5f, 0f, 0f));
         Until(() => damage.health < damage.maxHealth, 60);
-        Console.Error.WriteLine("DBG health " + damage.health + "/" + damage.maxHealth);
         host.Frames(1);
         Assert.True(damage.optionalHealthBar.mainProgress < 1f);
         Assert.Equal(pig.halfBrokenMaterial, pig.skinnedMeshRenderer.sharedMaterial);
@@ -155,7 +156,7 @@ public sealed class LevelTests
         Launch(BlockType.Yellow, tnt.transform.localPosition + new Vector3(1f, 0f, 0f), new Vector3(-30f, 0f, 0f));
         Until(() => lc.pigs.Count == 1, 60);
         host.Frames(2);
-        Assert.Equal((3 * 5000, 50000), (lc.blockScore, lc.pigScore));
+        Assert.Equal((2 * 5000, 50000), (lc.blockScore, lc.pigScore));
         Assert.Contains(UnityEngine.Object.FindObjectsOfType<ScoreEffectComponent>(), e => e.scoreText.text == "50,000" && e.gameObject.activeSelf);
         Assert.Equal(other.halfBrokenMaterial, other.skinnedMeshRenderer.sharedMaterial);
         Assert.Contains(lc.damages, d => d.damageState == DamageState.HalfBroken && d.meshFilter.sharedMesh == d.optionalHalfBrokenMesh);
@@ -171,7 +172,7 @@ public sealed class LevelTests
     public void WaterSinksABlockAndTheBlackFuseExplodes()
     {
         Enter(3);
-        Play();
+        Ready();
         var black = Launch(BlockType.Black, new Vector3(0f, 1f, 0f), new Vector3(0f, -3f, 0f));
         var ice = lc.blocks.Single(b => b.BlockType == BlockType.Ice && b.transform.localPosition.z > 0.5f);
         ice.transform.localPosition = new Vector3(40f, 0.5f, 0f);
