@@ -13,6 +13,11 @@ public sealed class TrajectoryHandler
     int numberTrajectoryMarkers = int.MaxValue;
     bool doFadeTrajectoryMarkers;
 
+    /// <summary>
+    /// Where the arc of the last UpdateTrajectory call stopped.
+    /// </summary>
+    public Vector3 EndPoint { get; private set; }
+
 
     public TrajectoryHandler(TrajectoryMarkerSettings trajectoryMarkerSettings)
     {
@@ -45,6 +50,7 @@ public sealed class TrajectoryHandler
             hit = isIntersecting(position, segment.normalized, segment.magnitude);
             position += segment;
         }
+        EndPoint = position;
 
         for (int i = placed; i < markers.Length; ++i)
         {

@@ -134,20 +134,30 @@ public sealed class LevelTests
     }
 
     [Fact]
+    public void HealthBarsFillDropAndFaceThePlayer()
+    {
+        Enter(1);
+        Ready();
+        var damage = lc.pigs[0].levelBlock.optionalDamageComponent;
+        Assert.Equal(1f, damage.optionalHealthBar.mainProgress);
+        Launch(BlockType.Red, lc.pigs[0].transform.localPosition + new Vector3(0.6f, 0f, 0f), new Vector3(-3.5f, 0f, 0f));
+        Until(() => damage.health < damage.maxHealth, 60);
+        host.Frames(1);
+        Assert.True(damage.optionalHealthBar.mainProgress < 1f);
+        Vector3 toHead = lc.level.transform.InverseTransformPoint(Scenes.HeadCamera.position).normalized;
+        Assert.True(Vector3.Angle(-toHead, damage.optionalHealthBar.renderer.transform.forward) < 1f);
+    }
+
+    [Fact]
     public void BirdHitsDamageScoreAndExplode()
     {
         Enter(1);
         Ready();
         var pig = lc.pigs.Single(p => p.transform.localPosition.x > 0f);
         var damage = pig.levelBlock.optionalDamageComponent;
-        Assert.Equal(1f, damage.optionalHealthBar.mainProgress);
-        var bird = Launch(BlockType.Red, pig.transform.localPosition + new Vector3(0.6f, 0f, 0f), new Vector3(-3.5f, 0f, 0f));
+        Launch(BlockType.Red, pig.transform.localPosition + new Vector3(0.6f, 0f, 0f), new Vector3(-3.5f, 0f, 0f));
         Until(() => damage.health < damage.maxHealth, 60);
-        host.Frames(1);
-        Assert.True(damage.optionalHealthBar.mainProgress < 1f);
         Assert.Equal(pig.halfBrokenMaterial, pig.skinnedMeshRenderer.sharedMaterial);
-        Vector3 toHead = lc.level.transform.InverseTransformPoint(Scenes.HeadCamera.position).normalized;
-        Assert.True(Vector3.Angle(-toHead, damage.optionalHealthBar.renderer.transform.forward) < 1f);
 
         // Into the TNT under the pig: it blows up, kills what is close and hurts and pushes the rest.
         var tnt = lc.blocks.Single(b => b.BlockType == BlockType.Tnt);
@@ -214,18 +224,29 @@ public sealed class LevelTests
         Enter(0);
         Play();
         var pig = lc.pigs[0];
-        // Aiming as the aim handler holds it: a bird in hand and the trigger down.
-        var slingshot = Field<PalazzoComponentSlingshot>("slingshot");
-        typeof(SlingshotAimHandler).GetField("bird", Any).SetValue(Field<SlingshotAimHandler>("slingshotAimHandler"), lc.birds[1]);
-        slingshot.isAiming = true;
+        // Only an arc ending near the pig scares it: at the grab it ends at the player's feet.
+        Until(() => Field<PalazzoComponentSlingshot>("slingshot").isRubberbandInGrabRange);
         host.Run("press trigger right");
+        host.Frames(1);
+        Assert.Equal(PigReactionState.Wait, pig.reactionState);
+        host.Run("hand right 0.25 1.2 -0.2");
         host.Frames(1);
         Assert.Equal(PigReactionState.Scared, pig.reactionState);
         Assert.True(pig.scaredParticleSystem.isPlaying);
-        slingshot.isAiming = false;
-        host.Run("release trigger right");
-        host.Frames(2);
+        host.Run("hand right 0.25 1.3 -0.3");
+        host.Frames(1);
         Assert.Equal(PigReactionState.Wait, pig.reactionState);
+        // Released back at the grab point, the bird drops into the pouch.
+        host.Run("hand right 0.25 1.2 0.3");
+        host.Run("release trigger right");
+
+        // Dropped, it screams and falls until it lands.
+        pig.transform.localPosition += 0.5f * Vector3.up;
+        Until(() => pig.screaming && pig.reactionState == PigReactionState.Fall, 60);
+        Until(() => !pig.screaming && pig.reactionState == PigReactionState.Wait, 120);
+        Assert.Contains("Fall", pig.anim.TriggersSet);
+        Assert.Contains(Fabric.EventManager.Instance.Lines, l => l.StartsWith("minionpig/idle/fall StopSound"));
+        host.Frames(30); // settled, so no landing impact counts once birds fly
 
         Launch(BlockType.Red, new Vector3(5f, 1f, 0f), new Vector3(2f, 0f, 0f));
         Until(() => pig.anim.TriggersSet.Contains("Happy"), 120);

@@ -85,8 +85,49 @@ public sealed class MenuTests : IDisposable
         return value;
     }
 
+    // Starts at world select with the policy accepted and Beach-1 saved at the given stars.
+    void ToWorlds(int stars = 0)
+    {
+        var saved = new PalazzoGameDataPersistent { acceptedPrivacyPolicy = true };
+        saved.levelGuid.Add("b7c1a3e0-beach-0001");
+        saved.levelStarCount.Add(stars);
+        Boot(saved);
+        Click("PlayButton");
+        Until("SelectWorld");
+    }
+
+    // Picks Beach-2 from the start scene and waits for its story.
+    void ToStory()
+    {
+        ToWorlds(1);
+        Click("BeachButton");
+        Until("SelectLevel");
+        Click("LevelButton2");
+        Until("ShowStory");
+    }
+
+    void ToPlay()
+    {
+        ToStory();
+        Click("StoryNextButton");
+        Click("StoryNextButton");
+        Until("Play");
+    }
+
+    void Pause(string button)
+    {
+        Press("menu");
+        Until("Pause");
+        Click(button);
+    }
+
+    static int Pulses()
+    {
+        return SteamVR_Controller.Input(Host.RightDeviceIndex).HapticPulses.Count + SteamVR_Controller.Input(Host.LeftDeviceIndex).HapticPulses.Count;
+    }
+
     [Fact]
-    public void PrivacyWorldSelectSettingsAndLevelSelect()
+    public void AcceptingThePrivacyPolicySavesItAndPlaysTheIntro()
     {
         Boot();
         Click("PlayButton");
@@ -95,11 +136,35 @@ public sealed class MenuTests : IDisposable
         Until("SelectWorld");
         Assert.True(PalazzoLoadSave.TryLoad(out var saved) && saved.acceptedPrivacyPolicy);
         Assert.Equal(1, Posted("pigBalloon"));
+        Boot();
+        Click("PlayButton");
+        Until("SelectWorld");
+    }
 
-        // A locked world refuses; settings toggle, apply, save and return.
+    [Fact]
+    public void WorldSelectRefusesLockedOpensUnlockedAndSoundsAnUnlockOnce()
+    {
+        ToWorlds();
         Click("CliffButton");
         Assert.Equal("SelectWorld", Host.GameState());
         Assert.Equal(1, Posted("LevelLocked"));
+        Ep<PalazzoGameDataPersistent>("gameDataPersistent").worldUnlocked[(int)WorldType.Cliff] = true;
+        Click("SettingsButton");
+        Until("Settings");
+        Click("SettingsBackButton");
+        Until("SelectWorld");
+        Click("CliffButton");
+        Until("SelectLevel");
+        Assert.Equal(WorldType.Cliff, Ep<LevelSelect>("levelSelect").world);
+        Click("ExitToWorldSelectButton");
+        Until("SelectWorld");
+        Assert.Equal(1, Posted("UnlockWorld"));
+    }
+
+    [Fact]
+    public void SettingsToggleApplyAndSave()
+    {
+        ToWorlds();
         Click("SettingsButton");
         Until("Settings");
         Click("MusicButton");
@@ -107,27 +172,28 @@ public sealed class MenuTests : IDisposable
         Assert.Equal(-80f, Volume("musicAudioGroup", "MusicVolume"));
         Assert.Equal(-80f, Volume("soundAudioGroup", "SoundVolume"));
         Click("HapticsButton");
-        var pulses = SteamVR_Controller.Input(Host.RightDeviceIndex).HapticPulses.Count + SteamVR_Controller.Input(Host.LeftDeviceIndex).HapticPulses.Count;
+        var pulses = Pulses();
         Click("MusicButton");
         Assert.Equal(0f, Volume("musicAudioGroup", "MusicVolume"));
-        Assert.Equal(pulses, SteamVR_Controller.Input(Host.RightDeviceIndex).HapticPulses.Count + SteamVR_Controller.Input(Host.LeftDeviceIndex).HapticPulses.Count);
-        Assert.True(PalazzoLoadSave.TryLoad(out saved) && saved.musicEnabled && !saved.soundEnabled && !saved.hapticsEnabled);
+        Assert.Equal(pulses, Pulses());
+        Assert.True(PalazzoLoadSave.TryLoad(out var saved) && saved.musicEnabled && !saved.soundEnabled && !saved.hapticsEnabled);
         Click("SettingsBackButton");
         Until("SelectWorld");
+    }
 
-        // Level select: locked levels refuse and show only their number; stars follow the profile.
+    [Fact]
+    public void LevelSelectLocksNamesStarsExitsAndPlacesTheLevel()
+    {
+        ToWorlds();
         Click("BeachButton");
         Until("SelectLevel");
         Click("LevelButton2");
         Assert.Equal("2. ?????", Text("LevelName"));
-        Assert.Equal(2, Posted("LevelLocked"));
-        var profile = Ep<PalazzoGameDataPersistent>("gameDataPersistent");
-        profile.levelGuid.Add("b7c1a3e0-beach-0001");
-        profile.levelStarCount.Add(2);
-        profile.worldUnlocked[(int)WorldType.Cliff] = true;
+        Assert.Equal(1, Posted("LevelLocked"));
+        Assert.Equal("SelectLevel", Host.GameState());
+        Ep<PalazzoGameDataPersistent>("gameDataPersistent").levelStarCount[0] = 2;
         Click("ExitToWorldSelectButton");
         Until("SelectWorld");
-        Assert.Equal(1, Posted("UnlockWorld"));
         Assert.Equal("2/6", Ep<WorldSelect>("worldSelect").worldButtons[0].starCountText.text);
         Click("BeachButton");
         Until("SelectLevel");
@@ -136,35 +202,23 @@ public sealed class MenuTests : IDisposable
         Assert.True(host.Run("point LevelButton2"));
         host.Frames(2);
         Assert.Equal("2. Powder Keg", Text("LevelName"));
-        Click("ExitToWorldSelectButton");
-        Until("SelectWorld");
-        Assert.Equal(1, Posted("UnlockWorld"));
-        Click("CliffButton");
-        Until("SelectLevel");
-        Assert.Equal(WorldType.Cliff, Ep<LevelSelect>("levelSelect").world);
         Click("PlaceLevelButton");
         Until("Start");
-
-        // The next start does not ask for the policy again.
-        Boot();
-        Click("PlayButton");
-        Until("SelectWorld");
-    }
-
-    [Fact]
-    public void LevelInAnotherWorldWithStoryPauseAndReplacement()
-    {
-        var saved = new PalazzoGameDataPersistent { acceptedPrivacyPolicy = true };
-        saved.levelGuid.Add("b7c1a3e0-beach-0001");
-        saved.levelStarCount.Add(1);
-        Boot(saved);
         Click("PlayButton");
         Until("SelectWorld");
         Click("BeachButton");
         Until("SelectLevel");
-        Click("LevelButton2");
+        host.Run("key P");
+        Until("Start");
+    }
 
-        // The view fades out, the worlds swap behind the black, and fades in to the story.
+    [Fact]
+    public void ALevelInAnotherWorldSwapsTheWorldsBehindAFade()
+    {
+        ToWorlds(1);
+        Click("BeachButton");
+        Until("SelectLevel");
+        Click("LevelButton2");
         var fade = UnityEngine.Object.FindObjectOfType<CameraFadeComponent>();
         bool swappedInBlack = false;
         for (int i = 0; i < 300 && Host.GameState() != "ShowStory"; ++i)
@@ -177,15 +231,29 @@ public sealed class MenuTests : IDisposable
         Assert.Contains("waterloopR", Fabric.EventManager.Instance.Posted);
         host.Frames(30);
         Assert.Equal(0f, fade.currentAlpha);
+    }
 
+    [Fact]
+    public void TheStoryPagesThenSpawnsAndIsShownOncePerRun()
+    {
+        ToStory();
         Assert.Equal("The pigs have been hoarding TNT on the beach!", Text("StoryText"));
         Click("StoryNextButton");
         Assert.Equal("Boom? Boom. Hee hee hee.", Text("StoryText"));
         Assert.Equal("ShowStory", Host.GameState());
         Click("StoryNextButton");
+        Until("SpawnLevel");
         Until("Play");
+        Pause("PauseLevelSelectButton");
+        Until("SelectLevel");
+        Click("LevelButton2");
+        Until("SpawnLevel");
+    }
 
-        // Pause: time stops, the level is named, Next Level is off without stars.
+    [Fact]
+    public void PauseStopsTimeNamesTheLevelResumesAndLeaves()
+    {
+        ToPlay();
         Press("menu");
         Until("Pause");
         Assert.Equal(0f, Time.timeScale);
@@ -197,31 +265,22 @@ public sealed class MenuTests : IDisposable
         Until("Play");
         Assert.Equal(1f, Time.timeScale);
         Assert.Null(Scenes.FindActive("PauseScreen"));
-        Press("menu");
-        Until("Pause");
-        Click("PauseCloseButton");
+        Pause("PauseCloseButton");
         Until("Play");
         Assert.Null(Scenes.FindActive("PauseScreen"));
-        Press("menu");
-        Until("Pause");
-        Click("PauseRetryButton");
+        Pause("PauseRetryButton");
         Until("SpawnLevel");
         Until("Play");
-        Press("menu");
-        Until("Pause");
-        Click("PauseLevelSelectButton");
+        Pause("PauseLevelSelectButton");
         Until("SelectLevel");
+    }
 
-        // The story was shown in this run, so the level starts straight away.
-        Click("LevelButton2");
-        Until("SpawnLevel");
-        Until("Play");
-        Press("menu");
-        Until("Pause");
-        Click("PauseLevelSelectButton");
+    [Fact]
+    public void TheMenuButtonReplacesAMenuOnceTheHeadTurnedAway()
+    {
+        ToPlay();
+        Pause("PauseLevelSelectButton");
         Until("SelectLevel");
-
-        // The menu button re-places an open menu once the head has moved round the level.
         Click("ExitToWorldSelectButton");
         Until("SelectWorld");
         var menu = Scenes.FindActive("WorldSelect");
@@ -231,10 +290,5 @@ public sealed class MenuTests : IDisposable
         host.Run("head 4 1.7 2");
         Press("menu");
         Assert.NotEqual(before, menu.position);
-
-        Click("BeachButton");
-        Until("SelectLevel");
-        host.Run("key P");
-        Until("Start");
     }
 }
