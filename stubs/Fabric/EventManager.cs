@@ -10,12 +10,6 @@ namespace Fabric
     {
         PlaySound,
         StopSound,
-        PauseSound,
-        UnpauseSound,
-        StopAll,
-        SetVolume,
-        SetPitch,
-        SetParameter,
     }
 
     public class EventManager : MonoBehaviour

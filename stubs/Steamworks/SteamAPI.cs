@@ -9,9 +9,6 @@ namespace Steamworks
         {
             m_AppId = value;
         }
-
-        public static explicit operator AppId_t(uint value) { return new AppId_t(value); }
-        public static explicit operator uint(AppId_t that) { return that.m_AppId; }
     }
 
     public static class SteamAPI
@@ -25,10 +22,6 @@ namespace Steamworks
         public static bool RestartAppIfNecessary(AppId_t ownAppId)
         {
             return false;
-        }
-
-        public static void Shutdown()
-        {
         }
     }
 

@@ -25,29 +25,7 @@ namespace UnityEngine
             get { return true; }
         }
 
-        public static bool isFocused { get; internal set; } = true;
-
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
-
-        public static int targetFrameRate { get; set; } = -1;
-
-        public static bool runInBackground { get; set; }
-
-        public static string version { get; set; } = "1.0";
-
-        public static string productName { get; set; } = "Game";
-
-        public static string companyName { get; set; } = "";
-
-        public static string dataPath
-        {
-            get { return AppContext.BaseDirectory; }
-        }
-
-        public static string streamingAssetsPath
-        {
-            get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); }
-        }
 
         // Settable by the host; by default a folder under the system temp directory. Created on first read.
         public static string persistentDataPath
@@ -64,27 +42,12 @@ namespace UnityEngine
             set { persistentPath = value; }
         }
 
-        public static string temporaryCachePath
-        {
-            get { return Path.GetTempPath(); }
-        }
-
         // Set by Quit(); the host ends its loop when it sees it.
         public static bool quitRequested { get; set; }
 
         public static void Quit()
         {
             quitRequested = true;
-        }
-
-        public static void Quit(int exitCode)
-        {
-            quitRequested = true;
-        }
-
-        public static void OpenURL(string url)
-        {
-            Console.Out.WriteLine("[OpenURL] " + url);
         }
 
         internal static void RaiseLog(string text, string stack, LogType type)
@@ -100,57 +63,21 @@ namespace UnityEngine
         {
             persistentPath = null;
             quitRequested = false;
-            isFocused = true;
             systemLanguage = SystemLanguage.English;
-            targetFrameRate = -1;
         }
     }
 
     public enum SystemLanguage
     {
-        Afrikaans = 0,
-        Arabic = 1,
-        Basque = 2,
-        Belarusian = 3,
-        Bulgarian = 4,
-        Catalan = 5,
-        Chinese = 6,
-        Czech = 7,
-        Danish = 8,
-        Dutch = 9,
         English = 10,
-        Estonian = 11,
-        Faroese = 12,
-        Finnish = 13,
         French = 14,
         German = 15,
-        Greek = 16,
-        Hebrew = 17,
-        Icelandic = 19,
-        Indonesian = 20,
         Italian = 21,
         Japanese = 22,
         Korean = 23,
-        Latvian = 24,
-        Lithuanian = 25,
-        Norwegian = 26,
-        Polish = 27,
-        Portuguese = 28,
-        Romanian = 29,
         Russian = 30,
-        SerboCroatian = 31,
-        Slovak = 32,
-        Slovenian = 33,
         Spanish = 34,
-        Swedish = 35,
-        Thai = 36,
-        Turkish = 37,
-        Ukrainian = 38,
-        Vietnamese = 39,
-        ChineseSimplified = 40,
-        ChineseTraditional = 41,
-        Unknown = 42,
-        Hungarian = 18
+        ChineseTraditional = 41
     }
 
     public static class SystemInfo
@@ -185,16 +112,6 @@ namespace UnityEngine
                 }
                 return deviceId;
             }
-        }
-
-        public static string deviceName
-        {
-            get { return Environment.MachineName; }
-        }
-
-        public static string operatingSystem
-        {
-            get { return Environment.OSVersion.ToString(); }
         }
     }
 }

@@ -43,7 +43,7 @@ namespace UnityEngine
             return keepWaiting;
         }
 
-        public virtual void Reset()
+        public void Reset()
         {
         }
     }
@@ -87,36 +87,6 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private readonly Func<bool> predicate;
-
-        public WaitUntil(Func<bool> predicate)
-        {
-            this.predicate = predicate;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return !predicate(); }
-        }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> predicate;
-
-        public WaitWhile(Func<bool> predicate)
-        {
-            this.predicate = predicate;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return predicate(); }
-        }
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         internal bool done;
@@ -139,8 +109,6 @@ namespace UnityEngine
             set { allowActivation = value; }
         }
 
-        public int priority { get; set; }
-
         public event Action<AsyncOperation> completed;
 
         internal void Complete()
@@ -155,7 +123,7 @@ namespace UnityEngine
     }
 
     // A real HTTP GET (HttpClient), finished in the background; yielding it waits for the download.
-    public class WWW : CustomYieldInstruction, IDisposable
+    public class WWW : CustomYieldInstruction
     {
         private static readonly HttpClient client = new HttpClient();
         private readonly Task task;
@@ -187,48 +155,14 @@ namespace UnityEngine
 
         public string url { get; private set; }
 
-        public bool isDone
-        {
-            get { return task.IsCompleted; }
-        }
-
         public override bool keepWaiting
         {
             get { return !task.IsCompleted; }
         }
 
-        public string error
-        {
-            get { return task.IsCompleted ? errorText : null; }
-        }
-
-        public byte[] bytes
-        {
-            get { return task.IsCompleted && data != null ? data : new byte[0]; }
-        }
-
-        public string text
-        {
-            get { return System.Text.Encoding.UTF8.GetString(bytes); }
-        }
-
-        public float progress
-        {
-            get { return task.IsCompleted ? 1f : 0f; }
-        }
-
         public static string EscapeURL(string s)
         {
             return Uri.EscapeDataString(s).Replace("%20", "+");
-        }
-
-        public static string UnEscapeURL(string s)
-        {
-            return Uri.UnescapeDataString(s.Replace("+", " "));
-        }
-
-        public void Dispose()
-        {
         }
     }
 
@@ -348,25 +282,6 @@ namespace UnityEngine
                 }
             }
             running.RemoveAll(c => c.done);
-        }
-
-        public static void Stop(MonoBehaviour owner, Coroutine routine)
-        {
-            if (routine != null && routine.owner == (object)owner)
-            {
-                routine.done = true;
-            }
-        }
-
-        public static void Stop(MonoBehaviour owner, IEnumerator routine)
-        {
-            foreach (Coroutine co in running)
-            {
-                if (co.owner == (object)owner && co.root == routine)
-                {
-                    co.done = true;
-                }
-            }
         }
 
         public static void StopAll(MonoBehaviour owner)

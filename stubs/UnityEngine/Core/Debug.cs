@@ -6,7 +6,6 @@ namespace UnityEngine
     public enum LogType
     {
         Error = 0,
-        Assert = 1,
         Warning = 2,
         Log = 3,
         Exception = 4
@@ -26,12 +25,6 @@ namespace UnityEngine
         bool logEnabled { get; set; }
 
         void Log(LogType logType, object message);
-
-        void Log(object message);
-
-        void LogWarning(string tag, object message);
-
-        void LogError(string tag, object message);
 
         void LogFormat(LogType logType, string format, params object[] args);
     }
@@ -96,21 +89,6 @@ namespace UnityEngine
             }
         }
 
-        public void Log(object message)
-        {
-            Log(LogType.Log, message);
-        }
-
-        public void LogWarning(string tag, object message)
-        {
-            Log(LogType.Warning, tag + ": " + Debug.Text(message));
-        }
-
-        public void LogError(string tag, object message)
-        {
-            Log(LogType.Error, tag + ": " + Debug.Text(message));
-        }
-
         public void LogFormat(LogType logType, string format, params object[] args)
         {
             if (logEnabled)
@@ -145,11 +123,6 @@ namespace UnityEngine
             get { return logger; }
         }
 
-        public static bool isDebugBuild
-        {
-            get { return true; }
-        }
-
         internal static string Text(object message)
         {
             return message == null ? "Null" : message.ToString();
@@ -160,27 +133,7 @@ namespace UnityEngine
             logger.Log(LogType.Log, message);
         }
 
-        public static void Log(object message, Object context)
-        {
-            logger.Log(LogType.Log, message);
-        }
-
-        public static void LogWarning(object message)
-        {
-            logger.Log(LogType.Warning, message);
-        }
-
-        public static void LogWarning(object message, Object context)
-        {
-            logger.Log(LogType.Warning, message);
-        }
-
         public static void LogError(object message)
-        {
-            logger.Log(LogType.Error, message);
-        }
-
-        public static void LogError(object message, Object context)
         {
             logger.Log(LogType.Error, message);
         }
@@ -190,24 +143,9 @@ namespace UnityEngine
             logger.LogException(exception, null);
         }
 
-        public static void LogException(Exception exception, Object context)
-        {
-            logger.LogException(exception, context);
-        }
-
         public static void LogFormat(string format, params object[] args)
         {
             logger.LogFormat(LogType.Log, format, args);
-        }
-
-        public static void LogFormat(Object context, string format, params object[] args)
-        {
-            logger.LogFormat(LogType.Log, format, args);
-        }
-
-        public static void LogWarningFormat(string format, params object[] args)
-        {
-            logger.LogFormat(LogType.Warning, format, args);
         }
 
         public static void LogErrorFormat(string format, params object[] args)
@@ -215,40 +153,7 @@ namespace UnityEngine
             logger.LogFormat(LogType.Error, format, args);
         }
 
-        public static void LogErrorFormat(Object context, string format, params object[] args)
-        {
-            logger.LogFormat(LogType.Error, format, args);
-        }
-
-        public static void DrawLine(Vector3 start, Vector3 end)
-        {
-        }
-
         public static void DrawLine(Vector3 start, Vector3 end, Color color)
-        {
-        }
-
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration)
-        {
-        }
-
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration, bool depthTest)
-        {
-        }
-
-        public static void DrawRay(Vector3 start, Vector3 dir)
-        {
-        }
-
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color)
-        {
-        }
-
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration)
-        {
-        }
-
-        public static void Break()
         {
         }
     }

@@ -37,14 +37,8 @@ namespace UnityEngine
 
         // A prefab asset root: never awake, in no scene, not found by FindObjectsOfType, kept across scene loads.
         // Build its children by parenting new objects under it before adding their components.
-        public static GameObject CreatePrefab(string name)
-        {
-            return new GameObject(name, true);
-        }
-
         public static void SetFocus(bool focus)
         {
-            Application.isFocused = focus;
             foreach (Behaviour b in behaviours.ToArray())
             {
                 if (!b.destroyed && b.awoken && b.go.activeInHierarchy)

@@ -11,15 +11,10 @@ namespace UnityEngine
         [NonSerialized] internal readonly List<Component> components = new List<Component>();
         [NonSerialized] internal Transform transformField;
         [NonSerialized] internal SceneData sceneData;
-        [NonSerialized] internal bool isAssetRoot;
         [NonSerialized] internal bool activeSelfField = true;
 
         public int layer;
         private string tagField = "Untagged";
-
-        public GameObject() : this("New Game Object")
-        {
-        }
 
         public GameObject(string name)
         {
@@ -28,21 +23,6 @@ namespace UnityEngine
             transformField = new Transform();
             transformField.go = this;
             components.Add(transformField);
-        }
-
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (Type t in components)
-            {
-                AddComponent(t);
-            }
-        }
-
-        // A root object that is an asset (a prefab): never awake, in no scene, kept across loads.
-        internal GameObject(string name, bool asset) : this(name)
-        {
-            isAssetRoot = asset;
-            sceneData = null;
         }
 
         public Transform transform
@@ -66,22 +46,12 @@ namespace UnityEngine
             return tagField == tag;
         }
 
-        public Scene scene
-        {
-            get { return new Scene(sceneData); }
-        }
-
         public bool activeSelf
         {
             get { return activeSelfField; }
         }
 
-        internal bool IsAsset
-        {
-            get { return transformField.root.gameObject.isAssetRoot; }
-        }
-
-        // Active flags of this object and all parents (assets included).
+        // Active flags of this object and all parents.
         internal bool ActiveSelfChain
         {
             get
@@ -99,7 +69,7 @@ namespace UnityEngine
 
         public bool activeInHierarchy
         {
-            get { return !destroyed && ActiveSelfChain && !IsAsset; }
+            get { return !destroyed && ActiveSelfChain; }
         }
 
         public bool isStatic { get; set; }
@@ -224,42 +194,6 @@ namespace UnityEngine
             return null;
         }
 
-        public Component GetComponent(string type)
-        {
-            foreach (Component c in components)
-            {
-                if (c.GetType().Name == type)
-                {
-                    return c;
-                }
-            }
-            return null;
-        }
-
-        public T[] GetComponents<T>()
-        {
-            List<T> list = new List<T>();
-            GetComponents(list);
-            return list.ToArray();
-        }
-
-        public void GetComponents<T>(List<T> results)
-        {
-            results.Clear();
-            foreach (Component c in components)
-            {
-                if (c is T t)
-                {
-                    results.Add(t);
-                }
-            }
-        }
-
-        public T GetComponentInChildren<T>()
-        {
-            return GetComponentInChildren<T>(false);
-        }
-
         public T GetComponentInChildren<T>(bool includeInactive)
         {
             List<T> list = new List<T>();
@@ -267,21 +201,11 @@ namespace UnityEngine
             return list.Count > 0 ? list[0] : default(T);
         }
 
-        public T[] GetComponentsInChildren<T>()
-        {
-            return GetComponentsInChildren<T>(false);
-        }
-
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             List<T> list = new List<T>();
             GetComponentsInChildren(includeInactive, list);
             return list.ToArray();
-        }
-
-        public void GetComponentsInChildren<T>(List<T> results)
-        {
-            GetComponentsInChildren(false, results);
         }
 
         public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
@@ -313,51 +237,6 @@ namespace UnityEngine
             }
         }
 
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = transformField; t != null; t = t.parent)
-            {
-                T found = t.gameObject.GetComponent<T>();
-                if (found != null)
-                {
-                    return found;
-                }
-            }
-            return default(T);
-        }
-
-        public T[] GetComponentsInParent<T>(bool includeInactive)
-        {
-            List<T> list = new List<T>();
-            for (Transform t = transformField; t != null; t = t.parent)
-            {
-                if (!includeInactive && !t.gameObject.activeInHierarchy)
-                {
-                    continue;
-                }
-                foreach (Component c in t.gameObject.components)
-                {
-                    if (c is T found)
-                    {
-                        list.Add(found);
-                    }
-                }
-            }
-            return list.ToArray();
-        }
-
-        // ---- messages ----
-
-        public void SendMessage(string methodName)
-        {
-            SendMessageToScripts(methodName, null);
-        }
-
-        public void SendMessage(string methodName, object value)
-        {
-            SendMessageToScripts(methodName, value);
-        }
-
         // Calls `method` on every enabled Behaviour of this object that declares it (with one parameter taking arg,
         // or none), only while the object is active in the hierarchy.
         internal void SendMessageToScripts(string method, object arg)
@@ -381,44 +260,6 @@ namespace UnityEngine
                 object[] args = m.GetParameters().Length == 1 ? new object[] { arg } : null;
                 Engine.Invoke(b, m, args);
             }
-        }
-
-        // ---- static finders ----
-
-        public static GameObject Find(string name)
-        {
-            foreach (GameObject g in AllLive<GameObject>())
-            {
-                if (g.name == name && g.activeInHierarchy)
-                {
-                    return g;
-                }
-            }
-            return null;
-        }
-
-        public static GameObject FindWithTag(string tag)
-        {
-            return FindGameObjectWithTag(tag);
-        }
-
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            GameObject[] all = FindGameObjectsWithTag(tag);
-            return all.Length > 0 ? all[0] : null;
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            List<GameObject> list = new List<GameObject>();
-            foreach (GameObject g in AllLive<GameObject>())
-            {
-                if (g.tagField == tag && g.activeInHierarchy)
-                {
-                    list.Add(g);
-                }
-            }
-            return list.ToArray();
         }
     }
 }

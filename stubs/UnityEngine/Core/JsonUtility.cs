@@ -51,19 +51,6 @@ namespace UnityEngine
             return target;
         }
 
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            if (objectToOverwrite == null)
-            {
-                throw new ArgumentNullException("objectToOverwrite");
-            }
-            if (string.IsNullOrEmpty(json))
-            {
-                return;
-            }
-            ReadObject(Parse(json), objectToOverwrite, 0);
-        }
-
         private static JsonObject Parse(string json)
         {
             JsonNode node;

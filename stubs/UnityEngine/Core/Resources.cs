@@ -9,14 +9,6 @@ namespace UnityEngine
     {
         [NonSerialized] private readonly byte[] data;
 
-        public TextAsset() : this(new byte[0])
-        {
-        }
-
-        public TextAsset(string text) : this(Encoding.UTF8.GetBytes(text ?? ""))
-        {
-        }
-
         internal TextAsset(byte[] data)
         {
             this.data = data;
@@ -43,16 +35,6 @@ namespace UnityEngine
         // The folder searched; by default "Resources" beside the program.
         public static string root { get; set; }
 
-        public static Object Load(string path)
-        {
-            return Load(path, typeof(Object));
-        }
-
-        public static T Load<T>(string path) where T : Object
-        {
-            return Load(path, typeof(T)) as T;
-        }
-
         public static Object Load(string path, Type systemTypeInstance)
         {
             if (string.IsNullOrEmpty(path) || !systemTypeInstance.IsAssignableFrom(typeof(TextAsset)))
@@ -77,17 +59,6 @@ namespace UnityEngine
                 }
             }
             return null;
-        }
-
-        public static void UnloadAsset(Object assetToUnload)
-        {
-        }
-
-        public static AsyncOperation UnloadUnusedAssets()
-        {
-            AsyncOperation op = new AsyncOperation();
-            op.Complete();
-            return op;
         }
     }
 }

@@ -34,67 +34,9 @@ namespace UnityEngine.SceneManagement
             this.data = data;
         }
 
-        public string name
-        {
-            get { return data == null ? null : data.name; }
-        }
-
         public bool isLoaded
         {
             get { return data != null && data.loaded; }
-        }
-
-        public int handle
-        {
-            get { return data == null ? 0 : data.handle; }
-        }
-
-        public int buildIndex
-        {
-            get { return data == null ? -1 : SceneManager.BuildIndexOf(data.name); }
-        }
-
-        public bool IsValid()
-        {
-            return data != null;
-        }
-
-        public int rootCount
-        {
-            get { return GetRootGameObjects().Length; }
-        }
-
-        public GameObject[] GetRootGameObjects()
-        {
-            List<GameObject> roots = new List<GameObject>();
-            foreach (GameObject g in Object.AllLive<GameObject>())
-            {
-                if (g.sceneData == data && data != null && g.transform.parent == null)
-                {
-                    roots.Add(g);
-                }
-            }
-            return roots.ToArray();
-        }
-
-        public static bool operator ==(Scene a, Scene b)
-        {
-            return a.data == b.data;
-        }
-
-        public static bool operator !=(Scene a, Scene b)
-        {
-            return a.data != b.data;
-        }
-
-        public override bool Equals(object other)
-        {
-            return other is Scene && ((Scene)other).data == data;
-        }
-
-        public override int GetHashCode()
-        {
-            return handle;
         }
     }
 
@@ -148,24 +90,9 @@ namespace UnityEngine.SceneManagement
             builders[name] = build;
         }
 
-        internal static int BuildIndexOf(string name)
-        {
-            return buildOrder.IndexOf(name);
-        }
-
         internal static SceneData SceneForNewObject()
         {
             return building ?? active;
-        }
-
-        public static int sceneCount
-        {
-            get { return loaded.Count; }
-        }
-
-        public static Scene GetActiveScene()
-        {
-            return new Scene(active);
         }
 
         public static bool SetActiveScene(Scene scene)
@@ -186,11 +113,6 @@ namespace UnityEngine.SceneManagement
             {
                 activeSceneChanged(new Scene(old), new Scene(scene));
             }
-        }
-
-        public static Scene GetSceneAt(int index)
-        {
-            return new Scene(loaded[index]);
         }
 
         public static Scene GetSceneByName(string name)
@@ -223,16 +145,6 @@ namespace UnityEngine.SceneManagement
             p.mode = mode;
             pending.Add(p);
             return p.op;
-        }
-
-        public static void LoadScene(string sceneName)
-        {
-            LoadSceneAsync(sceneName, LoadSceneMode.Single);
-        }
-
-        public static void LoadScene(string sceneName, LoadSceneMode mode)
-        {
-            LoadSceneAsync(sceneName, mode);
         }
 
         public static AsyncOperation UnloadSceneAsync(string sceneName)

@@ -24,20 +24,10 @@ namespace UnityEngine
             get { return unscaledDelta; }
         }
 
-        public static float smoothDeltaTime
-        {
-            get { return scaledDelta; }
-        }
-
         public static float fixedDeltaTime
         {
             get { return fixedStep; }
             set { fixedStep = Math.Max(0.0001f, value); }
-        }
-
-        public static float fixedUnscaledDeltaTime
-        {
-            get { return scale > 0f ? fixedStep / scale : fixedStep; }
         }
 
         public static float fixedTime
@@ -50,27 +40,7 @@ namespace UnityEngine
             get { return inFixed ? (float)fixedTimeD : (float)timeD; }
         }
 
-        public static float unscaledTime
-        {
-            get { return (float)unscaledTimeD; }
-        }
-
-        public static float realtimeSinceStartup
-        {
-            get { return (float)unscaledTimeD; }
-        }
-
-        public static float timeSinceLevelLoad
-        {
-            get { return (float)timeD; }
-        }
-
         public static int frameCount { get; internal set; }
-
-        public static bool inFixedTimeStep
-        {
-            get { return inFixed; }
-        }
 
         public static float maximumDeltaTime { get; set; } = 0.3333333f;
 

@@ -5,15 +5,10 @@ namespace UnityEngine.XR
 {
     public enum XRNode
     {
-        LeftEye = 0,
-        RightEye = 1,
         CenterEye = 2,
         Head = 3,
         LeftHand = 4,
-        RightHand = 5,
-        GameController = 6,
-        TrackingReference = 7,
-        HardwareTracker = 8
+        RightHand = 5
     }
 
     public static class InputTracking
@@ -38,10 +33,6 @@ namespace UnityEngine.XR
         {
             Quaternion q;
             return rotations.TryGetValue(node, out q) ? q : Quaternion.identity;
-        }
-
-        public static void Recenter()
-        {
         }
 
         internal static void ResetState()

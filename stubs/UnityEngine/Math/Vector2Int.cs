@@ -15,8 +15,6 @@ namespace UnityEngine
             this.y = y;
         }
 
-        public static implicit operator Vector2(Vector2Int v) { return new Vector2(v.x, v.y); }
-
         public static bool operator ==(Vector2Int a, Vector2Int b) { return a.x == b.x && a.y == b.y; }
         public static bool operator !=(Vector2Int a, Vector2Int b) { return !(a == b); }
 

@@ -15,39 +15,6 @@ namespace UnityEngine
         [NonSerialized] private CollisionFlags flags;
         [NonSerialized] private Vector3 lastVelocity;
 
-        public Vector3 center
-        {
-            get { return m_Center; }
-            set { m_Center = value; }
-        }
-
-        public float radius
-        {
-            get { return m_Radius; }
-            set { m_Radius = value; }
-        }
-
-        public float height
-        {
-            get { return m_Height; }
-            set { m_Height = value; }
-        }
-
-        public bool isGrounded
-        {
-            get { return grounded; }
-        }
-
-        public CollisionFlags collisionFlags
-        {
-            get { return flags; }
-        }
-
-        public Vector3 velocity
-        {
-            get { return lastVelocity; }
-        }
-
         // An upright capsule, seen as its world box.
         internal override Bounds ComputeWorldBounds()
         {

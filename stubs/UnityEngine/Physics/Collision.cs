@@ -21,11 +21,6 @@ namespace UnityEngine
         }
 
         public Vector3 point { get { return m_Point; } }
-        // Points from the other collider towards this one.
-        public Vector3 normal { get { return m_Normal; } }
-        public Collider thisCollider { get { return m_ThisCollider; } }
-        public Collider otherCollider { get { return m_OtherCollider; } }
-        public float separation { get { return m_Separation; } }
     }
 
     // Describes the OTHER side of a contact, as seen by the object receiving OnCollisionEnter/Exit.
@@ -47,17 +42,8 @@ namespace UnityEngine
         }
 
         public Collider collider { get { return m_Collider; } }
-        public Rigidbody rigidbody { get { return m_Rigidbody; } }
         public Transform transform { get { return m_Rigidbody != null ? m_Rigidbody.transform : (m_Collider == null ? null : m_Collider.transform); } }
-        public GameObject gameObject { get { return m_Collider == null ? null : m_Collider.gameObject; } }
         public Vector3 impulse { get { return m_Impulse; } }
-        public Vector3 relativeVelocity { get { return m_RelativeVelocity; } }
         public ContactPoint[] contacts { get { return m_Contacts; } }
-        public int contactCount { get { return m_Contacts.Length; } }
-
-        public ContactPoint GetContact(int index)
-        {
-            return m_Contacts[index];
-        }
     }
 }

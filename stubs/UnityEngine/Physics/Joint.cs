@@ -51,40 +51,12 @@ namespace UnityEngine
 
     public class SpringJoint : Joint
     {
-        internal float m_Spring = 2f;
-        internal float m_Damper = 0.2f;
-        internal float m_MinDistance;
         internal float m_MaxDistance;
-        internal float m_Tolerance = 0.025f;
-
-        public float spring
-        {
-            get { return m_Spring; }
-            set { m_Spring = value; }
-        }
-
-        public float damper
-        {
-            get { return m_Damper; }
-            set { m_Damper = value; }
-        }
-
-        public float minDistance
-        {
-            get { return m_MinDistance; }
-            set { m_MinDistance = value; }
-        }
 
         public float maxDistance
         {
             get { return m_MaxDistance; }
             set { m_MaxDistance = value; }
-        }
-
-        public float tolerance
-        {
-            get { return m_Tolerance; }
-            set { m_Tolerance = value; }
         }
 
         // After the body moved: pulls it back onto the sphere of radius maxDistance around the connected point

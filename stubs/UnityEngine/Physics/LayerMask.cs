@@ -5,23 +5,6 @@ namespace UnityEngine
     {
         private static readonly string[] layerNames = CreateBuiltinNames();
 
-        private int m_Mask;
-
-        public int value
-        {
-            get { return m_Mask; }
-            set { m_Mask = value; }
-        }
-
-        public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
-
-        public static implicit operator LayerMask(int intVal)
-        {
-            LayerMask mask;
-            mask.m_Mask = intVal;
-            return mask;
-        }
-
         private static string[] CreateBuiltinNames()
         {
             string[] names = new string[32];
@@ -41,15 +24,6 @@ namespace UnityEngine
                 throw new System.ArgumentOutOfRangeException("layer", "Layer must be 0..31");
             }
             layerNames[layer] = string.IsNullOrEmpty(layerName) ? null : layerName;
-        }
-
-        public static string LayerToName(int layer)
-        {
-            if (layer < 0 || layer > 31)
-            {
-                return "";
-            }
-            return layerNames[layer] ?? "";
         }
 
         // -1 when no layer has that name.

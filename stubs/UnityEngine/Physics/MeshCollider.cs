@@ -4,18 +4,11 @@ namespace UnityEngine
     public class MeshCollider : Collider
     {
         internal Mesh m_SharedMesh;
-        internal bool m_Convex;
 
         public Mesh sharedMesh
         {
             get { return m_SharedMesh; }
             set { m_SharedMesh = value; }
-        }
-
-        public bool convex
-        {
-            get { return m_Convex; }
-            set { m_Convex = value; }
         }
 
         internal override Bounds ComputeWorldBounds()

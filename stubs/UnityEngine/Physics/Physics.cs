@@ -7,9 +7,7 @@ namespace UnityEngine
 {
     public static class Physics
     {
-        public const int IgnoreRaycastLayer = 4;
         public const int DefaultRaycastLayers = -5;
-        public const int AllLayers = -1;
 
         // Penetration deeper than Slop makes a contact; a tracked contact lasts while the gap stays within Skin.
         internal const float Slop = 1E-04f;
@@ -33,12 +31,6 @@ namespace UnityEngine
             set { s_Gravity = value; }
         }
 
-        public static bool queriesHitTriggers
-        {
-            get { return s_QueriesHitTriggers; }
-            set { s_QueriesHitTriggers = value; }
-        }
-
         internal static void ResetForHost()
         {
             s_Gravity = defaultGravity;
@@ -46,34 +38,10 @@ namespace UnityEngine
             pairs.Clear();
         }
 
-        // ---- Raycasts ----
-
-        public static bool Raycast(Vector3 origin, Vector3 direction)
-        {
-            RaycastHit hit;
-            return Raycast(origin, direction, out hit, float.PositiveInfinity, DefaultRaycastLayers);
-        }
-
         public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance)
         {
             RaycastHit hit;
             return Raycast(origin, direction, out hit, maxDistance, DefaultRaycastLayers);
-        }
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask)
-        {
-            RaycastHit hit;
-            return Raycast(origin, direction, out hit, maxDistance, layerMask);
-        }
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo)
-        {
-            return Raycast(origin, direction, out hitInfo, float.PositiveInfinity, DefaultRaycastLayers);
-        }
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance)
-        {
-            return Raycast(origin, direction, out hitInfo, maxDistance, DefaultRaycastLayers);
         }
 
         // Nearest hit within maxDistance among enabled colliders of active objects on the masked layers.

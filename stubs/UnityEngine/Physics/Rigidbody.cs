@@ -8,7 +8,6 @@ namespace UnityEngine
         internal Vector3 m_Velocity;
         internal Vector3 m_AngularVelocity;
         internal float m_Mass = 1f;
-        internal float m_Drag;
         internal float m_AngularDrag = 0.05f;
         internal bool m_UseGravity = true;
         internal bool m_IsKinematic;
@@ -62,18 +61,6 @@ namespace UnityEngine
         {
             get { return m_Mass; }
             set { m_Mass = Math.Max(value, 1E-07f); }
-        }
-
-        public float drag
-        {
-            get { return m_Drag; }
-            set { m_Drag = value; }
-        }
-
-        public float angularDrag
-        {
-            get { return m_AngularDrag; }
-            set { m_AngularDrag = value; }
         }
 
         public bool useGravity
@@ -131,12 +118,6 @@ namespace UnityEngine
             set { transform.position = value; }
         }
 
-        public Quaternion rotation
-        {
-            get { return transform.rotation; }
-            set { transform.rotation = value; }
-        }
-
         public bool IsSleeping()
         {
             return sleeping;
@@ -176,11 +157,6 @@ namespace UnityEngine
             }
         }
 
-        public void AddTorque(Vector3 torque)
-        {
-            AddTorque(torque, ForceMode.Force);
-        }
-
         public void AddTorque(Vector3 torque, ForceMode mode)
         {
             switch (mode)
@@ -194,12 +170,6 @@ namespace UnityEngine
             {
                 WakeUp();
             }
-        }
-
-        // A force off the centre of mass also turns the body.
-        public void AddForceAtPosition(Vector3 force, Vector3 position)
-        {
-            AddForceAtPosition(force, position, ForceMode.Force);
         }
 
         public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode)
@@ -232,10 +202,6 @@ namespace UnityEngine
             Vector3 v = m_Velocity
                 + (forceSum * invMass + accelerationSum + (m_UseGravity ? Physics.gravity : Vector3.zero)) * dt
                 + impulseSum * invMass + velocityChangeSum;
-            if (m_Drag > 0f)
-            {
-                v *= 1f / (1f + m_Drag * dt);
-            }
 
             float invInertia = 1f / (m_Mass * Math.Max(inertiaPerMass, 1E-04f));
             Vector3 w = m_AngularVelocity

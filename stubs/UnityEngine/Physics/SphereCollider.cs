@@ -6,12 +6,6 @@ namespace UnityEngine
         internal Vector3 m_Center = Vector3.zero;
         internal float m_Radius = 0.5f;
 
-        public Vector3 center
-        {
-            get { return m_Center; }
-            set { m_Center = value; }
-        }
-
         // Local, unscaled.
         public float radius
         {

@@ -50,10 +50,6 @@ namespace UnityEngine
             }
         }
 
-        public int length { get { return m_Keys.Length; } }
-
-        public Keyframe this[int index] { get { return m_Keys[index]; } }
-
         public float Evaluate(float time)
         {
             Keyframe[] k = m_Keys;

@@ -29,19 +29,12 @@ namespace UnityEngine
         private List<Reaction> reactions = new List<Reaction>();
 
         [NonSerialized] private Dictionary<int, bool> bools = new Dictionary<int, bool>();
-        [NonSerialized] private Dictionary<int, float> floats = new Dictionary<int, float>();
-        [NonSerialized] private Dictionary<int, int> ints = new Dictionary<int, int>();
         [NonSerialized] private List<int> triggers = new List<int>();
         [NonSerialized] private List<Pending> pending = new List<Pending>();
         [NonSerialized] private List<string> triggersSet = new List<string>();
-        [NonSerialized] private List<string> statesPlayed = new List<string>();
 
         // Every trigger set on this animator, in order (read by tests).
         public IReadOnlyList<string> TriggersSet { get { return triggersSet; } }
-        // Every state started with Play, in order.
-        public IReadOnlyList<string> StatesPlayed { get { return statesPlayed; } }
-
-        public float speed { get { return m_Speed; } set { m_Speed = value; } }
 
         public static int StringToHash(string name)
         {
@@ -63,19 +56,8 @@ namespace UnityEngine
         }
 
         public void SetBool(string name, bool value) { bools[StringToHash(name)] = value; }
-        public void SetBool(int id, bool value) { bools[id] = value; }
         public bool GetBool(string name) { return GetBool(StringToHash(name)); }
         public bool GetBool(int id) { bool value; return bools.TryGetValue(id, out value) && value; }
-
-        public void SetFloat(string name, float value) { floats[StringToHash(name)] = value; }
-        public void SetFloat(int id, float value) { floats[id] = value; }
-        public float GetFloat(string name) { return GetFloat(StringToHash(name)); }
-        public float GetFloat(int id) { float value; return floats.TryGetValue(id, out value) ? value : 0f; }
-
-        public void SetInteger(string name, int value) { ints[StringToHash(name)] = value; }
-        public void SetInteger(int id, int value) { ints[id] = value; }
-        public int GetInteger(string name) { return GetInteger(StringToHash(name)); }
-        public int GetInteger(int id) { int value; return ints.TryGetValue(id, out value) ? value : 0; }
 
         public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
 
@@ -87,14 +69,6 @@ namespace UnityEngine
             {
                 triggers.Add(id);
             }
-        }
-
-        public void ResetTrigger(string name) { ResetTrigger(StringToHash(name)); }
-        public void ResetTrigger(int id) { triggers.Remove(id); }
-
-        public void Play(string stateName)
-        {
-            statesPlayed.Add(stateName);
         }
 
         // Scene data: when `trigger` fires, `boolName` becomes true after `afterSeconds` of scaled animator time.

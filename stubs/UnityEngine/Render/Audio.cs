@@ -32,10 +32,6 @@ namespace UnityEngine.Audio
 
     public class AudioMixerGroup : Object
     {
-        public AudioMixerGroup()
-        {
-        }
-
         // Scene data: a group of the given mixer.
         public AudioMixerGroup(AudioMixer mixer)
         {

@@ -4,10 +4,6 @@ namespace UnityEngine
     public enum CameraClearFlags
     {
         Skybox = 1,
-        Color = 2,
-        SolidColor = 2,
-        Depth = 3,
-        Nothing = 4,
     }
 
     public class Camera : Behaviour
@@ -15,9 +11,7 @@ namespace UnityEngine
         public RenderTexture targetTexture;
         public float nearClipPlane = 0.3f;
         public float farClipPlane = 1000f;
-        public float fieldOfView = 60f;
         public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
-        public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
 
         // The first enabled camera, on an active object, tagged "MainCamera".
         public static Camera main

@@ -6,18 +6,7 @@ namespace UnityEngine
     public sealed class MaterialPropertyBlock
     {
         private readonly Dictionary<int, float> floats = new Dictionary<int, float>();
-
-        public bool isEmpty { get { return floats.Count == 0; } }
-
-        public void SetFloat(string name, float value) { SetFloat(Shader.PropertyToID(name), value); }
         public void SetFloat(int nameID, float value) { floats[nameID] = value; }
-        public float GetFloat(string name) { return GetFloat(Shader.PropertyToID(name)); }
-        public float GetFloat(int nameID) { float value; return floats.TryGetValue(nameID, out value) ? value : 0f; }
-
-        public void Clear()
-        {
-            floats.Clear();
-        }
 
         internal void CopyFrom(MaterialPropertyBlock source)
         {

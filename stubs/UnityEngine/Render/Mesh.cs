@@ -21,8 +21,6 @@ namespace UnityEngine
             m_Bounds = source.m_Bounds;
         }
 
-        public int vertexCount { get { return m_Vertices.Length; } }
-
         // Setting the vertices recomputes the bounds.
         public Vector3[] vertices
         {

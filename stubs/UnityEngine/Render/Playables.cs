@@ -13,7 +13,6 @@ namespace UnityEngine.Playables
         private double m_Time;
 
         public PlayState state { get { return m_State; } }
-        public double time { get { return m_Time; } set { m_Time = value; } }
 
         public void Play()
         {
@@ -23,11 +22,6 @@ namespace UnityEngine.Playables
         public void Pause()
         {
             m_State = PlayState.Paused;
-        }
-
-        public void Resume()
-        {
-            m_State = PlayState.Playing;
         }
 
         // Stopping rewinds the timeline.

@@ -7,14 +7,11 @@ namespace UnityEngine
 {
     public class Renderer : Component
     {
-        private bool m_Enabled = true;
         private Material[] m_Materials = new Material[0];
         private ShadowCastingMode m_ShadowCastingMode = ShadowCastingMode.On;
         // Copies made by .material/.materials for this renderer only; a clone makes its own again.
         [NonSerialized] private List<Material> ownCopies = new List<Material>();
         [NonSerialized] private MaterialPropertyBlock propertyBlock = new MaterialPropertyBlock();
-
-        public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
         public ShadowCastingMode shadowCastingMode { get { return m_ShadowCastingMode; } set { m_ShadowCastingMode = value; } }
 
         public Material sharedMaterial
@@ -30,30 +27,11 @@ namespace UnityEngine
             }
         }
 
-        public Material[] sharedMaterials
-        {
-            get { return (Material[])m_Materials.Clone(); }
-            set { m_Materials = value == null ? new Material[0] : (Material[])value.Clone(); }
-        }
-
         // The renderer's own copy of its first material, made on first access.
         public Material material
         {
             get { return OwnCopy(0); }
             set { sharedMaterial = value; }
-        }
-
-        public Material[] materials
-        {
-            get
-            {
-                for (int i = 0; i < m_Materials.Length; i++)
-                {
-                    OwnCopy(i);
-                }
-                return sharedMaterials;
-            }
-            set { sharedMaterials = value; }
         }
 
         private Material OwnCopy(int index)
@@ -76,11 +54,6 @@ namespace UnityEngine
         public void SetPropertyBlock(MaterialPropertyBlock properties)
         {
             propertyBlock.CopyFrom(properties);
-        }
-
-        public void GetPropertyBlock(MaterialPropertyBlock dest)
-        {
-            dest.CopyFrom(propertyBlock);
         }
     }
 }

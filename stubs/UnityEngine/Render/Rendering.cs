@@ -3,22 +3,11 @@ namespace UnityEngine.Rendering
 {
     public enum ShadowCastingMode
     {
-        Off,
-        On,
-        TwoSided,
-        ShadowsOnly,
+        On = 1,
     }
 
     public enum PassType
     {
         Normal,
-        Vertex,
-        VertexLM,
-        ForwardBase,
-        ForwardAdd,
-        ShadowCaster,
-        Deferred,
-        Meta,
-        MotionVectors,
     }
 }

@@ -39,8 +39,6 @@ namespace UnityEngine
                 return true;
             }
         }
-
-        public int variantCount { get { return variants.Count; } }
         public bool isWarmedUp { get; private set; }
 
         // False when the variant is already in the collection.

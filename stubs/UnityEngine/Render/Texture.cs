@@ -4,8 +4,6 @@ namespace UnityEngine
     public enum RenderTextureFormat
     {
         ARGB32,
-        Depth,
-        ARGBHalf,
         ARGBFloat,
     }
 
@@ -13,7 +11,6 @@ namespace UnityEngine
     {
         RGB24,
         RGBA32,
-        ARGB32,
         RGBAHalf,
         RGBAFloat,
     }

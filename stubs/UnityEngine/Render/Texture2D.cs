@@ -19,10 +19,6 @@ namespace UnityEngine
         // RGBA per pixel, row 0 at the bottom as in the engine.
         private readonly float[] pixels;
 
-        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true)
-        {
-        }
-
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
         {
             base.width = width;
