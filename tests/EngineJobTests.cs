@@ -192,10 +192,7 @@ public sealed class EngineJobTests
     public void PhysicsFillsImpactQueues()
     {
         Host.ResetAll();
-        var wood = Block("wood", 0f, BlockType.Wood);
-        wood.gameObject.AddComponent<BoxCollider>();
-        var damage = wood.gameObject.AddComponent<DamageComponent>();
-        (damage.levelBlock, damage.damageQueue) = (wood, new DamageQueue(4));
+        Block("wood", 0f, BlockType.Wood).gameObject.AddComponent<BoxCollider>();
 
         var probe = Add<SphereCollider>("probe", 1.1f);
         (probe.isTrigger, probe.radius) = (true, 0.3f);
@@ -204,9 +201,11 @@ public sealed class EngineJobTests
         var red = Block("red", 2f, BlockType.Red);
         var bird = red.gameObject.AddComponent<PalazzoComponentBird>();
         (bird.levelBlock, bird.rb, bird.col, bird.birdImpactQueue) = (red, red.optionalRigidbody, red.gameObject.AddComponent<SphereCollider>(), new BirdImpactQueue(4));
+        var damage = red.gameObject.AddComponent<DamageComponent>();
+        (damage.levelBlock, damage.damageQueue) = (red, new DamageQueue(4));
 
         Frames(60);
-        int redOnWood = (int)BlockType.Red + BlockTypeHelper.blockTypeCount * (int)BlockType.Wood;
-        Assert.Equal((1, redOnWood, 1, redOnWood, true, 1), (damage.damageQueue.Size, damage.damageQueue.Buffer[0].damageType, bird.birdImpactQueue.Size, bird.birdImpactQueue.Buffer[0].impactType, fade.fade, fade.collisionCounter));
+        // Damage encodes source + count * target, a bird impact count * source + bird.
+        Assert.Equal((1, 2 + 17 * 8, 1, 17 * 2 + 8, true, 1), (damage.damageQueue.Size, damage.damageQueue.Buffer[0].damageType, bird.birdImpactQueue.Size, bird.birdImpactQueue.Buffer[0].impactType, fade.fade, fade.collisionCounter));
     }
 }

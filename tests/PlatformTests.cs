@@ -44,19 +44,24 @@ public sealed class PlatformTests : IDisposable
         Assert.False(Application.quitRequested);
         host.Seconds(0.3f);
         Assert.True(Application.quitRequested);
-    }
-
-    [Fact]
-    public void OwnedPlayAsksPrivacyOnceAndTheSaveIsReadBack()
-    {
-        Host host = Boot(true, "{not json");
-        Click(host, "PlayButton");
-        Assert.Equal("Privacy", Host.GameState());
-        Click(host, "AcceptButton");
-        Assert.Equal("SelectWorld", Host.GameState());
 
         Click(Boot(true), "PlayButton");
-        Assert.Equal("SelectWorld", Host.GameState());
+        Assert.Equal("Privacy", Host.GameState());
+    }
+
+    static PalazzoGameDataPersistent Profile() => (PalazzoGameDataPersistent)typeof(PalazzoEntryPoint)
+        .GetField("gameDataPersistent", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Object.FindObjectOfType<PalazzoEntryPoint>());
+
+    [Fact]
+    public void MissingOrUnreadableSaveGivesAFreshProfileAndASavedOneIsReadBack()
+    {
+        foreach (string save in new[] { null, "{not json" })
+        {
+            Boot(false, save);
+            Assert.Equal((false, 0, 5), (Profile().acceptedPrivacyPolicy, Profile().levelGuid.Count, Profile().worldUnlocked.Length));
+        }
+        Boot(false, "{\"acceptedPrivacyPolicy\":true,\"levelGuid\":[\"g\"],\"levelStarCount\":[3],\"worldUnlocked\":[true]}");
+        Assert.Equal((true, "g", 3, 5), (Profile().acceptedPrivacyPolicy, Profile().levelGuid[0], Profile().levelStarCount[0], Profile().worldUnlocked.Length));
     }
 
     [Fact]

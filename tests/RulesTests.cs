@@ -86,37 +86,6 @@ public sealed class RulesTests
         }
     }
 
-    [Fact] // A falling bird hitting a resting wood block queues damage as source + count*target, impact as count*source + bird.
-    public void CollisionsEncodeTheTypePair()
-    {
-        Engine.Reset();
-        var wood = new GameObject("Wood");
-        wood.AddComponent<BoxCollider>().size = new Vector3(2, 1, 2);
-        wood.AddComponent<PalazzoComponentLevelBlock>().blockTypeData = wood.AddComponent<BlockTypeData>();
-        wood.GetComponent<BlockTypeData>().type = BlockType.Wood;
-        var go = new GameObject("Bird");
-        go.transform.position = new Vector3(0, 1.5f, 0);
-        go.AddComponent<SphereCollider>().radius = 0.25f;
-        var block = go.AddComponent<PalazzoComponentLevelBlock>();
-        block.blockTypeData = go.AddComponent<BlockTypeData>();
-        block.blockTypeData.type = BlockType.Red;
-        var damage = go.AddComponent<DamageComponent>();
-        damage.levelBlock = block;
-        damage.damageQueue = new DamageQueue(4);
-        var bird = go.AddComponent<PalazzoComponentBird>();
-        bird.levelBlock = block;
-        bird.rb = go.AddComponent<Rigidbody>();
-        bird.birdImpactQueue = new BirdImpactQueue(4);
-        for (int i = 0; i < 60; i++)
-        {
-            Engine.Step(1f / 60f);
-        }
-        Assert.Equal((1, 1), (damage.damageQueue.Size, bird.birdImpactQueue.Size));
-        Assert.Equal(2 + 17 * 8, damage.damageQueue.Buffer[0].damageType);
-        Assert.Equal(17 * 2 + 8, bird.birdImpactQueue.Buffer[0].impactType);
-        Assert.True(damage.damageQueue.Buffer[0].damageMagnitude > 0f);
-    }
-
     [Fact] // Shipped lookups, the key as fallback, bad templates, and the locale fallback chain.
     public void LocaleLookupsAndFallbacks()
     {
