@@ -35,8 +35,7 @@ namespace UnityEngine
             SceneManager.Build(name, LoadSceneMode.Single);
         }
 
-        // A prefab asset root: never awake, in no scene, not found by FindObjectsOfType, kept across scene loads.
-        // Build its children by parenting new objects under it before adding their components.
+        // Calls OnApplicationFocus(focus) on every awake script of an active object.
         public static void SetFocus(bool focus)
         {
             foreach (Behaviour b in behaviours.ToArray())
