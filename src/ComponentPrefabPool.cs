@@ -53,13 +53,17 @@ public sealed class ComponentPrefabPool<T> where T : Component
     /// </summary>
     public T Pop(Transform parent, Vector3 localPosition, Quaternion localRotation)
     {
-        if (inactive.Count == 0)
+        T instance;
+        if (inactive.Count > 0)
+        {
+            instance = inactive.Pop();
+        }
+        else
         {
             PalazzoDebug.Warn($"[ComponentPrefabPool<{typeof(T).Name}>] max count {max} of '{prefab.name}' exceeded. Instantiating copy {count + 1}.");
-            inactive.Push(Create());
+            instance = Create();
         }
 
-        T instance = inactive.Pop();
         Transform instanceTransform = instance.transform;
         instanceTransform.SetParent(parent, false);
         instanceTransform.localPosition = localPosition;

@@ -116,6 +116,28 @@ public static class PalazzoAux {
     }
 
     /// <summary>
+    /// As level select: in the start scene a fixed spot facing the start point, cached on first use
+    /// in startPosition and startRotation; otherwise in front of the head.
+    /// </summary>
+    public static void PositionMenuGui(Transform menu, ARTransforms arTransforms, InputHandler inputHandler, MenuSettings menuSettings, WorldContext worldContext, ref Vector3? startPosition, ref float? startRotation) {
+        if (worldContext.activeWorldScene == "AdditiveVRStart") {
+            if (!startPosition.HasValue || !startRotation.HasValue) {
+                var startArgs = EvbeDex.SingleInstanceBehavior<PalazzoPlatformVR>.Instance.startPosition;
+                startRotation = Vector3.Angle(startArgs.forward, menu.TransformVector(menuSettings.startMenuPosition));
+                startPosition = menu.parent.TransformPoint(menuSettings.startMenuPosition);
+            }
+
+            var goalRot = Quaternion.Euler(0, -startRotation.Value, 0);
+            menu.position = goalRot * startPosition.Value;
+            menu.forward = x0z(EvbeDex.SingleInstanceBehavior<PalazzoPlatformVR>.Instance.startPosition.position - menu.position);
+        }
+        else {
+            menu.localPosition = CalcLevelGuiPosition(arTransforms, inputHandler, menuSettings);
+            menu.localRotation = CalcLevelGuiRotation(arTransforms, inputHandler);
+        }
+    }
+
+    /// <summary>
     /// Turns a global index into a number within its world: with 10 levels in the first world,
     /// index 12 shows as 3. A missing string id only logs a warning.
     /// </summary>

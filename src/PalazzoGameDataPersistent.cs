@@ -15,4 +15,12 @@ public sealed class PalazzoGameDataPersistent {
     public bool musicEnabled = true;
     public bool soundEnabled = true;
     public bool hasSeenOutro;
+
+    /// <summary>
+    /// The saved star count of the level with this guid; a level with no saved record has 0.
+    /// </summary>
+    public int GetStarCount(string guid) {
+        var guidIndex = levelGuid.IndexOf(guid);
+        return guidIndex < 0 ? 0 : levelStarCount[guidIndex];
+    }
 }

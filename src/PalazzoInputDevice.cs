@@ -7,12 +7,8 @@ using UnityEngine.XR;
 /// </summary>
 public abstract class PalazzoInputDevice
 {
-    protected readonly ARTransforms arTransforms;
-
-
     protected PalazzoInputDevice(ARTransforms arTransforms)
     {
-        this.arTransforms = arTransforms;
     }
 
 

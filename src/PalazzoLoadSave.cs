@@ -40,10 +40,8 @@ public static class PalazzoLoadSave {
         }
 
         var worldCount = Enum.GetValues(typeof(WorldType)).Length;
-        if (data.worldUnlocked == null) {
-            data.worldUnlocked = new bool[worldCount];
-        }
-        else if (data.worldUnlocked.Length < worldCount) {
+        // Array.Resize makes a new array from null, and pads a short one with false.
+        if (data.worldUnlocked == null || data.worldUnlocked.Length < worldCount) {
             var worldUnlocked = data.worldUnlocked;
             Array.Resize(ref worldUnlocked, worldCount);
             data.worldUnlocked = worldUnlocked;

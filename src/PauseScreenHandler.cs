@@ -7,30 +7,24 @@ using System.Collections.Generic;
 public sealed class PauseScreenHandler {
     readonly ARTransforms arTransforms;
     readonly InputHandler inputHandler;
-    readonly PalazzoTriggers palazzoTriggers;
-    readonly TrajectoryHandler trajectoryHandler;
     readonly LevelContext levelContext;
     readonly PauseScreen pauseScreen;
     readonly PalazzoGameDataPersistent gameDataPersistent;
     readonly MenuSettings menuSettings;
     readonly PalazzoWorld[] worldPrefabs;
     readonly List<string> levelGuids;
-    readonly Action<ScoreboardButton> onClick;
 
     readonly ButtonHandler<ScoreboardButton> buttonHandler;
 
     public PauseScreenHandler(ARTransforms arTransforms, InputHandler inputHandler, PalazzoTriggers palazzoTriggers, TrajectoryHandler trajectoryHandler, LevelContext levelContext, PauseScreen pauseScreen, PalazzoGameDataPersistent gameDataPersistent, MenuSettings menuSettings, PalazzoWorld[] worldPrefabs, List<string> levelGuids, Action<ScoreboardButton> onClick) {
         this.arTransforms = arTransforms;
         this.inputHandler = inputHandler;
-        this.palazzoTriggers = palazzoTriggers;
-        this.trajectoryHandler = trajectoryHandler;
         this.levelContext = levelContext;
         this.pauseScreen = pauseScreen;
         this.gameDataPersistent = gameDataPersistent;
         this.menuSettings = menuSettings;
         this.worldPrefabs = worldPrefabs;
         this.levelGuids = levelGuids;
-        this.onClick = onClick;
 
         pauseScreen.menuTitle.text = EvbeDex.Singleton<EvbeDex.Locale>.Instance.GetString("Menu-Pause");
         // The entry point's Close path never hides the screen, so the click does.
@@ -49,9 +43,7 @@ public sealed class PauseScreenHandler {
         pauseScreen.transform.localRotation = PalazzoAux.CalcLevelGuiRotation(arTransforms, inputHandler);
         buttonHandler.ResetButtons();
 
-        var guid = levelGuids[levelContext.levelIndex];
-        var guidIndex = gameDataPersistent.levelGuid.IndexOf(guid);
-        var starCount = guidIndex < 0 ? 0 : gameDataPersistent.levelStarCount[guidIndex];
+        var starCount = gameDataPersistent.GetStarCount(levelGuids[levelContext.levelIndex]);
         if (starCount == 0) {
             for (int i = 0; i < pauseScreen.buttons.Length; i++) {
                 var button = pauseScreen.buttons[i];

@@ -18,7 +18,6 @@ public sealed class PigEmotionalStateHandler
 
     readonly LevelContext levelContext;
     readonly PalazzoTriggers palazzoTriggers;
-    readonly InputHandler inputHandler;
     readonly PalazzoComponentSlingshot slingshot;
     readonly TrajectoryHandler trajectoryHandler;
     /// <summary>
@@ -31,7 +30,6 @@ public sealed class PigEmotionalStateHandler
     {
         this.levelContext = levelContext;
         this.palazzoTriggers = palazzoTriggers;
-        this.inputHandler = inputHandler;
         this.slingshot = slingshot;
         this.trajectoryHandler = trajectoryHandler;
     }

@@ -6,26 +6,16 @@ using UnityEngine;
 /// Shows the privacy policy and reports when the player accepts it.
 /// </summary>
 public sealed class PrivacyMenuHandler {
-    readonly InputHandler inputHandler;
-    readonly PalazzoTriggers palazzoTriggers;
-    readonly TrajectoryHandler trajectoryHandler;
     readonly PrivacyMenu privacyMenu;
     readonly MenuSettings menuSettings;
-    readonly PalazzoGameDataPersistent gameDataPersistent;
-    readonly Action onAcceptPrivacyPolicy;
 
     readonly ButtonHandler<ScoreboardButton> buttonHandler;
 
     PrivacyMenuState state = PrivacyMenuState.Init;
 
     public PrivacyMenuHandler(InputHandler inputHandler, PalazzoTriggers palazzoTriggers, TrajectoryHandler trajectoryHandler, PrivacyMenu privacyMenu, MenuSettings menuSettings, PalazzoGameDataPersistent gameDataPersistent, Action onAcceptPrivacyPolicy) {
-        this.inputHandler = inputHandler;
-        this.palazzoTriggers = palazzoTriggers;
-        this.trajectoryHandler = trajectoryHandler;
         this.privacyMenu = privacyMenu;
         this.menuSettings = menuSettings;
-        this.gameDataPersistent = gameDataPersistent;
-        this.onAcceptPrivacyPolicy = onAcceptPrivacyPolicy;
 
         // The accepted policy is saved at once, so the next start does not ask again.
         buttonHandler = new ButtonHandler<ScoreboardButton>(inputHandler, palazzoTriggers, trajectoryHandler, privacyMenu.buttons, (i) => {

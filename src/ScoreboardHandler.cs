@@ -21,6 +21,10 @@ public sealed class ScoreboardHandler {
 
     readonly ButtonHandler<ScoreboardButton> buttonHandler;
     readonly ScoreboardBreakdownComponent[] breakdowns;
+    /// <summary>
+    /// The shown level's star thresholds, filled at Init so counting does not allocate.
+    /// </summary>
+    readonly int[] thresholds = new int[3];
 
     ScoreboardState state = ScoreboardState.Init;
     int item, countedBefore, starsLit;
@@ -84,7 +88,11 @@ public sealed class ScoreboardHandler {
                     breakdowns[i].scoreText.text = "";
                 }
                 scoreboard.totalScoreText.text = "0";
-                palazzoTriggers.OnScoreboardWin(scoreboard, scoreboardContext.levelSettings);
+                var settings = scoreboardContext.levelSettings;
+                thresholds[0] = settings.scoreStar1;
+                thresholds[1] = settings.scoreStar2;
+                thresholds[2] = settings.scoreStar3;
+                palazzoTriggers.OnScoreboardWin(scoreboard, settings);
                 item = countedBefore = starsLit = 0;
                 counting = false;
                 timer = scoreboardSettings.startDelay;
@@ -150,8 +158,6 @@ public sealed class ScoreboardHandler {
         breakdowns[item].scoreText.text = count.ToString();
         var total = countedBefore + count;
         scoreboard.totalScoreText.text = total.ToString();
-        var settings = scoreboardContext.levelSettings;
-        var thresholds = new[] { settings.scoreStar1, settings.scoreStar2, settings.scoreStar3 };
         while (starsLit < scoreboard.stars.Length && total >= thresholds[starsLit]) {
             palazzoTriggers.OnScoreboardStar(scoreboard, scoreboard.stars[starsLit++]);
         }

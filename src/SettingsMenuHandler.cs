@@ -10,8 +10,6 @@ public sealed class SettingsMenuHandler {
     readonly ARTransforms arTransforms;
     readonly SettingsMenu settingsMenu;
     readonly InputHandler inputHandler;
-    readonly PalazzoTriggers palazzoTriggers;
-    readonly TrajectoryHandler trajectoryHandler;
     readonly AudioMixerGroup musicAudioGroup;
     readonly AudioMixerGroup soundAudioGroup;
     readonly PalazzoGameDataPersistent gameDataPersistent;
@@ -31,8 +29,6 @@ public sealed class SettingsMenuHandler {
         this.arTransforms = arTransforms;
         this.settingsMenu = settingsMenu;
         this.inputHandler = inputHandler;
-        this.palazzoTriggers = palazzoTriggers;
-        this.trajectoryHandler = trajectoryHandler;
         this.musicAudioGroup = musicAudioGroup;
         this.soundAudioGroup = soundAudioGroup;
         this.gameDataPersistent = gameDataPersistent;
@@ -67,9 +63,11 @@ public sealed class SettingsMenuHandler {
                 break;
 
             default:
+                // Cancel changes nothing, so there is nothing to save or apply.
                 settingsMenu.gameObject.SetActive(false);
                 state = State.Init;
-                break;
+                onClick(buttonType);
+                return;
         }
 
         PalazzoLoadSave.TrySave(gameDataPersistent);
@@ -98,22 +96,7 @@ public sealed class SettingsMenuHandler {
     /// of the head.
     /// </summary>
     void PositionGui() {
-        if (worldContext.activeWorldScene == "AdditiveVRStart") {
-            if (!startPosition.HasValue || !startRotation.HasValue) {
-                var startArgs = EvbeDex.SingleInstanceBehavior<PalazzoPlatformVR>.Instance.startPosition;
-                startRotation = Vector3.Angle(startArgs.forward, settingsMenu.transform.TransformVector(menuSettings.startMenuPosition));
-                startPosition = settingsMenu.transform.parent.TransformPoint(menuSettings.startMenuPosition);
-            }
-
-            var goalRot = Quaternion.Euler(0, -startRotation.Value, 0);
-            settingsMenu.transform.position = goalRot * startPosition.Value;
-            settingsMenu.transform.forward = PalazzoAux.x0z(EvbeDex.SingleInstanceBehavior<PalazzoPlatformVR>.Instance.startPosition.position - settingsMenu.transform.position);
-        }
-        else {
-            settingsMenu.transform.localPosition = PalazzoAux.CalcLevelGuiPosition(arTransforms, inputHandler, menuSettings);
-            settingsMenu.transform.localRotation = PalazzoAux.CalcLevelGuiRotation(arTransforms, inputHandler);
-        }
-
+        PalazzoAux.PositionMenuGui(settingsMenu.transform, arTransforms, inputHandler, menuSettings, worldContext, ref startPosition, ref startRotation);
         buttonHandler.ResetButtons();
     }
 

@@ -13,7 +13,6 @@ public sealed class SlingshotAimHandler
     readonly LevelContext levelContext;
     readonly PalazzoTriggers palazzoTriggers;
     readonly TrajectoryHandler trajectoryHandler;
-    readonly TensionHand tensionHand;
 
     PalazzoComponentBird bird;
     Vector3 anchor;
@@ -30,7 +29,6 @@ public sealed class SlingshotAimHandler
         this.levelContext = levelContext;
         this.palazzoTriggers = palazzoTriggers;
         this.trajectoryHandler = trajectoryHandler;
-        this.tensionHand = tensionHand;
     }
 
 

@@ -10,7 +10,6 @@ public sealed class SlingshotLoader
 
     readonly LevelContext levelContext;
     readonly PalazzoTriggers palazzoTriggers;
-    readonly PalazzoComponentSlingshot slingshot;
     readonly InputHandler inputHandler;
 
     PalazzoComponentBird jumpingBird;
@@ -22,7 +21,6 @@ public sealed class SlingshotLoader
     {
         this.levelContext = levelContext;
         this.palazzoTriggers = palazzoTriggers;
-        this.slingshot = slingshot;
         this.inputHandler = inputHandler;
     }
 

@@ -10,11 +10,7 @@ using static PalazzoDebug;
 /// </summary>
 public sealed class StartScreenHandler {
     readonly StartScreen startScreen;
-    readonly InputHandler inputHandler;
-    readonly PalazzoTriggers palazzoTriggers;
-    readonly TrajectoryHandler trajectoryHandler;
     readonly MenuSettings menuSettings;
-    readonly Action<int> onClickPlay;
 
     readonly ButtonHandler<ScoreboardButton> buttonHandler;
 
@@ -22,11 +18,7 @@ public sealed class StartScreenHandler {
 
     public StartScreenHandler(StartScreen startScreen, InputHandler inputHandler, PalazzoTriggers palazzoTriggers, TrajectoryHandler trajectoryHandler, MenuSettings menuSettings, Action<int> onClickPlay) {
         this.startScreen = startScreen;
-        this.inputHandler = inputHandler;
-        this.palazzoTriggers = palazzoTriggers;
-        this.trajectoryHandler = trajectoryHandler;
         this.menuSettings = menuSettings;
-        this.onClickPlay = onClickPlay;
 
         // None of the states that follow a click hides the screen, so the click does.
         buttonHandler = new ButtonHandler<ScoreboardButton>(inputHandler, palazzoTriggers, trajectoryHandler, startScreen.buttons, (i) => {

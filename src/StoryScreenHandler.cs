@@ -11,8 +11,6 @@ public sealed class StoryScreenHandler {
 
     readonly LevelContext levelContext;
     readonly InputHandler inputHandler;
-    readonly PalazzoTriggers palazzoTriggers;
-    readonly TrajectoryHandler trajectoryHandler;
     readonly StoryScreen storyScreen;
     readonly Sprite[] characterPortraitsLookup;
     readonly PalazzoComponentLevel[] levelPrefabs;
@@ -31,8 +29,6 @@ public sealed class StoryScreenHandler {
     public StoryScreenHandler(LevelContext levelContext, InputHandler inputHandler, PalazzoTriggers palazzoTriggers, TrajectoryHandler trajectoryHandler, StoryScreen storyScreen, Sprite[] characterPortraitsLookup, PalazzoComponentLevel[] levelPrefabs, Action onEndPreLevelStory, Action onEndPostLevelStory) {
         this.levelContext = levelContext;
         this.inputHandler = inputHandler;
-        this.palazzoTriggers = palazzoTriggers;
-        this.trajectoryHandler = trajectoryHandler;
         this.storyScreen = storyScreen;
         this.characterPortraitsLookup = characterPortraitsLookup;
         this.levelPrefabs = levelPrefabs;

@@ -15,7 +15,6 @@ public sealed class TeleportAimHandler
     readonly InputHandler inputHandler;
     readonly LevelContext levelContext;
     readonly TrajectoryHandler trajectoryHandler;
-    readonly TensionHand tensionHand;
     readonly Action<bool> onTeleportHovering;
 
     TeleportationComponent hovered;
@@ -28,7 +27,6 @@ public sealed class TeleportAimHandler
         this.inputHandler = inputHandler;
         this.levelContext = levelContext;
         this.trajectoryHandler = trajectoryHandler;
-        this.tensionHand = tensionHand;
         this.onTeleportHovering = onTeleportHovering;
     }
 

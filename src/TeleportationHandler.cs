@@ -17,7 +17,6 @@ public sealed class TeleportationHandler
     readonly ARTransforms arTransforms;
     readonly InputHandler inputHandler;
     readonly PalazzoTriggers palazzoTriggers;
-    readonly WorldContext worldContext;
     readonly LevelContext levelContext;
     readonly FadeHandler fadeHandler;
     readonly Action onTeleport;
@@ -33,7 +32,6 @@ public sealed class TeleportationHandler
         this.arTransforms = arTransforms;
         this.inputHandler = inputHandler;
         this.palazzoTriggers = palazzoTriggers;
-        this.worldContext = worldContext;
         this.levelContext = levelContext;
         this.fadeHandler = fadeHandler;
         this.onTeleport = onTeleport;
@@ -54,6 +52,16 @@ public sealed class TeleportationHandler
 
 
     /// <summary>
+    /// Brings back the visuals HidePoint took away; the hover highlight stays as it is.
+    /// </summary>
+    static void ShowPoint(TeleportationComponent point)
+    {
+        point.hidden = false;
+        point.visualRoot.SetActive(true);
+    }
+
+
+    /// <summary>
     /// Reveals every point except the one the player stands on. Calling it again changes nothing.
     /// </summary>
     public void Show()
@@ -64,8 +72,7 @@ public sealed class TeleportationHandler
             var point = points[i];
             if (point.state != TeleportationPointState.Current)
             {
-                point.hidden = false;
-                point.visualRoot.SetActive(true);
+                ShowPoint(point);
             }
         }
     }
@@ -84,6 +91,7 @@ public sealed class TeleportationHandler
     public void Tick()
     {
         var points = levelContext.teleportationPoints;
+        var birds = levelContext.birds;
         for (int i = 0, ni = points.Count; i < ni; i++)
         {
             var point = points[i];
@@ -103,11 +111,15 @@ public sealed class TeleportationHandler
                 }
             }
 
-            var birds = levelContext.birds;
+            if (point.hidden)
+            {
+                continue;
+            }
+
             for (int j = 0, nj = birds.Count; j < nj; j++)
             {
                 var bird = birds[j];
-                if (bird.flightState == BirdFlightState.InFlight && !point.hidden && Vector3.SqrMagnitude(bird.transform.position - point.transform.position) < BIRD_HIT_POINT_MAX_SQR_DISTANCE && birdsThatHitAPoint.Add(bird))
+                if (bird.flightState == BirdFlightState.InFlight && Vector3.SqrMagnitude(bird.transform.position - point.transform.position) < BIRD_HIT_POINT_MAX_SQR_DISTANCE && birdsThatHitAPoint.Add(bird))
                 {
                     palazzoTriggers.OnBirdHitTeleportationPoint(bird);
                 }
@@ -150,8 +162,7 @@ public sealed class TeleportationHandler
             if (points[i].state == TeleportationPointState.Current)
             {
                 points[i].state = TeleportationPointState.Idle;
-                points[i].hidden = false;
-                points[i].visualRoot.SetActive(true);
+                ShowPoint(points[i]);
             }
         }
         point.state = TeleportationPointState.Current;

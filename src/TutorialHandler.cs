@@ -7,11 +7,9 @@ public sealed class TutorialHandler
 {
     readonly TutorialComponent tutorialComponent;
     readonly Transform tutorialPlacement;
-    readonly InputHandler inputHandler;
     readonly LevelContext levelContext;
     readonly PalazzoTriggers palazzoTriggers;
     readonly PalazzoComponentSlingshot slingshot;
-    readonly SlingshotSettings slingshotSettings;
     readonly TutorialSettings tutorialSettings;
 
     bool hasTutorial;
@@ -23,11 +21,9 @@ public sealed class TutorialHandler
     {
         this.tutorialComponent = tutorialComponent;
         this.tutorialPlacement = tutorialPlacement;
-        this.inputHandler = inputHandler;
         this.levelContext = levelContext;
         this.palazzoTriggers = palazzoTriggers;
         this.slingshot = slingshot;
-        this.slingshotSettings = slingshotSettings;
         this.tutorialSettings = tutorialSettings;
     }
 

@@ -11,14 +11,12 @@ public sealed class WorldSelectHandler {
     readonly WorldSelect worldSelect;
     readonly InputHandler inputHandler;
     readonly PalazzoTriggers palazzoTriggers;
-    readonly TrajectoryHandler trajectoryHandler;
     readonly PalazzoWorld[] worldPrefabs;
     readonly PalazzoGameDataPersistent gameDataPersistent;
     readonly WorldContext worldContext;
     readonly MenuSettings menuSettings;
     readonly List<string> levelSelectGuids;
     readonly Action<int> onClickWorldSelect;
-    readonly Action onClickSettings;
 
     readonly ButtonHandler<ScoreboardButton> buttonHandler;
     readonly ButtonHandler<WorldButton> worldButtonHandler;
@@ -39,14 +37,12 @@ public sealed class WorldSelectHandler {
         this.worldSelect = worldSelect;
         this.inputHandler = inputHandler;
         this.palazzoTriggers = palazzoTriggers;
-        this.trajectoryHandler = trajectoryHandler;
         this.worldPrefabs = worldPrefabs;
         this.gameDataPersistent = gameDataPersistent;
         this.worldContext = worldContext;
         this.menuSettings = menuSettings;
         this.levelSelectGuids = levelSelectGuids;
         this.onClickWorldSelect = onClickWorldSelect;
-        this.onClickSettings = onClickSettings;
         buttonHandler = new ButtonHandler<ScoreboardButton>(inputHandler, palazzoTriggers, trajectoryHandler, worldSelect.buttons, (i) => {
             Reset();
             onClickSettings();
@@ -94,8 +90,7 @@ public sealed class WorldSelectHandler {
             var starCount = 0;
             var levels = worldPrefabs[i].levels;
             for (int j = 0; j < levels.Length; ++j, ++levelIndex) {
-                var guidIndex = gameDataPersistent.levelGuid.IndexOf(levelSelectGuids[levelIndex]);
-                starCount += guidIndex < 0 ? 0 : gameDataPersistent.levelStarCount[guidIndex];
+                starCount += gameDataPersistent.GetStarCount(levelSelectGuids[levelIndex]);
             }
 
             var button = worldSelect.worldButtons[i];
@@ -115,22 +110,7 @@ public sealed class WorldSelectHandler {
     /// of the head.
     /// </summary>
     void PositionGui() {
-        if (worldContext.activeWorldScene == "AdditiveVRStart") {
-            if (!startPosition.HasValue || !startRotation.HasValue) {
-                var startArgs = EvbeDex.SingleInstanceBehavior<PalazzoPlatformVR>.Instance.startPosition;
-                startRotation = Vector3.Angle(startArgs.forward, worldSelect.transform.TransformVector(menuSettings.startMenuPosition));
-                startPosition = worldSelect.transform.parent.TransformPoint(menuSettings.startMenuPosition);
-            }
-
-            var goalRot = Quaternion.Euler(0, -startRotation.Value, 0);
-            worldSelect.transform.position = goalRot * startPosition.Value;
-            worldSelect.transform.forward = PalazzoAux.x0z(EvbeDex.SingleInstanceBehavior<PalazzoPlatformVR>.Instance.startPosition.position - worldSelect.transform.position);
-        }
-        else {
-            worldSelect.transform.localPosition = PalazzoAux.CalcLevelGuiPosition(arTransforms, inputHandler, menuSettings);
-            worldSelect.transform.localRotation = PalazzoAux.CalcLevelGuiRotation(arTransforms, inputHandler);
-        }
-
+        PalazzoAux.PositionMenuGui(worldSelect.transform, arTransforms, inputHandler, menuSettings, worldContext, ref startPosition, ref startRotation);
         buttonHandler.ResetButtons();
         worldButtonHandler.ResetButtons();
     }
