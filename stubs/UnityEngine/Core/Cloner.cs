@@ -9,10 +9,10 @@ namespace UnityEngine
 {
     internal static class Cloner
     {
-        private const BindingFlags Flags = BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+        internal const BindingFlags Flags = BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
         private const int MaxDepth = 10;
 
-        public static Object Clone(Object original, Transform parent, bool worldPositionStays, Vector3? position, Quaternion? rotation)
+        public static Object Clone(Object original, Transform parent)
         {
             if (Object.IsNull(original))
             {
@@ -49,12 +49,7 @@ namespace UnityEngine
                 {
                     rt.SetParent(parent, false);
                 }
-                if (position.HasValue)
-                {
-                    rt.position = position.Value;
-                    rt.rotation = rotation.Value;
-                }
-                else if (parent == null || worldPositionStays)
+                else
                 {
                     rt.position = st.position;
                     rt.rotation = st.rotation;
@@ -74,7 +69,6 @@ namespace UnityEngine
             g.activeSelfField = source.activeSelfField;
             g.layer = source.layer;
             g.tag = source.tag;
-            g.isStatic = source.isStatic;
             map[source] = g;
             Transform t = g.transform;
             Transform s = source.transform;
@@ -106,7 +100,7 @@ namespace UnityEngine
             return g;
         }
 
-        private static bool IsEngineType(Type t)
+        internal static bool IsEngineType(Type t)
         {
             return t.Assembly == typeof(Object).Assembly;
         }
@@ -145,7 +139,7 @@ namespace UnityEngine
             }
         }
 
-        private static object Create(Type t)
+        internal static object Create(Type t)
         {
             try
             {

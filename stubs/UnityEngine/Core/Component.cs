@@ -72,6 +72,13 @@ namespace UnityEngine
         [NonSerialized] internal bool awoken;
         [NonSerialized] internal bool started;
         [NonSerialized] internal bool onEnableCalled;
+        [NonSerialized] private Lifecycle lifecycleField;
+
+        // This script type's lifecycle methods, looked up once per instance.
+        internal Lifecycle lifecycle
+        {
+            get { return lifecycleField ?? (lifecycleField = Lifecycle.For(GetType())); }
+        }
 
         public bool enabled
         {

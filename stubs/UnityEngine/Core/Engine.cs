@@ -16,8 +16,6 @@ namespace UnityEngine
         private static readonly List<KeyValuePair<Object, double>> pendingDestroy = new List<KeyValuePair<Object, double>>();
         private static int wakeSuspended;
         private static double fixedAccumulator;
-        private static Type cameraType;
-        private static bool cameraTypeLooked;
 
         // Raised by Reset() after the core state is cleared; other stand-in areas clear their statics here.
         public static event Action Resetting;
@@ -42,7 +40,7 @@ namespace UnityEngine
             {
                 if (!b.destroyed && b.awoken && b.go.activeInHierarchy)
                 {
-                    Lifecycle lc = Lifecycle.For(b.GetType());
+                    Lifecycle lc = b.lifecycle;
                     if (lc.OnApplicationFocus != null)
                     {
                         Invoke(b, lc.OnApplicationFocus, new object[] { focus });
@@ -112,7 +110,6 @@ namespace UnityEngine
             InputTracking.ResetState();
             XRDevice.ResetState();
             Application.ResetState();
-            Resources.root = null;
             Action handler = Resetting;
             if (handler != null)
             {
@@ -132,6 +129,14 @@ namespace UnityEngine
             {
                 Debug.LogException(e.InnerException ?? e);
                 return null;
+            }
+        }
+
+        private static void Call(Behaviour b, MethodInfo m)
+        {
+            if (m != null)
+            {
+                Invoke(b, m, null);
             }
         }
 
@@ -191,11 +196,7 @@ namespace UnityEngine
             {
                 b.awoken = true;
                 pendingStart.Add(b);
-                Lifecycle lc = Lifecycle.For(b.GetType());
-                if (lc.Awake != null)
-                {
-                    Invoke(b, lc.Awake, null);
-                }
+                Call(b, b.lifecycle.Awake);
             }
             if (!b.destroyed && b.enabled && !b.onEnableCalled && b.go.activeInHierarchy)
             {
@@ -241,11 +242,7 @@ namespace UnityEngine
                 return;
             }
             b.onEnableCalled = true;
-            Lifecycle lc = Lifecycle.For(b.GetType());
-            if (lc.OnEnable != null)
-            {
-                Invoke(b, lc.OnEnable, null);
-            }
+            Call(b, b.lifecycle.OnEnable);
         }
 
         internal static void CallDisable(Behaviour b)
@@ -255,11 +252,7 @@ namespace UnityEngine
                 return;
             }
             b.onEnableCalled = false;
-            Lifecycle lc = Lifecycle.For(b.GetType());
-            if (lc.OnDisable != null)
-            {
-                Invoke(b, lc.OnDisable, null);
-            }
+            Call(b, b.lifecycle.OnDisable);
         }
 
         private static bool Runnable(Behaviour b)
@@ -267,31 +260,30 @@ namespace UnityEngine
             return !b.destroyed && b.awoken && b.enabled && b.go != null && b.go.activeInHierarchy;
         }
 
+        // Starts the runnable scripts waiting for Start, then drops the started and destroyed ones from the list
+        // (a script is added once, when it wakes, and never starts twice).
         private static void RunStarts()
         {
             foreach (Behaviour b in pendingStart.ToArray())
             {
-                if (b.destroyed)
-                {
-                    pendingStart.Remove(b);
-                }
-                else if (Runnable(b) && !b.started)
+                if (Runnable(b) && !b.started)
                 {
                     StartNow(b);
                 }
             }
+            pendingStart.RemoveAll(b => b.started || b.destroyed);
         }
 
+        // Callers take b off pendingStart.
         private static void StartNow(Behaviour b)
         {
             b.started = true;
-            pendingStart.Remove(b);
-            Lifecycle lc = Lifecycle.For(b.GetType());
-            if (lc.Start == null)
+            MethodInfo start = b.lifecycle.Start;
+            if (start == null)
             {
                 return;
             }
-            object result = Invoke(b, lc.Start, null);
+            object result = Invoke(b, start, null);
             IEnumerator routine = result as IEnumerator;
             MonoBehaviour mb = b as MonoBehaviour;
             if (routine != null && mb != null && Runnable(b))
@@ -308,13 +300,14 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                MethodInfo m = pick(Lifecycle.For(b.GetType()));
+                MethodInfo m = pick(b.lifecycle);
                 if (m == null)
                 {
                     continue;
                 }
                 if (!b.started)
                 {
+                    pendingStart.Remove(b);
                     StartNow(b);
                     if (!Runnable(b))
                     {
@@ -328,30 +321,21 @@ namespace UnityEngine
         // OnPostRender runs on scripts whose object carries an enabled Camera.
         private static void PostRender()
         {
-            if (!cameraTypeLooked)
-            {
-                cameraType = typeof(Engine).Assembly.GetType("UnityEngine.Camera");
-                cameraTypeLooked = true;
-            }
-            if (cameraType == null)
-            {
-                return;
-            }
             foreach (Behaviour b in behaviours.ToArray())
             {
                 if (!Runnable(b))
                 {
                     continue;
                 }
-                Lifecycle lc = Lifecycle.For(b.GetType());
-                if (lc.OnPostRender == null)
+                MethodInfo m = b.lifecycle.OnPostRender;
+                if (m == null)
                 {
                     continue;
                 }
-                Behaviour camera = b.go.GetComponent(cameraType) as Behaviour;
+                Camera camera = b.go.GetComponent<Camera>();
                 if (camera != null && camera.enabled)
                 {
-                    Invoke(b, lc.OnPostRender, null);
+                    Invoke(b, m, null);
                 }
             }
         }
@@ -360,7 +344,6 @@ namespace UnityEngine
 
         internal static void ScheduleDestroy(Object obj, float delay)
         {
-            obj.destroyPending = true;
             pendingDestroy.Add(new KeyValuePair<Object, double>(obj, Time.timeD + Math.Max(0f, delay)));
         }
 
@@ -456,11 +439,7 @@ namespace UnityEngine
             {
                 return;
             }
-            Lifecycle lc = Lifecycle.For(b.GetType());
-            if (lc.OnDestroy != null)
-            {
-                Invoke(b, lc.OnDestroy, null);
-            }
+            Call(b, b.lifecycle.OnDestroy);
         }
     }
 }

@@ -72,8 +72,6 @@ namespace UnityEngine
             get { return !destroyed && ActiveSelfChain; }
         }
 
-        public bool isStatic { get; set; }
-
         public void SetActive(bool value)
         {
             if (activeSelfField == value || destroyed)
@@ -252,12 +250,13 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                MethodInfo m = Lifecycle.FindMessage(b.GetType(), method, arg);
+                bool takesArg;
+                MethodInfo m = Lifecycle.FindMessage(b.GetType(), method, arg, out takesArg);
                 if (m == null)
                 {
                     continue;
                 }
-                object[] args = m.GetParameters().Length == 1 ? new object[] { arg } : null;
+                object[] args = takesArg ? new object[] { arg } : null;
                 Engine.Invoke(b, m, args);
             }
         }

@@ -13,16 +13,12 @@ namespace UnityEngine
 
         private static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
         private static readonly HashSet<KeyCode> keysDownPending = new HashSet<KeyCode>();
-        private static readonly HashSet<KeyCode> keysUpPending = new HashSet<KeyCode>();
-        private static HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
-        private static HashSet<KeyCode> keysUp = new HashSet<KeyCode>();
+        private static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
 
         private static readonly HashSet<string> defined = new HashSet<string>(defaultAxes);
         private static readonly HashSet<string> buttons = new HashSet<string>();
         private static readonly HashSet<string> buttonsDownPending = new HashSet<string>();
-        private static readonly HashSet<string> buttonsUpPending = new HashSet<string>();
-        private static HashSet<string> buttonsDown = new HashSet<string>();
-        private static HashSet<string> buttonsUp = new HashSet<string>();
+        private static readonly HashSet<string> buttonsDown = new HashSet<string>();
         private static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 
         // ---- host side ----
@@ -33,9 +29,9 @@ namespace UnityEngine
             {
                 keysDownPending.Add(key);
             }
-            else if (!down && keys.Remove(key))
+            else if (!down)
             {
-                keysUpPending.Add(key);
+                keys.Remove(key);
             }
         }
 
@@ -51,9 +47,9 @@ namespace UnityEngine
             {
                 buttonsDownPending.Add(name);
             }
-            else if (!down && buttons.Remove(name))
+            else if (!down)
             {
-                buttonsUpPending.Add(name);
+                buttons.Remove(name);
             }
         }
 
@@ -65,30 +61,24 @@ namespace UnityEngine
 
         internal static void BeginFrame()
         {
-            keysDown = new HashSet<KeyCode>(keysDownPending);
-            keysUp = new HashSet<KeyCode>(keysUpPending);
+            keysDown.Clear();
+            keysDown.UnionWith(keysDownPending);
             keysDownPending.Clear();
-            keysUpPending.Clear();
-            buttonsDown = new HashSet<string>(buttonsDownPending);
-            buttonsUp = new HashSet<string>(buttonsUpPending);
+            buttonsDown.Clear();
+            buttonsDown.UnionWith(buttonsDownPending);
             buttonsDownPending.Clear();
-            buttonsUpPending.Clear();
         }
 
         internal static void ResetState()
         {
             keys.Clear();
             keysDownPending.Clear();
-            keysUpPending.Clear();
             keysDown.Clear();
-            keysUp.Clear();
             defined.Clear();
             defined.UnionWith(defaultAxes);
             buttons.Clear();
             buttonsDownPending.Clear();
-            buttonsUpPending.Clear();
             buttonsDown.Clear();
-            buttonsUp.Clear();
             axes.Clear();
         }
 

@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 
@@ -12,7 +11,6 @@ namespace UnityEngine
 {
     public static class JsonUtility
     {
-        private const BindingFlags Flags = BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
         private const int MaxDepth = 10;
 
         public static string ToJson(object obj)
@@ -46,7 +44,7 @@ namespace UnityEngine
             {
                 throw new ArgumentException("Cannot deserialize JSON to new instances of type '" + type.Name + "'.");
             }
-            object target = Create(type);
+            object target = Cloner.Create(type);
             ReadObject(Parse(json), target, 0);
             return target;
         }
@@ -72,18 +70,13 @@ namespace UnityEngine
 
         // ---- which fields ----
 
-        private static bool IsEngineType(Type t)
-        {
-            return t.Assembly == typeof(Object).Assembly;
-        }
-
         private static List<FieldInfo> Fields(Type type)
         {
             List<FieldInfo> fields = new List<FieldInfo>();
             List<Type> chain = new List<Type>();
             for (Type t = type; t != null && t != typeof(object) && t != typeof(ValueType); t = t.BaseType)
             {
-                if (IsEngineType(t) && typeof(Object).IsAssignableFrom(t))
+                if (Cloner.IsEngineType(t) && typeof(Object).IsAssignableFrom(t))
                 {
                     break;
                 }
@@ -91,8 +84,8 @@ namespace UnityEngine
             }
             foreach (Type t in chain)
             {
-                bool engine = IsEngineType(t);
-                foreach (FieldInfo f in t.GetFields(Flags))
+                bool engine = Cloner.IsEngineType(t);
+                foreach (FieldInfo f in t.GetFields(Cloner.Flags))
                 {
                     if (f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsInitOnly || f.IsLiteral)
                     {
@@ -129,7 +122,7 @@ namespace UnityEngine
             {
                 return false;
             }
-            if (t.IsValueType && IsEngineType(t))
+            if (t.IsValueType && Cloner.IsEngineType(t))
             {
                 return true;
             }
@@ -144,18 +137,6 @@ namespace UnityEngine
                 return ElementType(element) == null && IsSupported(element);
             }
             return t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || IsComposite(t);
-        }
-
-        private static object Create(Type t)
-        {
-            try
-            {
-                return Activator.CreateInstance(t, true);
-            }
-            catch (MissingMethodException)
-            {
-                return RuntimeHelpers.GetUninitializedObject(t);
-            }
         }
 
         // ---- writing ----
@@ -228,7 +209,7 @@ namespace UnityEngine
             {
                 return new JsonObject();
             }
-            return WriteObject(value ?? Create(type), depth);
+            return WriteObject(value ?? Cloner.Create(type), depth);
         }
 
         // ---- reading ----
@@ -351,7 +332,7 @@ namespace UnityEngine
                 {
                     return existing;
                 }
-                object target = existing ?? Create(type);
+                object target = existing ?? Cloner.Create(type);
                 ReadObject(obj, target, depth);
                 return target;
             }

@@ -7,12 +7,12 @@ namespace UnityEngine
 {
     internal sealed class Lifecycle
     {
-        private const BindingFlags Flags = BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
         private static readonly Dictionary<Type, Lifecycle> cache = new Dictionary<Type, Lifecycle>();
-        private static readonly Dictionary<string, MethodInfo> messages = new Dictionary<string, MethodInfo>();
+        // By (script type, method name, argument type or null): the method found and whether it takes the argument.
+        private static readonly Dictionary<(Type, string, Type), (MethodInfo method, bool takesArg)> messages = new Dictionary<(Type, string, Type), (MethodInfo, bool)>();
 
         public MethodInfo Awake, OnEnable, Start, Update, FixedUpdate, LateUpdate, OnPostRender;
-        public MethodInfo OnApplicationFocus, OnApplicationPause, OnApplicationQuit, OnDestroy, OnDisable;
+        public MethodInfo OnApplicationFocus, OnDestroy, OnDisable;
 
         public static Lifecycle For(Type type)
         {
@@ -28,8 +28,6 @@ namespace UnityEngine
                 lc.LateUpdate = Find(type, "LateUpdate", Type.EmptyTypes);
                 lc.OnPostRender = Find(type, "OnPostRender", Type.EmptyTypes);
                 lc.OnApplicationFocus = Find(type, "OnApplicationFocus", new[] { typeof(bool) });
-                lc.OnApplicationPause = Find(type, "OnApplicationPause", new[] { typeof(bool) });
-                lc.OnApplicationQuit = Find(type, "OnApplicationQuit", Type.EmptyTypes);
                 lc.OnDestroy = Find(type, "OnDestroy", Type.EmptyTypes);
                 lc.OnDisable = Find(type, "OnDisable", Type.EmptyTypes);
                 cache[type] = lc;
@@ -42,7 +40,7 @@ namespace UnityEngine
         {
             for (Type t = type; t != null && t != typeof(Behaviour) && t != typeof(object); t = t.BaseType)
             {
-                MethodInfo m = t.GetMethod(name, Flags, null, parameters, null);
+                MethodInfo m = t.GetMethod(name, Cloner.Flags, null, parameters, null);
                 if (m != null && !m.IsAbstract && !m.ContainsGenericParameters)
                 {
                     return m;
@@ -51,19 +49,22 @@ namespace UnityEngine
             return null;
         }
 
-        // A method named `name` taking one parameter that accepts arg (or none when arg is null, or as a fallback).
-        public static MethodInfo FindMessage(Type type, string name, object arg)
+        // A method named `name` taking one parameter that accepts arg (or none when arg is null, or as a fallback);
+        // takesArg tells whether it is the one-parameter kind.
+        public static MethodInfo FindMessage(Type type, string name, object arg, out bool takesArg)
         {
-            string key = type.AssemblyQualifiedName + "|" + name + "|" + (arg == null ? "" : arg.GetType().FullName);
-            MethodInfo found;
-            if (messages.TryGetValue(key, out found))
+            (Type, string, Type) key = (type, name, arg == null ? null : arg.GetType());
+            (MethodInfo method, bool takesArg) entry;
+            if (messages.TryGetValue(key, out entry))
             {
-                return found;
+                takesArg = entry.takesArg;
+                return entry.method;
             }
+            MethodInfo found = null;
             MethodInfo none = null;
             for (Type t = type; t != null && t != typeof(Behaviour) && found == null; t = t.BaseType)
             {
-                foreach (MethodInfo m in t.GetMethods(Flags))
+                foreach (MethodInfo m in t.GetMethods(Cloner.Flags))
                 {
                     if (m.Name != name || m.ContainsGenericParameters)
                     {
@@ -82,7 +83,8 @@ namespace UnityEngine
                 }
             }
             found = found ?? none;
-            messages[key] = found;
+            takesArg = found != null && found.GetParameters().Length == 1;
+            messages[key] = (found, takesArg);
             return found;
         }
     }

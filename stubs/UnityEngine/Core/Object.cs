@@ -13,7 +13,6 @@ namespace UnityEngine
 
         [NonSerialized] internal int instanceId;
         [NonSerialized] internal bool destroyed;
-        [NonSerialized] internal bool destroyPending;
         [NonSerialized] private string objectName;
 
         public Object()
@@ -211,12 +210,12 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object
         {
-            return (T)Cloner.Clone(original, null, false, null, null);
+            return (T)Cloner.Clone(original, null);
         }
 
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
-            return (T)Cloner.Clone(original, parent, false, null, null);
+            return (T)Cloner.Clone(original, parent);
         }
     }
 }

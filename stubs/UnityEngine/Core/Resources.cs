@@ -32,16 +32,14 @@ namespace UnityEngine
 
     public static class Resources
     {
-        // The folder searched; by default "Resources" beside the program.
-        public static string root { get; set; }
-
+        // Searches the "Resources" folder beside the program.
         public static Object Load(string path, Type systemTypeInstance)
         {
             if (string.IsNullOrEmpty(path) || !systemTypeInstance.IsAssignableFrom(typeof(TextAsset)))
             {
                 return null;
             }
-            string baseDir = root ?? Path.Combine(AppContext.BaseDirectory, "Resources");
+            string baseDir = Path.Combine(AppContext.BaseDirectory, "Resources");
             string full = Path.Combine(baseDir, path.Replace('\\', '/'));
             string dir = Path.GetDirectoryName(full);
             string file = Path.GetFileName(full);

@@ -12,16 +12,12 @@ namespace UnityEngine.SceneManagement
 
     internal sealed class SceneData
     {
-        private static int nextHandle;
-
         public readonly string name;
-        public readonly int handle;
         public bool loaded;
 
         public SceneData(string name)
         {
             this.name = name;
-            handle = ++nextHandle;
         }
     }
 
@@ -51,7 +47,6 @@ namespace UnityEngine.SceneManagement
         }
 
         private static readonly Dictionary<string, Action> builders = new Dictionary<string, Action>();
-        private static readonly List<string> buildOrder = new List<string>();
         private static readonly List<SceneData> loaded = new List<SceneData>();
         private static readonly List<PendingOperation> pending = new List<PendingOperation>();
         private static SceneData active;
@@ -70,7 +65,6 @@ namespace UnityEngine.SceneManagement
         internal static void ResetState()
         {
             builders.Clear();
-            buildOrder.Clear();
             loaded.Clear();
             pending.Clear();
             building = null;
@@ -83,10 +77,6 @@ namespace UnityEngine.SceneManagement
 
         internal static void Register(string name, Action build)
         {
-            if (!builders.ContainsKey(name))
-            {
-                buildOrder.Add(name);
-            }
             builders[name] = build;
         }
 

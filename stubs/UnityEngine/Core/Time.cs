@@ -42,8 +42,6 @@ namespace UnityEngine
 
         public static int frameCount { get; internal set; }
 
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
-
         public static float timeScale
         {
             get { return scale; }
@@ -77,7 +75,6 @@ namespace UnityEngine
             inFixed = false;
             scale = 1f;
             fixedStep = 0.02f;
-            maximumDeltaTime = 0.3333333f;
             frameCount = 0;
         }
     }

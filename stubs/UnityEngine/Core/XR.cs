@@ -47,12 +47,9 @@ namespace UnityEngine.XR
         // Host side: set the headset model name (e.g. containing "Rift" for Oculus).
         public static string model { get; set; } = "";
 
-        public static bool isPresent { get; set; } = true;
-
         internal static void ResetState()
         {
             model = "";
-            isPresent = true;
         }
     }
 }

@@ -12,6 +12,7 @@ namespace UnityEngine
         private class Reaction
         {
             public string trigger;
+            public int triggerHash;
             public float afterSeconds;
             public string boolName;
             public string animationEvent;
@@ -25,7 +26,6 @@ namespace UnityEngine
 
         private static readonly Dictionary<int, string> names = new Dictionary<int, string>();
 
-        private float m_Speed = 1f;
         private List<Reaction> reactions = new List<Reaction>();
 
         [NonSerialized] private Dictionary<int, bool> bools = new Dictionary<int, bool>();
@@ -74,23 +74,27 @@ namespace UnityEngine
         // Scene data: when `trigger` fires, `boolName` becomes true after `afterSeconds` of scaled animator time.
         public void WhenTriggered(string trigger, string boolName, float afterSeconds)
         {
-            reactions.Add(new Reaction { trigger = trigger, boolName = boolName, afterSeconds = afterSeconds });
+            reactions.Add(new Reaction { trigger = trigger, triggerHash = StableHash.Of(trigger), boolName = boolName, afterSeconds = afterSeconds });
         }
 
         // Scene data: when `trigger` fires, the animation event `animationEvent` (a public no-argument method on this
         // object's scripts) is raised after `afterSeconds` of scaled animator time.
         public void WhenTriggered(string trigger, float afterSeconds, string animationEvent)
         {
-            reactions.Add(new Reaction { trigger = trigger, afterSeconds = afterSeconds, animationEvent = animationEvent });
+            reactions.Add(new Reaction { trigger = trigger, triggerHash = StableHash.Of(trigger), afterSeconds = afterSeconds, animationEvent = animationEvent });
         }
 
         private void Update()
         {
+            if (triggers.Count == 0 && pending.Count == 0)
+            {
+                return;
+            }
             foreach (int id in triggers)
             {
                 foreach (Reaction reaction in reactions)
                 {
-                    if (StableHash.Of(reaction.trigger) == id)
+                    if (reaction.triggerHash == id)
                     {
                         pending.Add(new Pending { reaction = reaction, remaining = reaction.afterSeconds });
                     }
@@ -98,15 +102,23 @@ namespace UnityEngine
             }
             triggers.Clear();
 
-            float dt = Time.deltaTime * m_Speed;
-            List<Pending> due = new List<Pending>();
+            float dt = Time.deltaTime;
+            List<Pending> due = null;
             foreach (Pending p in pending)
             {
                 p.remaining -= dt;
                 if (p.remaining <= 0f)
                 {
+                    if (due == null)
+                    {
+                        due = new List<Pending>();
+                    }
                     due.Add(p);
                 }
+            }
+            if (due == null)
+            {
+                return;
             }
             foreach (Pending p in due)
             {

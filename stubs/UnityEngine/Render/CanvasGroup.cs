@@ -1,4 +1,4 @@
-// Stand-in for the engine's CanvasGroup (UnityEngine): group alpha and interaction flags as plain values.
+// Stand-in for the engine's CanvasGroup (UnityEngine): group alpha as a plain value.
 namespace UnityEngine
 {
     public sealed class CanvasGroup : Behaviour

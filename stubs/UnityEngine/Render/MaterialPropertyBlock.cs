@@ -7,18 +7,5 @@ namespace UnityEngine
     {
         private readonly Dictionary<int, float> floats = new Dictionary<int, float>();
         public void SetFloat(int nameID, float value) { floats[nameID] = value; }
-
-        internal void CopyFrom(MaterialPropertyBlock source)
-        {
-            if (source == this)
-            {
-                return;
-            }
-            floats.Clear();
-            foreach (KeyValuePair<int, float> entry in source.floats)
-            {
-                floats[entry.Key] = entry.Value;
-            }
-        }
     }
 }

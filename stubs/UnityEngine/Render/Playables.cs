@@ -1,4 +1,4 @@
-// Stand-in for the engine's PlayableDirector (UnityEngine.Playables): a timeline clock that runs in unscaled time while playing.
+// Stand-in for the engine's PlayableDirector (UnityEngine.Playables): a play state only; no timeline is evaluated.
 namespace UnityEngine.Playables
 {
     public enum PlayState
@@ -10,7 +10,6 @@ namespace UnityEngine.Playables
     public class PlayableDirector : Behaviour
     {
         private PlayState m_State = PlayState.Paused;
-        private double m_Time;
 
         public PlayState state { get { return m_State; } }
 
@@ -24,19 +23,10 @@ namespace UnityEngine.Playables
             m_State = PlayState.Paused;
         }
 
-        // Stopping rewinds the timeline.
+        // With no timeline to rewind, stopping is pausing.
         public void Stop()
         {
             m_State = PlayState.Paused;
-            m_Time = 0d;
-        }
-
-        private void Update()
-        {
-            if (m_State == PlayState.Playing)
-            {
-                m_Time += Time.unscaledDeltaTime;
-            }
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the engine's Renderer (UnityEngine): keeps its materials and property block, draws nothing.
+// Stand-in for the engine's Renderer (UnityEngine): keeps its materials, draws nothing.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Rendering;
@@ -11,7 +11,6 @@ namespace UnityEngine
         private ShadowCastingMode m_ShadowCastingMode = ShadowCastingMode.On;
         // Copies made by .material/.materials for this renderer only; a clone makes its own again.
         [NonSerialized] private List<Material> ownCopies = new List<Material>();
-        [NonSerialized] private MaterialPropertyBlock propertyBlock = new MaterialPropertyBlock();
         public ShadowCastingMode shadowCastingMode { get { return m_ShadowCastingMode; } set { m_ShadowCastingMode = value; } }
 
         public Material sharedMaterial
@@ -51,9 +50,9 @@ namespace UnityEngine
             return m_Materials[index];
         }
 
+        // Nothing is drawn, so the block is not kept.
         public void SetPropertyBlock(MaterialPropertyBlock properties)
         {
-            propertyBlock.CopyFrom(properties);
         }
     }
 }

@@ -39,8 +39,6 @@ namespace UnityEngine
                 return true;
             }
         }
-        public bool isWarmedUp { get; private set; }
-
         // False when the variant is already in the collection.
         public bool Add(ShaderVariant variant)
         {
@@ -49,7 +47,6 @@ namespace UnityEngine
                 return false;
             }
             variants.Add(variant);
-            isWarmedUp = false;
             return true;
         }
 
@@ -61,12 +58,10 @@ namespace UnityEngine
         public void Clear()
         {
             variants.Clear();
-            isWarmedUp = false;
         }
 
         public void WarmUp()
         {
-            isWarmedUp = true;
         }
     }
 }
