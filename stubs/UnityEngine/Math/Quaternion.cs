@@ -202,6 +202,12 @@ namespace UnityEngine
             {
                 b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
             }
+            return Nlerp(a, b, t);
+        }
+
+        // Normalised linear interpolation without clamping or sign flip.
+        private static Quaternion Nlerp(Quaternion a, Quaternion b, float t)
+        {
             float s = 1f - t;
             return Normalize(new Quaternion(a.x * s + b.x * t, a.y * s + b.y * t, a.z * s + b.z * t, a.w * s + b.w * t));
         }
@@ -221,8 +227,7 @@ namespace UnityEngine
             }
             if (dot > 0.9995f)
             {
-                float s = 1f - t;
-                return Normalize(new Quaternion(a.x * s + b.x * t, a.y * s + b.y * t, a.z * s + b.z * t, a.w * s + b.w * t));
+                return Nlerp(a, b, t);
             }
             double theta = Math.Acos(dot);
             double sinTheta = Math.Sin(theta);

@@ -173,7 +173,7 @@ namespace UnityEngine
                 return Normalize(LerpUnclamped(dirA, dirB, t)) * length;
             }
             float angle = (float)Math.Acos(dot);
-            Vector3 axis = dot < -1f + kEpsilon ? OrthoNormal(dirA) : Normalize(Cross(dirA, dirB));
+            Vector3 axis = TurnAxis(dirA, dirB, dot);
             return Quaternion.AngleAxis(angle * t * Mathf.Rad2Deg, axis) * dirA * length;
         }
 
@@ -192,7 +192,7 @@ namespace UnityEngine
                     return MoveTowards(current, target, maxMagnitudeDelta);
                 }
                 float angle = (float)Math.Acos(Mathf.Clamp(dot, -1f, 1f));
-                Vector3 axis = dot < -1f + kEpsilon ? OrthoNormal(currentDir) : Normalize(Cross(currentDir, targetDir));
+                Vector3 axis = TurnAxis(currentDir, targetDir, dot);
                 float turn = Math.Min(maxRadiansDelta, angle);
                 Vector3 dir = Quaternion.AngleAxis(turn * Mathf.Rad2Deg, axis) * currentDir;
                 return dir * ClampedMove(currentMag, targetMag, maxMagnitudeDelta);
@@ -208,6 +208,12 @@ namespace UnityEngine
                 return from + Math.Min(delta, maxDelta);
             }
             return from - Math.Min(-delta, maxDelta);
+        }
+
+        // Unit axis turning unit 'from' towards unit 'to' (dot is their dot product); any perpendicular when opposite.
+        private static Vector3 TurnAxis(Vector3 from, Vector3 to, float dot)
+        {
+            return dot < -1f + kEpsilon ? OrthoNormal(from) : Normalize(Cross(from, to));
         }
 
         // Some unit vector perpendicular to v.

@@ -90,12 +90,12 @@ namespace UnityEngine
             to[axis] += amount;
             List<Collider> blockers = new List<Collider>();
             RefreshShape();
-            List<Collider> alreadyInside = solids.FindAll(c => Overlaps(c));
+            List<Collider> alreadyInside = solids.FindAll(c => Physics.Penetrates(this, c));
             transform.position = to;
             RefreshShape();
             foreach (Collider c in solids)
             {
-                if (!alreadyInside.Contains(c) && Overlaps(c))
+                if (!alreadyInside.Contains(c) && Physics.Penetrates(this, c))
                 {
                     blockers.Add(c);
                 }
@@ -104,32 +104,15 @@ namespace UnityEngine
             {
                 return false;
             }
-            float free = 0f;
-            float blocked = 1f;
-            for (int i = 0; i < 16; i++)
+            float free = Physics.LastFree(fraction =>
             {
-                float mid = (free + blocked) * 0.5f;
-                transform.position = Vector3.LerpUnclamped(from, to, mid);
+                transform.position = Vector3.LerpUnclamped(from, to, fraction);
                 RefreshShape();
-                if (blockers.Exists(c => Overlaps(c)))
-                {
-                    blocked = mid;
-                }
-                else
-                {
-                    free = mid;
-                }
-            }
+                return blockers.Exists(c => Physics.Penetrates(this, c));
+            });
             transform.position = Vector3.LerpUnclamped(from, to, free);
             RefreshShape();
             return true;
-        }
-
-        private bool Overlaps(Collider other)
-        {
-            Vector3 point;
-            Vector3 normal;
-            return Physics.Separation(this, other, out point, out normal) < -Physics.Slop;
         }
     }
 }

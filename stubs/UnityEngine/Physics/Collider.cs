@@ -71,7 +71,13 @@ namespace UnityEngine
         internal void RefreshShape()
         {
             shapeIsSphere = GetWorldSphere(out shapeCenter, out shapeRadius);
-            shapeBounds = ComputeWorldBounds();
+            shapeBounds = shapeIsSphere ? SphereBounds(shapeCenter, shapeRadius) : ComputeWorldBounds();
+        }
+
+        // World box around a world sphere.
+        internal static Bounds SphereBounds(Vector3 center, float radius)
+        {
+            return new Bounds(center, new Vector3(radius, radius, radius) * 2f);
         }
 
         // World box of the local box (center, size) under this transform.
@@ -87,17 +93,11 @@ namespace UnityEngine
             return b;
         }
 
-        internal static float MaxAbs(Vector3 v)
-        {
-            return Math.Max(Math.Abs(v.x), Math.Max(Math.Abs(v.y), Math.Abs(v.z)));
-        }
-
         // Nearest entry of the ray (unit direction) into this collider's current shape; a ray starting inside misses.
-        internal bool IntersectRay(Vector3 origin, Vector3 direction, out float distance, out Vector3 normal)
+        internal bool IntersectRay(Vector3 origin, Vector3 direction, out float distance)
         {
             Vector3 center;
             float radius;
-            normal = Vector3.zero;
             if (GetWorldSphere(out center, out radius))
             {
                 Vector3 m = origin - center;
@@ -114,7 +114,6 @@ namespace UnityEngine
                     return false;
                 }
                 distance = -b - (float)Math.Sqrt(disc);
-                normal = (origin + direction * distance - center).normalized;
                 return true;
             }
             Bounds box = ComputeWorldBounds();
@@ -122,23 +121,6 @@ namespace UnityEngine
             {
                 distance = 0f;
                 return false;
-            }
-            Vector3 local = origin + direction * distance - box.center;
-            Vector3 e = box.extents;
-            float ax = e.x > 0f ? Math.Abs(local.x / e.x) : 0f;
-            float ay = e.y > 0f ? Math.Abs(local.y / e.y) : 0f;
-            float az = e.z > 0f ? Math.Abs(local.z / e.z) : 0f;
-            if (ax >= ay && ax >= az)
-            {
-                normal = new Vector3(Math.Sign(local.x), 0f, 0f);
-            }
-            else if (ay >= az)
-            {
-                normal = new Vector3(0f, Math.Sign(local.y), 0f);
-            }
-            else
-            {
-                normal = new Vector3(0f, 0f, Math.Sign(local.z));
             }
             return true;
         }

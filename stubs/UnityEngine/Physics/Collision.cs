@@ -6,18 +6,10 @@ namespace UnityEngine
     public struct ContactPoint
     {
         private Vector3 m_Point;
-        private Vector3 m_Normal;
-        private Collider m_ThisCollider;
-        private Collider m_OtherCollider;
-        private float m_Separation;
 
-        internal ContactPoint(Vector3 point, Vector3 normal, Collider thisCollider, Collider otherCollider, float separation)
+        internal ContactPoint(Vector3 point)
         {
             m_Point = point;
-            m_Normal = normal;
-            m_ThisCollider = thisCollider;
-            m_OtherCollider = otherCollider;
-            m_Separation = separation;
         }
 
         public Vector3 point { get { return m_Point; } }
@@ -29,15 +21,13 @@ namespace UnityEngine
         private readonly Collider m_Collider;
         private readonly Rigidbody m_Rigidbody;
         private readonly Vector3 m_Impulse;
-        private readonly Vector3 m_RelativeVelocity;
         private readonly ContactPoint[] m_Contacts;
 
-        internal Collision(Collider other, Vector3 impulse, Vector3 relativeVelocity, ContactPoint[] contacts)
+        internal Collision(Collider other, Vector3 impulse, ContactPoint[] contacts)
         {
             m_Collider = other;
             m_Rigidbody = other == null ? null : other.attachedRigidbody;
             m_Impulse = impulse;
-            m_RelativeVelocity = relativeVelocity;
             m_Contacts = contacts ?? new ContactPoint[0];
         }
 

@@ -17,8 +17,19 @@ namespace UnityEngine
         private static readonly Vector3 defaultGravity = new Vector3(0f, -9.81f, 0f);
 
         private static Vector3 s_Gravity = defaultGravity;
-        private static bool s_QueriesHitTriggers = true;
         private static readonly Dictionary<long, ContactPair> pairs = new Dictionary<long, ContactPair>();
+
+        // Scratch buffers of one Simulate call, cleared before use. Simulate runs no game code until it delivers its
+        // messages at the very end, and is only called by the frame loop, so it never re-enters while they are in use.
+        private static readonly List<Collider> s_Colliders = new List<Collider>();
+        private static readonly Dictionary<Rigidbody, List<Collider>> s_BodyColliders = new Dictionary<Rigidbody, List<Collider>>();
+        private static readonly List<List<Collider>> s_OwnPool = new List<List<Collider>>();
+        private static readonly List<Rigidbody> s_Moving = new List<Rigidbody>();
+        private static readonly List<Message> s_Messages = new List<Message>();
+        private static readonly HashSet<long> s_Fresh = new HashSet<long>();
+        private static readonly List<long> s_Ended = new List<long>();
+        private static readonly List<Collider> s_SolidOwn = new List<Collider>();
+        private static readonly List<Collider> s_Blockers = new List<Collider>();
 
         static Physics()
         {
@@ -34,7 +45,6 @@ namespace UnityEngine
         internal static void ResetForHost()
         {
             s_Gravity = defaultGravity;
-            s_QueriesHitTriggers = true;
             pairs.Clear();
         }
 
@@ -58,16 +68,15 @@ namespace UnityEngine
             float best = maxDistance;
             foreach (Collider c in Object.AllLive<Collider>())
             {
-                if (!c.Participates || (layerMask & (1 << c.gameObject.layer)) == 0 || (c.m_IsTrigger && !s_QueriesHitTriggers))
+                if (!c.Participates || (layerMask & (1 << c.gameObject.layer)) == 0)
                 {
                     continue;
                 }
                 float distance;
-                Vector3 normal;
-                if (c.IntersectRay(origin, dir, out distance, out normal) && distance <= best)
+                if (c.IntersectRay(origin, dir, out distance) && distance <= best)
                 {
                     best = distance;
-                    hitInfo = new RaycastHit(c, origin + dir * distance, normal, distance);
+                    hitInfo = new RaycastHit(c);
                     found = true;
                 }
             }
@@ -98,8 +107,19 @@ namespace UnityEngine
                 return;
             }
 
-            List<Collider> colliders = new List<Collider>();
-            Dictionary<Rigidbody, List<Collider>> bodyColliders = new Dictionary<Rigidbody, List<Collider>>();
+            List<Collider> colliders = s_Colliders;
+            Dictionary<Rigidbody, List<Collider>> bodyColliders = s_BodyColliders;
+            List<Rigidbody> moving = s_Moving;
+            List<Message> messages = s_Messages;
+            HashSet<long> fresh = s_Fresh;
+            List<long> ended = s_Ended;
+            colliders.Clear();
+            bodyColliders.Clear();
+            moving.Clear();
+            messages.Clear();
+            fresh.Clear();
+            ended.Clear();
+            int pooled = 0;
             foreach (Collider c in Object.AllLive<Collider>())
             {
                 if (!c.Participates)
@@ -114,7 +134,12 @@ namespace UnityEngine
                     List<Collider> own;
                     if (!bodyColliders.TryGetValue(c.shapeBody, out own))
                     {
-                        own = new List<Collider>();
+                        if (pooled == s_OwnPool.Count)
+                        {
+                            s_OwnPool.Add(new List<Collider>());
+                        }
+                        own = s_OwnPool[pooled++];
+                        own.Clear();
                         bodyColliders.Add(c.shapeBody, own);
                     }
                     own.Add(c);
@@ -122,7 +147,6 @@ namespace UnityEngine
             }
 
             // 1. Move awake, non-kinematic bodies of active objects.
-            List<Rigidbody> moving = new List<Rigidbody>();
             foreach (Rigidbody rb in Object.AllLive<Rigidbody>())
             {
                 rb.movedThisStep = false;
@@ -137,9 +161,13 @@ namespace UnityEngine
                 {
                     rb.ClearForces();
                     // A kinematic body moved by its transform since the last step meets the triggers it now overlaps.
-                    rb.movedByTransform = rb.m_IsKinematic && (rb.transform.position != rb.previousPosition || rb.transform.rotation != rb.previousRotation);
-                    rb.previousPosition = rb.transform.position;
-                    rb.previousRotation = rb.transform.rotation;
+                    // (A sleeping body keeps its pose too: it is compared if the body is made kinematic later.)
+                    Transform t = rb.transform;
+                    Vector3 position = t.position;
+                    Quaternion rotation = t.rotation;
+                    rb.movedByTransform = rb.m_IsKinematic && (position != rb.previousPosition || rotation != rb.previousRotation);
+                    rb.previousPosition = position;
+                    rb.previousRotation = rotation;
                     continue;
                 }
                 List<Collider> own;
@@ -163,17 +191,16 @@ namespace UnityEngine
             }
 
             // 3. New contacts: pairs with at least one side on a moving body.
-            List<Message> messages = new List<Message>();
-            HashSet<long> fresh = new HashSet<long>();
             for (int i = 0; i < colliders.Count; i++)
             {
                 Collider a = colliders[i];
                 bool aMoving = a.shapeBody != null && a.shapeBody.movedThisStep;
+                bool aShifted = Shifted(a);
                 for (int j = i + 1; j < colliders.Count; j++)
                 {
                     Collider b = colliders[j];
                     bool bMoving = b.shapeBody != null && b.shapeBody.movedThisStep;
-                    if (!aMoving && !bMoving && !((a.m_IsTrigger || b.m_IsTrigger) && (Shifted(a) || Shifted(b))))
+                    if (!aMoving && !bMoving && !((a.m_IsTrigger || b.m_IsTrigger) && (aShifted || Shifted(b))))
                     {
                         continue;
                     }
@@ -205,7 +232,7 @@ namespace UnityEngine
                     }
                     else
                     {
-                        AddCollisionMessages(messages, "OnCollisionEnter", a, b, point, normal, separation);
+                        AddCollisionMessages(messages, "OnCollisionEnter", a, b, point);
                     }
                 }
             }
@@ -217,7 +244,6 @@ namespace UnityEngine
             }
 
             // 5. Tracked pairs: Stay while they still touch, Exit when they part or a side is gone.
-            List<long> ended = new List<long>();
             foreach (KeyValuePair<long, ContactPair> entry in pairs)
             {
                 if (fresh.Contains(entry.Key))
@@ -254,7 +280,7 @@ namespace UnityEngine
                     {
                         point = (pair.a.shapeBounds.center + pair.b.shapeBounds.center) * 0.5f;
                     }
-                    AddCollisionMessages(messages, "OnCollisionExit", pair.a, pair.b, point, normal, separation);
+                    AddCollisionMessages(messages, "OnCollisionExit", pair.a, pair.b, point);
                 }
                 // Whatever rested on the other side may fall now.
                 WakeBody(pair.a);
@@ -333,7 +359,7 @@ namespace UnityEngine
         }
 
         // Each side gets a Collision describing the other: impulse = relative velocity times the reduced mass.
-        private static void AddCollisionMessages(List<Message> messages, string method, Collider a, Collider b, Vector3 point, Vector3 normalAtoB, float separation)
+        private static void AddCollisionMessages(List<Message> messages, string method, Collider a, Collider b, Vector3 point)
         {
             Vector3 va = VelocityOf(a);
             Vector3 vb = VelocityOf(b);
@@ -356,12 +382,9 @@ namespace UnityEngine
             {
                 reduced = ma * mb / (ma + mb);
             }
-            Vector3 relativeForA = vb - va;
-            Vector3 impulseForA = relativeForA * reduced;
-            Collision forA = new Collision(b, impulseForA, relativeForA,
-                new[] { new ContactPoint(point, -normalAtoB, a, b, separation) });
-            Collision forB = new Collision(a, -impulseForA, -relativeForA,
-                new[] { new ContactPoint(point, normalAtoB, b, a, separation) });
+            Vector3 impulseForA = (vb - va) * reduced;
+            Collision forA = new Collision(b, impulseForA, new[] { new ContactPoint(point) });
+            Collision forB = new Collision(a, -impulseForA, new[] { new ContactPoint(point) });
             AddBoth(messages, method, a, forA, b, forB);
         }
 
@@ -403,12 +426,21 @@ namespace UnityEngine
             {
                 return;
             }
-            List<Collider> solidOwn = own.FindAll(c => !c.m_IsTrigger);
+            List<Collider> solidOwn = s_SolidOwn;
+            List<Collider> blockers = s_Blockers;
+            solidOwn.Clear();
+            blockers.Clear();
+            foreach (Collider c in own)
+            {
+                if (!c.m_IsTrigger)
+                {
+                    solidOwn.Add(c);
+                }
+            }
             if (solidOwn.Count == 0)
             {
                 return;
             }
-            List<Collider> blockers = new List<Collider>();
             foreach (Collider other in colliders)
             {
                 if (!other.m_IsTrigger && other.shapeBody != rb && Penetrates(solidOwn, other))
@@ -435,14 +467,29 @@ namespace UnityEngine
                 return;
             }
 
+            float free = LastFree(fraction =>
+            {
+                rb.SetStepPose(endPosition, endRotation, fraction);
+                RefreshShapes(rb, bodyColliders);
+                return blockers.Exists(other => Penetrates(solidOwn, other));
+            });
+            rb.SetStepPose(endPosition, endRotation, free);
+            RefreshShapes(rb, bodyColliders);
+            rb.m_Velocity = Vector3.zero;
+            rb.m_AngularVelocity = Vector3.zero;
+            rb.sleeping = true;
+        }
+
+        // Bisects the fraction of a move in 0..1: the last fraction found free, given whether a fraction is blocked
+        // (1 blocked, 0 free). Calls blockedAt BisectSteps times, in order.
+        internal static float LastFree(Func<float, bool> blockedAt)
+        {
             float free = 0f;
             float blocked = 1f;
             for (int i = 0; i < BisectSteps; i++)
             {
                 float mid = (free + blocked) * 0.5f;
-                rb.SetStepPose(endPosition, endRotation, mid);
-                RefreshShapes(rb, bodyColliders);
-                if (blockers.Exists(other => Penetrates(solidOwn, other)))
+                if (blockedAt(mid))
                 {
                     blocked = mid;
                 }
@@ -451,25 +498,27 @@ namespace UnityEngine
                     free = mid;
                 }
             }
-            rb.SetStepPose(endPosition, endRotation, free);
-            RefreshShapes(rb, bodyColliders);
-            rb.m_Velocity = Vector3.zero;
-            rb.m_AngularVelocity = Vector3.zero;
-            rb.sleeping = true;
+            return free;
         }
 
         private static bool Penetrates(List<Collider> own, Collider other)
         {
             foreach (Collider c in own)
             {
-                Vector3 point;
-                Vector3 normal;
-                if (Separation(c, other, out point, out normal) < -Slop)
+                if (Penetrates(c, other))
                 {
                     return true;
                 }
             }
             return false;
+        }
+
+        // True when the cached shapes overlap by more than Slop.
+        internal static bool Penetrates(Collider a, Collider b)
+        {
+            Vector3 point;
+            Vector3 normal;
+            return Separation(a, b, out point, out normal) < -Slop;
         }
 
         // Signed gap between two cached shapes (negative when they overlap), a contact point between them and the

@@ -37,10 +37,7 @@ namespace UnityEngine
             set
             {
                 m_Velocity = value;
-                if (value != Vector3.zero)
-                {
-                    WakeUp();
-                }
+                WakeIfNonZero(value);
             }
         }
 
@@ -50,10 +47,7 @@ namespace UnityEngine
             set
             {
                 m_AngularVelocity = value;
-                if (value != Vector3.zero)
-                {
-                    WakeUp();
-                }
+                WakeIfNonZero(value);
             }
         }
 
@@ -136,6 +130,14 @@ namespace UnityEngine
             sleeping = false;
         }
 
+        private void WakeIfNonZero(Vector3 change)
+        {
+            if (change != Vector3.zero)
+            {
+                WakeUp();
+            }
+        }
+
         public void AddForce(Vector3 force)
         {
             AddForce(force, ForceMode.Force);
@@ -151,10 +153,7 @@ namespace UnityEngine
                 case ForceMode.Impulse: impulseSum += force; break;
                 case ForceMode.VelocityChange: velocityChangeSum += force; break;
             }
-            if (force != Vector3.zero)
-            {
-                WakeUp();
-            }
+            WakeIfNonZero(force);
         }
 
         public void AddTorque(Vector3 torque, ForceMode mode)
@@ -166,10 +165,7 @@ namespace UnityEngine
                 case ForceMode.Impulse: angularImpulseSum += torque; break;
                 case ForceMode.VelocityChange: angularVelocityChangeSum += torque; break;
             }
-            if (torque != Vector3.zero)
-            {
-                WakeUp();
-            }
+            WakeIfNonZero(torque);
         }
 
         public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode)

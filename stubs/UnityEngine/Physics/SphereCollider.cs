@@ -1,4 +1,6 @@
 // Stand-in for the engine's SphereCollider (UnityEngine): a local sphere (center, radius) scaled by the largest lossy scale axis.
+using System;
+
 namespace UnityEngine
 {
     public class SphereCollider : Collider
@@ -25,7 +27,12 @@ namespace UnityEngine
             Vector3 c;
             float r;
             GetWorldSphere(out c, out r);
-            return new Bounds(c, new Vector3(r, r, r) * 2f);
+            return SphereBounds(c, r);
+        }
+
+        private static float MaxAbs(Vector3 v)
+        {
+            return Math.Max(Math.Abs(v.x), Math.Max(Math.Abs(v.y), Math.Abs(v.z)));
         }
     }
 }
