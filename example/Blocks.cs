@@ -50,11 +50,7 @@ namespace Example
             p.ice = Plain(holder, p, "IceBlock", BlockType.Ice, V(0.5f, 0.5f, 0.5f), new Color(0.6f, 0.8f, 1f), "ice");
             p.rock = Plain(holder, p, "RockBlock", BlockType.Rock, V(0.5f, 0.5f, 0.5f), new Color(0.5f, 0.5f, 0.5f), "rock");
             p.tnt = Plain(holder, p, "TntBlock", BlockType.Tnt, V(0.4f, 0.4f, 0.4f), new Color(0.8f, 0.1f, 0.1f), "tnt");
-            var explosion = Add<ExplosionComponent>(p.tnt.gameObject);
-            explosion.explosionRadius = 2.0f;
-            explosion.explosionDamage = 100.0f;
-            explosion.explosionForce = 3000.0f;
-            p.tnt.optionalExplosionComponent = explosion;
+            Explosion(p.tnt, 2.0f, 100.0f, 3000.0f);
 
             p.pig = Pig(holder, p, "MinionPig", BlockType.Pig, 0.25f);
             p.bossPig = Pig(holder, p, "BossPig", BlockType.BossPig, 0.4f);
@@ -70,11 +66,7 @@ namespace Example
             p.yellow.optionalBirdComponent.optionalSpeedTrail = Go("SpeedTrail", p.yellow.transform).AddComponent<TrailRenderer>();
             p.black.optionalBirdComponent.optionalFuseEffect = Particles(p.black.transform, "Fuse");
             p.black.optionalBirdComponent.optionalExplosionCountdown = 3.0f;
-            var blackExplosion = Add<ExplosionComponent>(p.black.gameObject);
-            blackExplosion.explosionRadius = 2.5f;
-            blackExplosion.explosionDamage = 1500.0f;
-            blackExplosion.explosionForce = 4000.0f;
-            p.black.optionalExplosionComponent = blackExplosion;
+            Explosion(p.black, 2.5f, 1500.0f, 4000.0f);
 
             p.teleport = TeleportPoint(holder, p);
 
@@ -172,6 +164,25 @@ namespace Example
             return block;
         }
 
+        static void Explosion(PalazzoComponentLevelBlock block, float radius, float damage, float force)
+        {
+            var explosion = Add<ExplosionComponent>(block.gameObject);
+            explosion.explosionRadius = radius;
+            explosion.explosionDamage = damage;
+            explosion.explosionForce = force;
+            block.optionalExplosionComponent = explosion;
+        }
+
+        /// <summary>A pig's or bird's "Body" child: a box visual of the given size and a skinned renderer.</summary>
+        static SkinnedMeshRenderer Body(GameObject go, string name, float size, Color color, out MeshFilter filter)
+        {
+            GameObject body = Go("Body", go.transform);
+            filter = Visual(body, size * Vector3.one, Mat(name, color));
+            var skin = Add<SkinnedMeshRenderer>(body);
+            skin.sharedMaterial = Mat(name + "Skin", color);
+            return skin;
+        }
+
         static InteractiveCharacterComponent Character(GameObject go, Animator anim, float radius)
         {
             var character = Add<InteractiveCharacterComponent>(go);
@@ -194,10 +205,7 @@ namespace Example
             var character = Character(go, anim, radius);
             Add<PigEvenListener>(go);
 
-            GameObject body = Go("Body", go.transform);
-            MeshFilter filter = Visual(body, 2f * radius * Vector3.one, Mat(name, new Color(0.4f, 0.8f, 0.2f)));
-            var skin = Add<SkinnedMeshRenderer>(body);
-            skin.sharedMaterial = Mat(name + "Skin", new Color(0.4f, 0.8f, 0.2f));
+            var skin = Body(go, name, 2f * radius, new Color(0.4f, 0.8f, 0.2f), out MeshFilter filter);
 
             DamageComponent damage = Damage(block, filter, 2f * radius * Vector3.one, false);
             GameObject bar = Go("HealthBar", go.transform, V(0f, radius + 0.15f, 0f));
@@ -271,10 +279,7 @@ namespace Example
             var anim = Add<Animator>(go);
             var character = Character(go, anim, 0.15f);
             var trail = Add<ParticleSystem>(go);
-            GameObject body = Go("Body", go.transform);
-            Visual(body, 0.3f * Vector3.one, Mat(name, color));
-            var skin = Add<SkinnedMeshRenderer>(body);
-            skin.sharedMaterial = Mat(name + "Skin", color);
+            var skin = Body(go, name, 0.3f, color, out _);
 
             var bird = Add<PalazzoComponentBird>(go);
             bird.levelBlock = block;

@@ -30,7 +30,6 @@ namespace Example
 
         public bool QuitCommanded { get; private set; }
         public bool Ended { get { return QuitCommanded || Application.quitRequested; } }
-        public int FramesRun { get; private set; }
 
         public Host(TextWriter output = null)
         {
@@ -90,7 +89,6 @@ namespace Example
             {
                 ApplyPoses();
                 Engine.Step(FrameSeconds);
-                FramesRun++;
             }
         }
 

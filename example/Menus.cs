@@ -127,9 +127,7 @@ namespace Example
 
             GameObject pause = Screen(worldRoot, "PauseScreen");
             m.pause = pause.AddComponent<PauseScreen>();
-            m.pause.menuTitle = Text(pause.transform, "Title", V(0f, 0.8f, 0f));
-            m.pause.levelName = Text(pause.transform, "LevelName", V(0f, 0.5f, 0f));
-            m.pause.levelDescription = Text(pause.transform, "LevelDescription", V(0f, 0.25f, 0f));
+            (m.pause.menuTitle, m.pause.levelName, m.pause.levelDescription) = LevelTexts(pause.transform);
             m.pause.buttons = new[]
             {
                 SbButton(pause.transform, "PauseLevelSelectButton", ScoreBoardButtonType.LevelSelect, -1.35f, -0.5f),
@@ -157,9 +155,7 @@ namespace Example
 
             GameObject lose = Screen(worldRoot, "LoseScreen");
             m.lose = lose.AddComponent<LoseScreen>();
-            m.lose.menuTitle = Text(lose.transform, "Title", V(0f, 0.8f, 0f));
-            m.lose.levelName = Text(lose.transform, "LevelName", V(0f, 0.5f, 0f));
-            m.lose.levelDescription = Text(lose.transform, "LevelDescription", V(0f, 0.25f, 0f));
+            (m.lose.menuTitle, m.lose.levelName, m.lose.levelDescription) = LevelTexts(lose.transform);
             m.lose.buttons = new[]
             {
                 SbButton(lose.transform, "LoseLevelSelectButton", ScoreBoardButtonType.LevelSelect, -0.9f, -0.5f),
@@ -206,6 +202,12 @@ namespace Example
             m.noEntitlement = Screen(worldRoot, "NoEntitlementScreen");
             Text(m.noEntitlement.transform, "Message", Vector3.zero, "NoEntitlement");
             return m;
+        }
+
+        /// <summary>The pause and lose screens' title, level name and level description.</summary>
+        static (TextMeshPro, TextMeshPro, TextMeshPro) LevelTexts(Transform screen)
+        {
+            return (Text(screen, "Title", V(0f, 0.8f, 0f)), Text(screen, "LevelName", V(0f, 0.5f, 0f)), Text(screen, "LevelDescription", V(0f, 0.25f, 0f)));
         }
 
         static ScoreboardBreakdownComponent Breakdown(Transform parent, string name, float x)

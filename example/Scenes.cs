@@ -95,10 +95,11 @@ namespace Example
             GameObject environment = Go(name + "Environment", root.transform);
 
             var impacts = new List<ImpactComponent>();
+            GameObject ground = Go("Ground", environment.transform, V(0f, -0.5f, 0f));
+            float groundSize = world == WorldType.Start ? 40f : 60f;
+            Box(ground, V(groundSize, 1f, groundSize));
             if (world != WorldType.Start)
             {
-                GameObject ground = Go("Ground", environment.transform, V(0f, -0.5f, 0f));
-                Box(ground, V(60f, 1f, 60f));
                 var groundImpact = ground.AddComponent<WorldImpactComponent>();
                 groundImpact.blockType = world == WorldType.Snow ? BlockType.Ice : BlockType.Rock;
                 groundImpact.prefabImpactFx = FindEffect("SandFX");
@@ -112,11 +113,6 @@ namespace Example
                 waterImpact.prefabImpactFx = FindEffect("SplashFX");
                 waterImpact.soundImpact = "world/water/splash";
                 impacts.Add(waterImpact);
-            }
-            else
-            {
-                GameObject ground = Go("Ground", environment.transform, V(0f, -0.5f, 0f));
-                Box(ground, V(40f, 1f, 40f));
             }
 
             GameObject rock = Go("BigRock", environment.transform, V(6f, 1.5f, -4f));

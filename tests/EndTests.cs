@@ -1,35 +1,27 @@
 using System;
 using System.IO;
-using System.Reflection;
 
 using Example;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using static Game;
 
 /// <summary>
 /// Issue 7, the end of a level: win and scoreboard, lose screen, the end-screen buttons, the outro.
 /// </summary>
 public sealed class EndTests
 {
-    const BindingFlags Any = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
-    static PalazzoEntryPoint ep;
     static string data;
 
-    static T Get<T>(string name) => (T)typeof(PalazzoEntryPoint).GetField(name, Any).GetValue(ep);
-    static LevelContext Level => Get<LevelContext>("levelContext");
-    static PalazzoGameDataPersistent Saved => Get<PalazzoGameDataPersistent>("gameDataPersistent");
+    static LevelContext Level => Ep<LevelContext>("levelContext");
+    static PalazzoGameDataPersistent Saved => Ep<PalazzoGameDataPersistent>("gameDataPersistent");
 
     // Boots, owns the app, and starts the level the way level select's callback does.
     static Host Enter(int levelIndex)
     {
-        Host.ResetAll();
-        var host = new Host(TextWriter.Null);
         data = Path.Combine(Path.GetTempPath(), "palazzo-end-" + Guid.NewGuid().ToString("N"));
-        host.Boot(data);
-        Steamworks.SteamApps.SetSubscribedForTest(true);
-        Until(host, "Start", 600);
-        ep = UnityEngine.Object.FindObjectOfType<PalazzoEntryPoint>();
-        var settings = Get<ScoreboardSettings>("scoreboardSettings");
+        Host host = Boot(data, true);
+        var settings = Ep<ScoreboardSettings>("scoreboardSettings");
         settings.countDuration = 0.2f;
         settings.pauseBetweenItems = settings.startDelay = 0.1f;
         Select(host, levelIndex);
@@ -38,14 +30,8 @@ public sealed class EndTests
 
     static void Select(Host host, int levelIndex)
     {
-        typeof(PalazzoEntryPoint).GetMethod("OnClickSelectLevel", Any).Invoke(ep, new object[] { levelIndex });
-        Until(host, "Play", 600);
-    }
-
-    static void Until(Host host, string state, int frames)
-    {
-        for (int i = 0; i < frames && Host.GameState() != state; ++i) host.Frames(1);
-        Assert.Equal(state, Host.GameState());
+        SelectLevel(levelIndex);
+        Until(host, "Play");
     }
 
     // One bird launched (as the slingshot does), and every pig dropped below the level, where the
@@ -79,7 +65,7 @@ public sealed class EndTests
         host.Frames(1);
     }
 
-    static bool Lit(PalazzoComponentStar star) => star.meshRenderer.sharedMaterial == Get<Scoreboard>("scoreboard").litStar;
+    static bool Lit(PalazzoComponentStar star) => star.meshRenderer.sharedMaterial == Ep<Scoreboard>("scoreboard").litStar;
 
     [Fact]
     public void WinCountsUpSavesStarsAndUnlocksTheNextWorld()
@@ -92,7 +78,7 @@ public sealed class EndTests
         KillPigs();
         Until(host, "Scoreboard", 300);
         host.Frames(1);
-        var board = Get<Scoreboard>("scoreboard");
+        var board = Ep<Scoreboard>("scoreboard");
         Assert.True(board.gameObject.activeSelf);
         Assert.Equal("1. Gusty Ledge", board.levelName.text);
         board.disableButtons = true;
@@ -123,7 +109,7 @@ public sealed class EndTests
         Until(host, "Lose", 300);
         host.Frames(1);
 
-        var lose = Get<LoseScreen>("loseScreen");
+        var lose = Ep<LoseScreen>("loseScreen");
         Assert.True(lose.gameObject.activeSelf);
         Assert.Equal("1. Gusty Ledge", lose.levelName.text);
         Assert.Equal("A fan blows at the pigs, and a balloon lifts a plank.", lose.levelDescription.text);
@@ -135,7 +121,7 @@ public sealed class EndTests
     public void EndScreenButtonsDespawnThenRetryNextLevelOrLevelSelect()
     {
         var host = Enter(0); // Beach-1
-        typeof(PalazzoEntryPoint).GetField("noBirdsEndGameAlwaysWaitSeconds", Any).SetValue(ep, 0f);
+        typeof(PalazzoEntryPoint).GetField("noBirdsEndGameAlwaysWaitSeconds", Any).SetValue(EntryPoint, 0f);
         var first = Level.level;
         SpendBirds();
         Until(host, "Lose", 120);
@@ -198,7 +184,7 @@ public sealed class EndTests
         Assert.True(Saved.hasSeenOutro);
         host.Frames(70);
         // The board counts the snapshot: the level's own scores were cleared at the despawn.
-        var board = Get<Scoreboard>("scoreboard");
+        var board = Ep<Scoreboard>("scoreboard");
         Assert.Equal(("100000", "30000"), (board.pigScore.scoreText.text, board.unusedBirdScore.scoreText.text));
         Click(host, "ScoreboardLevelSelectButton");
         Until(host, "SelectLevel", 300);
@@ -223,7 +209,7 @@ public sealed class EndTests
     public void TeleportingInPeakAfterTheOutroRestartsThePartyOnce()
     {
         var host = Enter(4);
-        var outro = Get<OutroComponent>("outro");
+        var outro = Ep<OutroComponent>("outro");
         Func<int> parties = () => System.Linq.Enumerable.Count(outro.balloonAnimator.TriggersSet, t => t == "BeforeOutro");
         Saved.hasSeenOutro = true; // seen in an earlier run, so the trigger skips it
         WinIntoOutro(host);

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 
 using AQUAS;
 using EvbeDex;
@@ -29,9 +28,6 @@ public sealed class EngineJobTests
         g.transform.position = new Vector3(0f, y, 0f);
         return g.AddComponent<T>();
     }
-
-    internal static void Set(object o, string field, object v) =>
-        o.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(o, v);
 
     [Fact]
     public void SpeedControlTogglesOnlyWhenEnabledOnDevice()
@@ -65,8 +61,8 @@ public sealed class EngineJobTests
         var poses = new[] { new GameObject("p0").transform, new GameObject("p1").transform };
         (poses[1].localPosition, poses[1].localRotation, poses[1].localScale) = (Vector3.one, Quaternion.Euler(0f, 90f, 0f), Vector3.one * 2f);
         var speaker = Add<RandomSpeakerEffectPosition>("speaker", 5f);
-        Set(speaker, "positions", poses);
-        Set(speaker, "effectDuration", 0.5f);
+        Scenes.Set(speaker, "positions", poses);
+        Scenes.Set(speaker, "effectDuration", 0.5f);
         Frames(40);
         Transform s = speaker.transform, p = poses.Single(t => t.localPosition == s.localPosition);
         Assert.Equal((p.localRotation, p.localScale), (s.localRotation, s.localScale));

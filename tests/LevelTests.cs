@@ -2,44 +2,34 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 
-using BrivaTor.Palazzo;
 using Example;
 using UnityEngine;
+using static Game;
 
 /// <summary>
 /// Issue 6, playing a level: spawn and despawn, bird abilities, damage and scores, wind and
 /// balloons, pig reactions, health bars and look-at, in the example's levels.
 /// </summary>
-public sealed class LevelTests
+public sealed class LevelTests : IDisposable
 {
-    const BindingFlags Any = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
-    PalazzoEntryPoint ep;
+    readonly string data = Directory.CreateTempSubdirectory("palazzo-level-").FullName;
     Host host;
     LevelContext lc;
 
-    T Field<T>(string name) { return (T)typeof(PalazzoEntryPoint).GetField(name, Any).GetValue(ep); }
-    void Call(string name, params object[] args) { typeof(PalazzoEntryPoint).GetMethod(name, Any, null, args.Select(a => a.GetType()).ToArray(), null).Invoke(ep, args); }
+    public void Dispose() => Directory.Delete(data, true);
 
-    void Until(Func<bool> done, int frames = 900)
-    {
-        for (int i = 0; i < frames && !done(); ++i) host.Frames(1);
-        Assert.True(done());
-    }
+    void Call(string name, params object[] args) { typeof(PalazzoEntryPoint).GetMethod(name, Any, null, args.Select(a => a.GetType()).ToArray(), null).Invoke(EntryPoint, args); }
+
+    void Until(Func<bool> done, int frames = 900) => Game.Until(host, done, frames);
 
     // Boots to the start screen as an owner, then picks the level the way level select does.
     void Enter(int levelIndex, Action beforeSpawn = null)
     {
-        Host.ResetAll();
-        host = new Host(TextWriter.Null);
-        host.Boot(Path.Combine(Path.GetTempPath(), "palazzo-level-" + Guid.NewGuid().ToString("N")));
-        Steamworks.SteamApps.SetSubscribedForTest(true);
-        Until(() => Host.GameState() == "Start");
-        ep = UnityEngine.Object.FindObjectOfType<PalazzoEntryPoint>();
-        lc = Field<LevelContext>("levelContext");
+        host = Boot(data, true);
+        lc = Ep<LevelContext>("levelContext");
         beforeSpawn?.Invoke();
-        Call("OnClickSelectLevel", levelIndex);
+        SelectLevel(levelIndex);
         Until(() => Host.GameState() == "ShowStory" || Host.GameState() == "SpawnLevel");
         if (Host.GameState() == "ShowStory") Call("OnClickEndPreLevelStory");
     }
@@ -54,7 +44,7 @@ public sealed class LevelTests
     {
         var bird = lc.birds.First(b => b.levelBlock.BlockType == type && b.flightState < BirdFlightState.Launched);
         bird.transform.localPosition = at;
-        Field<PalazzoTriggers>("palazzoTriggers").OnBirdLaunch(bird);
+        Ep<PalazzoTriggers>("palazzoTriggers").OnBirdLaunch(bird);
         bird.flightState = BirdFlightState.InFlight;
         lc.birdCountLaunched++;
         bird.rb.velocity = velocity;
@@ -66,7 +56,7 @@ public sealed class LevelTests
     [Fact]
     public void SpawnsInOrderThenDespawnsWithoutLeftovers()
     {
-        Enter(2, () => Field<PalazzoComponentLevel[]>("levelPrefabs")[2].levelSettings.scoreStar1 = 0);
+        Enter(2, () => Ep<PalazzoComponentLevel[]>("levelPrefabs")[2].levelSettings.scoreStar1 = 0);
         var seen = new List<PalazzoComponentLevelBlock>();
         while (Host.GameState() == "SpawnLevel")
         {
@@ -89,12 +79,19 @@ public sealed class LevelTests
 
         Transform level = lc.level.transform;
         var log = new StringWriter();
+        TextWriter stdout = Console.Out;
         Console.SetOut(log);
-        var button = new GameObject("b").AddComponent<ScoreboardButton>();
-        button.buttonType = ScoreBoardButtonType.LevelSelect;
-        Call("OnClickLevelGui", button);
-        Until(() => Host.GameState() == "SelectLevel");
-        Console.SetOut(new StreamWriter(Console.OpenStandardOutput()) { AutoFlush = true });
+        try
+        {
+            var button = new GameObject("b").AddComponent<ScoreboardButton>();
+            button.buttonType = ScoreBoardButtonType.LevelSelect;
+            Call("OnClickLevelGui", button);
+            Until(() => Host.GameState() == "SelectLevel");
+        }
+        finally
+        {
+            Console.SetOut(stdout);
+        }
         Assert.True(level == null && lc.level == null);
         Assert.DoesNotContain("lingering", log.ToString());
         Assert.Empty(lc.blocks.Concat<object>(lc.pigs).Concat(lc.birds).Concat(lc.fans).Concat(lc.balloons).Concat(lc.damages));
@@ -225,7 +222,7 @@ public sealed class LevelTests
         Play();
         var pig = lc.pigs[0];
         // Only an arc ending near the pig scares it: at the grab it ends at the player's feet.
-        Until(() => Field<PalazzoComponentSlingshot>("slingshot").isRubberbandInGrabRange);
+        Until(() => Ep<PalazzoComponentSlingshot>("slingshot").isRubberbandInGrabRange);
         host.Run("press trigger right");
         host.Frames(1);
         Assert.Equal(PigReactionState.Wait, pig.reactionState);

@@ -1,11 +1,11 @@
 using System;
 using System.IO;
-using System.Reflection;
 
 using Example;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.SceneManagement;
+using static Game;
 
 /// <summary>
 /// Issue 5, the menus: privacy, world select, settings, level select, world change, story, pause.
@@ -23,25 +23,20 @@ public sealed class MenuTests : IDisposable
     /// <summary>Boots with an owned copy (and a saved profile, if given) to the start screen.</summary>
     void Boot(PalazzoGameDataPersistent saved = null)
     {
-        Host.ResetAll();
-        Steamworks.SteamApps.SetSubscribedForTest(true);
-        if (saved != null)
+        host = Game.Boot(data, true, () =>
         {
-            Application.persistentDataPath = data;
-            PalazzoLoadSave.TrySave(saved);
-        }
-        host = new Host(TextWriter.Null);
-        host.Boot(data);
-        Until("Start");
+            if (saved != null)
+            {
+                Application.persistentDataPath = data;
+                PalazzoLoadSave.TrySave(saved);
+            }
+        });
+        host.Frames(2);
     }
 
     void Until(string state)
     {
-        for (int i = 0; i < 600 && Host.GameState() != state; ++i)
-        {
-            host.Frames(1);
-        }
-        Assert.Equal(state, Host.GameState());
+        Game.Until(host, state);
         host.Frames(2);
     }
 
@@ -61,12 +56,6 @@ public sealed class MenuTests : IDisposable
         host.Frames(1);
         host.Run("release " + button);
         host.Frames(1);
-    }
-
-    static T Ep<T>(string field)
-    {
-        var ep = UnityEngine.Object.FindObjectOfType<PalazzoEntryPoint>();
-        return (T)typeof(PalazzoEntryPoint).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ep);
     }
 
     static int Posted(string name)

@@ -1,12 +1,12 @@
 using System;
 using System.IO;
-using System.Reflection;
 
 using Example;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.Playables;
 using static EngineJobTests;
+using static Game;
 using Object = UnityEngine.Object;
 
 // Issue 4: starting the game (entitlement, save data, recenter, focus, head fade, DRM, AR room).
@@ -18,12 +18,7 @@ public sealed class PlatformTests : IDisposable
 
     Host Boot(bool owned = false, string save = null)
     {
-        Host.ResetAll();
-        Steamworks.SteamApps.SetSubscribedForTest(owned);
-        if (save != null) File.WriteAllText(Path.Combine(data, "PalazzoGameData.json"), save);
-        var host = new Host(TextWriter.Null);
-        host.Boot(data);
-        for (int i = 0; i < 600 && Host.GameState() != "Start"; ++i) host.Frames(1);
+        Host host = Game.Boot(data, owned, () => { if (save != null) File.WriteAllText(Path.Combine(data, "PalazzoGameData.json"), save); });
         host.Frames(5);
         return host;
     }
@@ -49,8 +44,7 @@ public sealed class PlatformTests : IDisposable
         Assert.Equal("Privacy", Host.GameState());
     }
 
-    static PalazzoGameDataPersistent Profile() => (PalazzoGameDataPersistent)typeof(PalazzoEntryPoint)
-        .GetField("gameDataPersistent", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Object.FindObjectOfType<PalazzoEntryPoint>());
+    static PalazzoGameDataPersistent Profile() => Ep<PalazzoGameDataPersistent>("gameDataPersistent");
 
     [Fact]
     public void MissingOrUnreadableSaveGivesAFreshProfileAndASavedOneIsReadBack()
@@ -89,8 +83,8 @@ public sealed class PlatformTests : IDisposable
             mixer.GetFloat("SoundVolume", out float sound);
             Assert.Equal(focus ? (0f, 0f, 1f, PlayState.Playing) : (-70f, -70f, 0f, PlayState.Paused), (music, sound, Time.timeScale, intro.state));
         }
-        typeof(PalazzoEntryPoint).GetMethod("OnClickSelectLevel", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Object.FindObjectOfType<PalazzoEntryPoint>(), new object[] { 0 });
-        for (int i = 0; i < 600 && Host.GameState() != "Play"; ++i) host.Frames(1);
+        SelectLevel(0);
+        Until(host, "Play");
         foreach (bool focus in new[] { false, true })
         {
             Engine.SetFocus(focus);
@@ -133,7 +127,7 @@ public sealed class PlatformTests : IDisposable
         var platform = Add<SteamARPlatform>("platform");
         var room = Add<BoxCollider>("room", -0.5f);
         (room.size, room.transform.parent) = (new Vector3(10f, 1f, 10f), platform.transform);
-        Set(platform, "arRoom", room.gameObject.AddComponent<WorldImpactComponent>());
+        Scenes.Set(platform, "arRoom", room.gameObject.AddComponent<WorldImpactComponent>());
         var worldRoot = new GameObject("ARWorldRoot").transform;
         var queue = new WorldImpactQueue(4);
         platform.CreateWorldTracker(new ARTransforms { ARWorldRoot = worldRoot }, null, queue);

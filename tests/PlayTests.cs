@@ -1,44 +1,34 @@
 using System;
 using System.Globalization;
 using System.IO;
-using System.Reflection;
 
 using Example;
 using UnityEngine;
+using static Game;
 
 /// <summary>
 /// Issue 6, playing a level of the example (Beach-1, the tutorial level): loading, aiming and
 /// launching, teleporting and the tutorial, driven through the host's controllers.
 /// </summary>
-public sealed class PlayTests
+public sealed class PlayTests : IDisposable
 {
-    static readonly BindingFlags Any = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
-
-    PalazzoEntryPoint ep;
+    readonly string data = Directory.CreateTempSubdirectory("palazzo-play-").FullName;
     Host host;
 
-    T Field<T>(string name) { return (T)typeof(PalazzoEntryPoint).GetField(name, Any).GetValue(ep); }
-    LevelContext Level { get { return Field<LevelContext>("levelContext"); } }
-    PalazzoComponentSlingshot Slingshot { get { return Field<PalazzoComponentSlingshot>("slingshot"); } }
+    public void Dispose() => Directory.Delete(data, true);
+
+    LevelContext Level => Ep<LevelContext>("levelContext");
+    PalazzoComponentSlingshot Slingshot => Ep<PalazzoComponentSlingshot>("slingshot");
 
     /// <summary>Boots to the start screen and picks the level as level select does.</summary>
     void Enter(int levelIndex)
     {
-        Host.ResetAll();
-        host = new Host(TextWriter.Null);
-        host.Boot(Path.Combine(Path.GetTempPath(), "palazzo-play-" + Guid.NewGuid().ToString("N")));
-        for (int i = 0; i < 600 && Host.GameState() != "Start"; ++i) host.Frames(1);
-        ep = UnityEngine.Object.FindObjectOfType<PalazzoEntryPoint>();
-        typeof(PalazzoEntryPoint).GetMethod("OnClickSelectLevel", Any).Invoke(ep, new object[] { levelIndex });
-        for (int i = 0; i < 900 && Host.GameState() != "Play"; ++i) host.Frames(1);
-        Assert.Equal("Play", Host.GameState());
+        host = Boot(data, false);
+        SelectLevel(levelIndex);
+        Game.Until(host, "Play", 900);
     }
 
-    void Until(Func<bool> done, int frames = 300)
-    {
-        for (int i = 0; i < frames && !done(); ++i) host.Frames(1);
-        Assert.True(done());
-    }
+    void Until(Func<bool> done, int frames = 300) => Game.Until(host, done, frames);
 
     void Hand(string side, Vector3 p)
     {
@@ -54,7 +44,7 @@ public sealed class PlayTests
     {
         Enter(0);
         var birds = Level.birds;
-        var platform = Field<PalazzoComponentBirdPlatform>("birdPlatform");
+        var platform = Ep<PalazzoComponentBirdPlatform>("birdPlatform");
         Until(() => birds[0].flightState == BirdFlightState.InSlingshot);
         Assert.True(Posted("bird/select"));
 
@@ -70,7 +60,7 @@ public sealed class PlayTests
     {
         Enter(0);
         var bird = Level.birds[0];
-        var input = Field<InputHandler>("inputHandler");
+        var input = Ep<InputHandler>("inputHandler");
         Until(() => Slingshot.isRubberbandInGrabRange);
         Vector3 grab = input.GetHandLocalPosition(InputType.TensionHand);
         Vector3 pullOffset = input.GetHandLocalPositionWhileAiming(InputType.TensionHand) - grab;
@@ -122,15 +112,15 @@ public sealed class PlayTests
         Enter(0);
         var points = Level.teleportationPoints;
         TeleportationComponent target = points[0].state == TeleportationPointState.Current ? points[1] : points[0];
-        var platform = Field<PalazzoComponentBirdPlatform>("birdPlatform");
-        var fade = Field<CameraFadeComponent>("cameraFadeComponent");
+        var platform = Ep<PalazzoComponentBirdPlatform>("birdPlatform");
+        var fade = Ep<CameraFadeComponent>("cameraFadeComponent");
         Until(() => Level.birds[0].flightState == BirdFlightState.InSlingshot);
 
         Hand("left", Scenes.CameraRoot.InverseTransformPoint(target.transform.position + 0.3f * Vector3.up));
         host.Frames(2);
         Assert.Equal(TeleportationPointState.Hover, target.state);
         Assert.True(Posted("hoover"));
-        Assert.Equal(Text("Tutorial-Teleport"), Field<TutorialComponent>("tutorialComponent").hintText.text);
+        Assert.Equal(Text("Tutorial-Teleport"), Ep<TutorialComponent>("tutorialComponent").hintText.text);
 
         host.Run("press trigger");
         host.Frames(1);
@@ -157,7 +147,7 @@ public sealed class PlayTests
     public void TutorialShowsGrabThenPullAndGoesAfterTheFirstLaunch()
     {
         Enter(0);
-        var tutorial = Field<TutorialComponent>("tutorialComponent");
+        var tutorial = Ep<TutorialComponent>("tutorialComponent");
         host.Frames(1);
         Assert.True(tutorial.gameObject.activeSelf);
         Assert.True(Posted("tutorialshow"));

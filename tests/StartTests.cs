@@ -14,7 +14,6 @@ public sealed class StartTests
     [Fact]
     public void BootShowsProgressThenTheStartScreenWithMusic()
     {
-        Engine.Reset();
         Host.ResetAll();
         string data = Path.Combine(Path.GetTempPath(), "palazzo-start-" + Guid.NewGuid().ToString("N"));
         var host = new Host(TextWriter.Null);
