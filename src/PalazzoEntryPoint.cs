@@ -478,6 +478,8 @@ public sealed class PalazzoEntryPoint : MonoBehaviour
         //gather values for audio volume control
         musicAudioGroup.audioMixer.GetFloat("MusicVolume", out defaultMusicVolume);
         soundAudioGroup.audioMixer.GetFloat("SoundVolume", out defaultSoundVolume);
+        soundAudioGroup.audioMixer.SetFloat("SoundVolume", gameDataPersistent.soundEnabled ? defaultSoundVolume : -80f);
+        musicAudioGroup.audioMixer.SetFloat("MusicVolume", gameDataPersistent.musicEnabled ? defaultMusicVolume : -80f);
 
         //level has now loaded successfully
         inputHandler.Recenter();

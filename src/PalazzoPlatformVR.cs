@@ -9,4 +9,16 @@ public sealed class PalazzoPlatformVR : EvbeDex.SingleInstanceBehavior<PalazzoPl
     public Transform enviromentTransform;
     public Transform startPosition;
     public ImpactComponent[] impactComponents;
+
+    /// <summary>
+    /// The environment was moved under the level root, out of this scene, so it goes with the scene.
+    /// </summary>
+    public override void OnDestroy()
+    {
+        base.OnDestroy();
+        if (enviromentTransform != null)
+        {
+            Destroy(enviromentTransform.gameObject);
+        }
+    }
 }

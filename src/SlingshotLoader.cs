@@ -11,6 +11,7 @@ public sealed class SlingshotLoader
     readonly LevelContext levelContext;
     readonly PalazzoTriggers palazzoTriggers;
     readonly InputHandler inputHandler;
+    readonly PalazzoComponentSlingshot slingshot;
 
     PalazzoComponentBird jumpingBird;
     Vector3 jumpStart;
@@ -22,11 +23,18 @@ public sealed class SlingshotLoader
         this.levelContext = levelContext;
         this.palazzoTriggers = palazzoTriggers;
         this.inputHandler = inputHandler;
+        this.slingshot = slingshot;
     }
 
 
     public void Tick()
     {
+        // A bird grabbed before it landed is the aim's to carry, and once launched flies on its own.
+        if (jumpingBird != null && (slingshot.isAiming || jumpingBird.flightState != BirdFlightState.InSlingshot))
+        {
+            jumpingBird = null;
+        }
+
         if (jumpingBird != null)
         {
             // The bird is already InSlingshot, so the input handler carries it; the jump arc

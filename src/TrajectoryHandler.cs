@@ -14,7 +14,7 @@ public sealed class TrajectoryHandler
     bool doFadeTrajectoryMarkers;
 
     /// <summary>
-    /// Where the arc of the last UpdateTrajectory call stopped.
+    /// Where the arc of the last UpdateTrajectory call stopped: its last point before a hit.
     /// </summary>
     public Vector3 EndPoint { get; private set; }
 
@@ -44,11 +44,12 @@ public sealed class TrajectoryHandler
                 PlaceMarker(placed++, markerCount, position);
             }
 
-            // Quadratic air drag, as the environment physics applies to birds.
-            velocity += (gravity - drag * velocity.magnitude * velocity) * s.timeStep;
+            // Quadratic air drag, as the environment physics applies to birds: a clamped velocity
+            // change once per fixed step, scaled to this time step.
+            velocity += gravity * s.timeStep - Vector3.ClampMagnitude(drag * velocity.magnitude * velocity, velocity.magnitude) * (s.timeStep / Time.fixedDeltaTime);
             var segment = velocity * s.timeStep;
             hit = isIntersecting(position, segment.normalized, segment.magnitude);
-            position += segment;
+            position += hit ? Vector3.zero : segment;
         }
         EndPoint = position;
 

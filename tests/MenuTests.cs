@@ -171,6 +171,14 @@ public sealed class MenuTests : IDisposable
     }
 
     [Fact]
+    public void SavedSoundSettingsApplyAtStart()
+    {
+        Boot(new PalazzoGameDataPersistent { musicEnabled = false });
+        Assert.Equal(-80f, Volume("musicAudioGroup", "MusicVolume"));
+        Assert.Equal(Ep<float>("defaultSoundVolume"), Volume("soundAudioGroup", "SoundVolume"));
+    }
+
+    [Fact]
     public void LevelSelectLocksNamesStarsExitsAndPlacesTheLevel()
     {
         ToWorlds();
@@ -220,6 +228,34 @@ public sealed class MenuTests : IDisposable
         Assert.Contains("waterloopR", Fabric.EventManager.Instance.Posted);
         host.Frames(30);
         Assert.Equal(0f, fade.currentAlpha);
+    }
+
+    [Fact]
+    public void AWorldSwitchTakesTheOldEnvironmentAway()
+    {
+        ToWorlds();
+        Click("BeachButton");
+        Until("SelectLevel");
+        Click("LevelButton1");
+        Until("Play");
+        Pause("PauseLevelSelectButton");
+        Until("SelectLevel");
+        SelectLevel(2);
+        Until("Play");
+        Assert.Null(Scenes.FindActive("StartEnvironment"));
+        Assert.Null(Scenes.FindActive("BeachEnvironment"));
+        Assert.NotNull(Scenes.FindActive("CliffEnvironment"));
+
+        var slingshot = Ep<PalazzoComponentSlingshot>("slingshot");
+        Game.Until(host, () => slingshot.isRubberbandInGrabRange, 300);
+        int beach = Posted("world/beach/impact");
+        host.Run("press trigger");
+        host.Frames(1);
+        host.Run("hand right 0.25 1.1 -0.3");
+        host.Frames(2);
+        host.Run("release trigger");
+        Game.Until(host, () => Posted("world/cliff/impact") > 0, 300);
+        Assert.Equal(beach, Posted("world/beach/impact"));
     }
 
     [Fact]

@@ -107,6 +107,31 @@ public sealed class PlayTests : IDisposable
     }
 
     [Fact]
+    public void TheBirdLandsWhereTheAimArcEnded()
+    {
+        Enter(0);
+        var input = Ep<InputHandler>("inputHandler");
+        var trajectory = Ep<TrajectoryHandler>("trajectoryHandler");
+        foreach (float pull in new[] { 0.3f, 0.6f })
+        {
+            var bird = Level.birds[Level.birdCountLaunched];
+            Until(() => Slingshot.isRubberbandInGrabRange && bird.flightState == BirdFlightState.InSlingshot);
+            Vector3 grab = input.GetHandLocalPosition(InputType.TensionHand);
+            host.Run("press trigger");
+            host.Frames(1);
+            Hand("right", grab + pull * new Vector3(0f, -0.3f, -1f).normalized);
+            host.Frames(3);
+            Vector3 end = trajectory.EndPoint;
+            host.Run("release trigger");
+            Until(() => bird.hasImpacted);
+            float radius = bird.GetComponent<SphereCollider>().radius * bird.transform.lossyScale.x;
+            float missed = Vector3.Distance(end, bird.transform.position);
+            Assert.True(missed < radius, $"pull {pull}: landed {missed} m from the arc's end");
+            Hand("right", grab);
+        }
+    }
+
+    [Fact]
     public void PointingAtATeleportPointAndPressingMovesThePlayerBehindAFade()
     {
         Enter(0);
