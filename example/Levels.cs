@@ -60,7 +60,7 @@ namespace Example
                 return point;
             }
 
-            /// <summary>Birds wait on the ground beside the start point until they walk to the platform.</summary>
+            /// <summary>Birds placed beside the start point; at spawn the game moves each into its platform slot.</summary>
             public void Birds(params PalazzoComponentLevelBlock[] birds)
             {
                 for (int i = 0; i < birds.Length; ++i)

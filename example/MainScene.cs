@@ -36,6 +36,10 @@ namespace Example
             GameObject cameraRoot = Go("ARCameraRoot", worldRoot.transform);
             GameObject head = Go("arCamera", cameraRoot.transform, V(0f, 1.7f, 0f));
             var camera = Add<Camera>(head);
+            // Scene scripts: a high-resolution capture of the head camera (input CaptureCamera) and
+            // the slow-motion key, set to run on this device.
+            Add<EvbeDex.CaptureCamera>(head).cameraToCapture = camera;
+            Add<EvbeDex.SpeedControl>(root).enableOnDevice = true;
             var fade = Add<CameraFadeComponent>(head);
             Set(fade, "fadeMaterial", Mat("CameraFade", Color.black));
             GameObject probe = Go("HeadProbe", head.transform);

@@ -30,7 +30,7 @@ namespace Example
     {
         static T Button<T>(Transform parent, string name, float x, float y) where T : PalazzoButton
         {
-            GameObject go = Go(name, parent, V(x, y, 0f));
+            GameObject go = Go(name, parent, Canvas(x, y, 0f));
             var button = go.AddComponent<T>();
             button.defaultSprite = Go("Default", go.transform);
             button.defaultSprite.AddComponent<SpriteRenderer>().sprite = Sprite(name + "Default");
@@ -41,9 +41,18 @@ namespace Example
             button.disabledSprite.AddComponent<SpriteRenderer>().sprite = Sprite(name + "Disabled");
             button.disabledSprite.SetActive(false);
             button.useCollider = true;
-            button.optionalCollider = Box(go, V(0.8f, 0.35f, 0.05f));
-            Text(go.transform, "Label", V(0f, 0f, -0.03f), name.Replace("Button", ""));
+            button.optionalCollider = Box(go, Canvas(0.8f, 0.35f, 0.05f));
+            Text(go.transform, "Label", Canvas(0f, 0f, -0.03f), name.Replace("Button", ""));
             return button;
+        }
+
+        /// <summary>
+        /// A point or size on a screen, given in metres. Screens are canvases in centimetre units, so
+        /// a hovered button's push (2 units) moves it 2 cm.
+        /// </summary>
+        static Vector3 Canvas(float x, float y, float z)
+        {
+            return 100.0f * V(x, y, z);
         }
 
         static ScoreboardButton SbButton(Transform parent, string name, ScoreBoardButtonType type, float x, float y)
@@ -55,14 +64,14 @@ namespace Example
 
         static GameObject Screen(Transform parent, string name)
         {
-            GameObject go = Go(name, parent, V(0f, 1.6f, 2.5f), V(0f, 180f, 0f));
-            Visual(Go("Backdrop", go.transform, V(0f, 0f, 0.05f)), V(3.6f, 2.2f, 0.02f), Mat(name + "Backdrop", new Color(0.1f, 0.2f, 0.4f)));
+            GameObject go = Go(name, parent, V(0f, 1.6f, 2.5f), V(0f, 180f, 0f), 0.01f);
+            Visual(Go("Backdrop", go.transform, Canvas(0f, 0f, 0.05f)), Canvas(3.6f, 2.2f, 0.02f), Mat(name + "Backdrop", new Color(0.1f, 0.2f, 0.4f)));
             return go;
         }
 
         static PalazzoComponentStar Star(Transform parent, string name, float x, float y, Material dark)
         {
-            GameObject go = Go(name, parent, V(x, y, 0f), default(Vector3), 0.25f);
+            GameObject go = Go(name, parent, Canvas(x, y, 0f), default(Vector3), 0.25f);
             var renderer = go.AddComponent<MeshRenderer>();
             renderer.sharedMaterial = dark;
             var star = go.AddComponent<PalazzoComponentStar>();
@@ -79,7 +88,7 @@ namespace Example
             var m = new Menus();
 
             GameObject start = Screen(worldRoot, "StartScreen");
-            Text(start.transform, "Title", V(0f, 0.7f, 0f), "Palazzo");
+            Text(start.transform, "Title", Canvas(0f, 0.7f, 0f), "Palazzo");
             m.start = start.AddComponent<StartScreen>();
             m.start.buttons = new[] { SbButton(start.transform, "PlayButton", ScoreBoardButtonType.NextLevel, 0f, -0.3f) };
 
@@ -92,7 +101,7 @@ namespace Example
                 WorldButton b = Button<WorldButton>(worlds.transform, names[i] + "Button", -1.35f + 0.9f * i, 0.3f);
                 b.buttonType = (WorldType)i;
                 b.worldLock = Go("Lock", b.transform);
-                b.starCountText = Text(b.transform, "Stars", V(0f, -0.3f, 0f));
+                b.starCountText = Text(b.transform, "Stars", Canvas(0f, -0.3f, 0f));
                 worldButtons.Add(b);
             }
             m.worldSelect.worldButtons = worldButtons.ToArray();
@@ -100,7 +109,7 @@ namespace Example
 
             GameObject levels = Screen(worldRoot, "LevelSelect");
             m.levelSelect = levels.AddComponent<LevelSelect>();
-            m.levelSelect.levelName = Text(levels.transform, "LevelName", V(0f, 0.8f, 0f));
+            m.levelSelect.levelName = Text(levels.transform, "LevelName", Canvas(0f, 0.8f, 0f));
             m.levelSelect.levelSelectButtonsRoot = Go("Buttons", levels.transform).transform;
             m.levelSelect.backDrop = levels.transform.Find("Backdrop").GetComponent<MeshRenderer>();
             m.levelSelect.darkStar = p.darkStar;
@@ -118,8 +127,8 @@ namespace Example
                 b.levelStars = new[] { Star(b.transform, "Star1", -0.25f, -0.3f, p.darkStar), Star(b.transform, "Star2", 0f, -0.3f, p.darkStar), Star(b.transform, "Star3", 0.25f, -0.3f, p.darkStar) };
                 b.levelLock = Go("Lock", b.transform);
                 b.meshRenderer = b.gameObject.AddComponent<MeshRenderer>();
-                b.levelTextDefault = Text(b.transform, "Number", V(0f, 0.1f, -0.03f));
-                b.levelTextHover = Text(b.transform, "NumberHover", V(0f, 0.1f, -0.04f));
+                b.levelTextDefault = Text(b.transform, "Number", Canvas(0f, 0.1f, -0.03f));
+                b.levelTextHover = Text(b.transform, "NumberHover", Canvas(0f, 0.1f, -0.04f));
                 b.optionalBossSprite = Go("Boss", b.transform).AddComponent<SpriteRenderer>();
                 m.levelSelect.levelButtons.Add(b);
             }
@@ -138,8 +147,8 @@ namespace Example
 
             GameObject board = Screen(worldRoot, "Scoreboard");
             m.scoreboard = board.AddComponent<Scoreboard>();
-            m.scoreboard.levelName = Text(board.transform, "LevelName", V(0f, 0.9f, 0f));
-            m.scoreboard.totalScoreText = Text(board.transform, "TotalScore", V(0f, -0.1f, 0f));
+            m.scoreboard.levelName = Text(board.transform, "LevelName", Canvas(0f, 0.9f, 0f));
+            m.scoreboard.totalScoreText = Text(board.transform, "TotalScore", Canvas(0f, -0.1f, 0f));
             m.scoreboard.pigScore = Breakdown(board.transform, "PigScore", -0.9f);
             m.scoreboard.blockScore = Breakdown(board.transform, "BlockScore", 0f);
             m.scoreboard.unusedBirdScore = Breakdown(board.transform, "UnusedBirdScore", 0.9f);
@@ -185,14 +194,14 @@ namespace Example
             m.settings.buttons = settingsButtons.ToArray();
 
             GameObject privacy = Screen(worldRoot, "PrivacyMenu");
-            Text(privacy.transform, "PolicyText", V(0f, 0.5f, 0f), "Privacy-Policy");
+            Set(Text(privacy.transform, "PolicyText", Canvas(0f, 0.5f, 0f)).gameObject.AddComponent<EvbeDex.LocalizedText>(), "stringID", "Privacy-Policy");
             m.privacy = privacy.AddComponent<PrivacyMenu>();
             m.privacy.buttons = new[] { SbButton(privacy.transform, "AcceptButton", ScoreBoardButtonType.NextLevel, 0f, -0.6f) };
 
             GameObject story = Screen(worldRoot, "StoryScreen");
             m.story = story.AddComponent<StoryScreen>();
-            m.story.portrait = Go("Portrait", story.transform, V(-1.1f, 0.3f, 0f)).AddComponent<SpriteRenderer>();
-            m.story.storyText = Text(story.transform, "StoryText", V(0.4f, 0.3f, 0f));
+            m.story.portrait = Go("Portrait", story.transform, Canvas(-1.1f, 0.3f, 0f)).AddComponent<SpriteRenderer>();
+            m.story.storyText = Text(story.transform, "StoryText", Canvas(0.4f, 0.3f, 0f));
             m.story.buttons = new[] { SbButton(story.transform, "StoryNextButton", ScoreBoardButtonType.NextLevel, 0f, -0.6f) };
 
             GameObject tutorial = Go("Tutorial", worldRoot);
@@ -200,19 +209,19 @@ namespace Example
             m.tutorial.hintText = Text(tutorial.transform, "Hint", Vector3.zero);
 
             m.noEntitlement = Screen(worldRoot, "NoEntitlementScreen");
-            Text(m.noEntitlement.transform, "Message", Vector3.zero, "NoEntitlement");
+            Set(Text(m.noEntitlement.transform, "Message", Vector3.zero).gameObject.AddComponent<EvbeDex.LocalizedText>(), "stringID", "NoEntitlement");
             return m;
         }
 
         /// <summary>The pause and lose screens' title, level name and level description.</summary>
         static (TextMeshPro, TextMeshPro, TextMeshPro) LevelTexts(Transform screen)
         {
-            return (Text(screen, "Title", V(0f, 0.8f, 0f)), Text(screen, "LevelName", V(0f, 0.5f, 0f)), Text(screen, "LevelDescription", V(0f, 0.25f, 0f)));
+            return (Text(screen, "Title", Canvas(0f, 0.8f, 0f)), Text(screen, "LevelName", Canvas(0f, 0.5f, 0f)), Text(screen, "LevelDescription", Canvas(0f, 0.25f, 0f)));
         }
 
         static ScoreboardBreakdownComponent Breakdown(Transform parent, string name, float x)
         {
-            var b = Go(name, parent, V(x, 0.2f, 0f)).AddComponent<ScoreboardBreakdownComponent>();
+            var b = Go(name, parent, Canvas(x, 0.2f, 0f)).AddComponent<ScoreboardBreakdownComponent>();
             b.scoreText = Text(b.transform, "Score", Vector3.zero);
             b.hasAnimation = true;
             b.anim = b.gameObject.AddComponent<Animator>();

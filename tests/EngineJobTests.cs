@@ -36,11 +36,13 @@ public sealed class EngineJobTests
         Add<SpeedControl>("off");
         Key(KeyCode.Alpha0);
         Assert.Equal(1f, Time.timeScale);
-        Add<SpeedControl>("on").enableOnDevice = true;
-        Key(KeyCode.Alpha0);
+        string data = Directory.CreateTempSubdirectory().FullName;
+        Host host = Game.Boot(data, false); // the main scene's, set to run on this device
+        host.Run("key Alpha0");
         Assert.Equal(0.2f, Time.timeScale);
-        Key(KeyCode.Alpha0);
+        host.Run("key Alpha0");
         Assert.Equal(1f, Time.timeScale);
+        Directory.Delete(data, true);
     }
 
     [Fact]
@@ -142,15 +144,16 @@ public sealed class EngineJobTests
     [Fact]
     public void CaptureWritesImageFiles()
     {
-        Host.ResetAll();
         string dir = Directory.CreateTempSubdirectory().FullName, cwd = Directory.GetCurrentDirectory();
         Directory.SetCurrentDirectory(dir);
-        var capture = Add<CaptureCamera>("camera");
-        (capture.cameraToCapture, capture.resolution) = (capture.gameObject.AddComponent<Camera>(), new Vector2Int(64, 32));
+        Host host = Game.Boot(dir, false);
+        var capture = UnityEngine.Object.FindObjectOfType<CaptureCamera>();
+        Assert.Same(Scenes.HeadCamera, capture.cameraToCapture.transform);
+        capture.resolution = new Vector2Int(64, 32);
         foreach (var (format, magic) in new[] { (FileFormat.PNG, "89504E47"), (FileFormat.JPG, "FFD8FF"), (FileFormat.EXR, "762F3101") })
         {
             capture.fileFormat = format;
-            Press(down => Input.SetButton("CaptureCamera", down));
+            host.Run("key CaptureCamera");
             byte[] b = File.ReadAllBytes(Directory.GetFiles(dir, "camera-*." + format.ToString().ToLowerInvariant()).Single());
             string hex = Convert.ToHexString(b);
             int box = hex.IndexOf("626F78326900") / 2 + 18; // EXR dataWindow (box2i) xMax

@@ -85,19 +85,14 @@ public sealed class MenuTests : IDisposable
         Until("SelectWorld");
     }
 
-    // Picks Beach-2 from the start scene and waits for its story.
-    void ToStory()
+    // Picks Beach-2 from the start scene and pages through its story.
+    void ToPlay()
     {
         ToWorlds(1);
         Click("BeachButton");
         Until("SelectLevel");
         Click("LevelButton2");
         Until("ShowStory");
-    }
-
-    void ToPlay()
-    {
-        ToStory();
         Click("StoryNextButton");
         Click("StoryNextButton");
         Until("Play");
@@ -121,6 +116,7 @@ public sealed class MenuTests : IDisposable
         Boot();
         Click("PlayButton");
         Until("Privacy");
+        Assert.StartsWith("We collect anonymous play statistics", Text("PolicyText"));
         Click("AcceptButton");
         Until("SelectWorld");
         Assert.True(PalazzoLoadSave.TryLoad(out var saved) && saved.acceptedPrivacyPolicy);
@@ -196,6 +192,15 @@ public sealed class MenuTests : IDisposable
         Until("SelectLevel");
         var stars = Ep<LevelSelect>("levelSelect").levelButtons[0].levelStars;
         Assert.Equal(new[] { "LitStar", "LitStar", "DarkStar" }, Array.ConvertAll(stars, s => s.meshRenderer.sharedMaterial.name));
+        // Held still on a button, it stays hovered: the hover push is a few centimetres.
+        Assert.True(host.Run("point LevelButton1"));
+        host.Frames(1);
+        int side = Host.MenuHandSide();
+        Vector3 hand = SteamVR_Controller.Input(side == 0 ? Host.RightDeviceIndex : Host.LeftDeviceIndex).transform.pos;
+        host.Run(FormattableString.Invariant($"hand {(side == 0 ? "right" : "left")} {hand.x} {hand.y} {hand.z}"));
+        int hovers = Posted("hoover");
+        host.Frames(40);
+        Assert.Equal(hovers, Posted("hoover"));
         Assert.True(host.Run("point LevelButton2"));
         host.Frames(2);
         Assert.Equal("2. Powder Keg", Text("LevelName"));
@@ -210,7 +215,7 @@ public sealed class MenuTests : IDisposable
     }
 
     [Fact]
-    public void ALevelInAnotherWorldSwapsTheWorldsBehindAFade()
+    public void ALevelInAnotherWorldSwapsTheWorldsBehindAFadeThenPagesItsStoryOncePerRun()
     {
         ToWorlds(1);
         Click("BeachButton");
@@ -228,6 +233,18 @@ public sealed class MenuTests : IDisposable
         Assert.Contains("waterloopR", Fabric.EventManager.Instance.Posted);
         host.Frames(30);
         Assert.Equal(0f, fade.currentAlpha);
+
+        Assert.Equal("The pigs have been hoarding TNT on the beach!", Text("StoryText"));
+        Click("StoryNextButton");
+        Assert.Equal("Boom? Boom. Hee hee hee.", Text("StoryText"));
+        Assert.Equal("ShowStory", Host.GameState());
+        Click("StoryNextButton");
+        Until("SpawnLevel");
+        Until("Play");
+        Pause("PauseLevelSelectButton");
+        Until("SelectLevel");
+        Click("LevelButton2");
+        Until("SpawnLevel");
     }
 
     [Fact]
@@ -256,23 +273,6 @@ public sealed class MenuTests : IDisposable
         host.Run("release trigger");
         Game.Until(host, () => Posted("world/cliff/impact") > 0, 300);
         Assert.Equal(beach, Posted("world/beach/impact"));
-    }
-
-    [Fact]
-    public void TheStoryPagesThenSpawnsAndIsShownOncePerRun()
-    {
-        ToStory();
-        Assert.Equal("The pigs have been hoarding TNT on the beach!", Text("StoryText"));
-        Click("StoryNextButton");
-        Assert.Equal("Boom? Boom. Hee hee hee.", Text("StoryText"));
-        Assert.Equal("ShowStory", Host.GameState());
-        Click("StoryNextButton");
-        Until("SpawnLevel");
-        Until("Play");
-        Pause("PauseLevelSelectButton");
-        Until("SelectLevel");
-        Click("LevelButton2");
-        Until("SpawnLevel");
     }
 
     [Fact]

@@ -34,7 +34,7 @@ public sealed class PlatformTests : IDisposable
         Host host = Boot();
         Click(host, "PlayButton");
         Assert.Equal("NoEntitlement", Host.GameState());
-        Assert.NotNull(Scenes.FindActive("NoEntitlementScreen"));
+        Assert.Equal("This account does not own the game. Get it from the store to play.", Scenes.FindActive("Message").GetComponent<TMPro.TextMeshPro>().text);
         host.Seconds(2.8f);
         Assert.False(Application.quitRequested);
         host.Seconds(0.3f);
