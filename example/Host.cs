@@ -37,10 +37,11 @@ namespace Example
         }
 
         /// <summary>
-        /// Sets the data folder, registers every scene, loads "SplashScreen" and applies the start
-        /// poses. Call Engine.Reset() first when booting again in one process.
+        /// Sets the data folder, registers every scene (with the SteamAR platform when ar), loads
+        /// "SplashScreen" and applies the start poses. Call Engine.Reset() first when booting again
+        /// in one process.
         /// </summary>
-        public void Boot(string dataPath = null)
+        public void Boot(string dataPath = null, bool ar = false)
         {
             if (dataPath == null)
             {
@@ -49,7 +50,7 @@ namespace Example
             Directory.CreateDirectory(dataPath);
             Application.persistentDataPath = dataPath;
 
-            Scenes.RegisterAll();
+            Scenes.RegisterAll(ar);
             Engine.LoadFirstScene("SplashScreen");
             ApplyPoses();
         }

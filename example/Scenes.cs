@@ -6,20 +6,21 @@ namespace Example
 {
     /// <summary>
     /// Registers a builder for every scene the game loads: the splash (boot) scene, the main scene,
-    /// the SteamVR platform scene, the shared VR scene, the start world and the four level worlds.
+    /// the SteamVR platform scene (SteamVRPlatform, or SteamARPlatform with its room), the shared VR
+    /// scene, the start world and the four level worlds.
     /// </summary>
     public static partial class Scenes
     {
         public const int FadeEnvironmentLayer = 8;
 
-        public static void RegisterAll()
+        public static void RegisterAll(bool ar)
         {
             LayerMask.DefineLayer(FadeEnvironmentLayer, "FadeEnvironment");
             Input.DefineButton("CaptureCamera");
 
             Engine.RegisterScene("SplashScreen", BuildSplash);
             Engine.RegisterScene(MainScene, BuildMain);
-            Engine.RegisterScene("SteamVR", BuildSteamVR);
+            Engine.RegisterScene("SteamVR", () => BuildSteamVR(ar));
             Engine.RegisterScene("AdditiveVR", BuildAdditiveVR);
             Engine.RegisterScene("AdditiveVRStart", () => BuildWorldScene("Start", WorldType.Start));
             Engine.RegisterScene(WorldSceneNames[0], () => BuildWorldScene("Beach", WorldType.Beach));
@@ -44,7 +45,11 @@ namespace Example
             root.SetActive(true);
         }
 
-        static void BuildSteamVR()
+        /// <summary>
+        /// The platform scene. For AR the platform also gets the room as a world-impact surface: a
+        /// 6 m by 6 m floor (top at y = 0) that the platform moves under the AR world root.
+        /// </summary>
+        static void BuildSteamVR(bool ar)
         {
             GameObject root = Root("[SteamVR]");
             Add<SteamVR_Render>(root);
@@ -59,7 +64,7 @@ namespace Example
             mask.AddComponent<MeshFilter>();
             mask.AddComponent<MeshRenderer>().sharedMaterial = Mat("ClippingMask", Color.black);
 
-            var platform = root.AddComponent<SteamVRPlatform>();
+            PalazzoPlatform platform = ar ? root.AddComponent<SteamARPlatform>() : (PalazzoPlatform)root.AddComponent<SteamVRPlatform>();
             Set(platform, "rightController", right);
             Set(platform, "leftController", left);
             Set(platform, "fieldOfViewSettings", new FieldOfViewSettings
@@ -67,6 +72,16 @@ namespace Example
                 ARClippingMask = mask, active = false, width = 1.0f, height = 1.0f,
                 fovHorizontal = 110f, fovVertical = 100f, distanceToMask = 0.2f,
             });
+            if (ar)
+            {
+                GameObject room = Go("ARRoom", root.transform, V(0f, -0.5f, 0f));
+                Box(room, V(6f, 1f, 6f));
+                var roomImpact = room.AddComponent<WorldImpactComponent>();
+                roomImpact.blockType = BlockType.Wood;
+                roomImpact.prefabImpactFx = FindEffect("ImpactFX");
+                roomImpact.soundImpact = "world/room/impact";
+                Set(platform, "arRoom", roomImpact);
+            }
             root.SetActive(true);
         }
 

@@ -124,19 +124,18 @@ public sealed class PlatformTests : IDisposable
     public void SteamArRoomMovesUnderWorldRootAndReportsImpacts()
     {
         Host.ResetAll();
-        var platform = Add<SteamARPlatform>("platform");
-        var room = Add<BoxCollider>("room", -0.5f);
-        (room.size, room.transform.parent) = (new Vector3(10f, 1f, 10f), platform.transform);
-        Scenes.Set(platform, "arRoom", room.gameObject.AddComponent<WorldImpactComponent>());
-        var worldRoot = new GameObject("ARWorldRoot").transform;
-        var queue = new WorldImpactQueue(4);
-        platform.CreateWorldTracker(new ARTransforms { ARWorldRoot = worldRoot }, null, queue);
-        Assert.Same(worldRoot, room.transform.parent);
+        var host = new Host(TextWriter.Null);
+        host.Boot(data, true);
+        Until(host, "Start");
+        Assert.IsType<SteamARPlatform>(Object.FindObjectOfType<PalazzoPlatform>());
+        Transform room = Scenes.FindActive("ARRoom");
+        Assert.Same(Scenes.WorldRoot, room.parent);
 
         var block = Add<PalazzoComponentLevelBlock>("block", 2f);
         block.gameObject.AddComponent<BoxCollider>();
         block.gameObject.AddComponent<Rigidbody>();
-        Frames(60);
-        Assert.Equal((1, block), (queue.Size, queue.Buffer[0].levelBlock));
+        var queue = Ep<WorldImpactQueue>("worldImpactQueue");
+        Until(host, () => queue.Size > 0, 60);
+        Assert.Equal((block, room), (queue.Buffer[0].levelBlock, queue.Buffer[0].worldImpactComponent.transform));
     }
 }
