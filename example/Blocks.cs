@@ -27,6 +27,14 @@ namespace Example
             "ExplosionFX", "FeatherFX", "LaunchFX", "SpecialAbilityFX", "SplashFX", "SandFX", "OutroPoofFX",
         };
 
+        /// <summary>The pig clips' events: each reaction trigger's voice (minion, boss), then the idle clip that looks at the player.</summary>
+        static readonly (string trigger, string minion, string boss)[] PigVoices =
+        {
+            ("Spawn", "pighello", "bosspigjump"), ("ShowOff", "pignoff", "bosspignoff"), ("Scared", "pigscared", "bosspigscared"),
+            ("Happy", "piglaugh", "bosspiglaugh"), ("Mad", "pigangry", "bosspigangry"), ("Flinch", "pigerf", "bosspigerf"),
+            ("Taunt", "pigtaunt", "bosspigtaunt"),
+        };
+
         static Prefabs BuildPrefabs(Transform holder)
         {
             var p = new Prefabs();
@@ -202,6 +210,13 @@ namespace Example
             var col = Sphere(go, radius);
             block.col = col;
             var anim = Add<Animator>(go);
+            foreach (var (trigger, minion, boss) in PigVoices)
+            {
+                anim.WhenTriggered(trigger, 0.2f, type == BlockType.BossPig ? boss : minion);
+                anim.WhenTriggered(trigger, 1.0f, "LookAtPlayer");
+            }
+            anim.WhenTriggered("Flinch", 0f, "StopLookingAtPlayer");
+            anim.WhenTriggered("Fall", 0f, "StopLookingAtPlayer");
             var character = Character(go, anim, radius);
             Add<PigEvenListener>(go);
 

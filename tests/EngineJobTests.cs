@@ -162,20 +162,6 @@ public sealed class EngineJobTests
         Directory.Delete(dir, true);
     }
 
-    [Fact]
-    public void PigAnimationEventPostsSound()
-    {
-        Host.ResetAll();
-        var sound = Add<Fabric.EventManager>("sound");
-        var anim = Add<PigEvenListener>("pig").gameObject.AddComponent<Animator>();
-        anim.WhenTriggered("Laugh", 0.5f, "piglaughlong");
-        anim.SetTrigger("Laugh");
-        Frames(20);
-        Assert.Empty(sound.Posted);
-        Frames(20);
-        Assert.Equal(new[] { "minionpig/idle/giggle/long" }, sound.Posted);
-    }
-
     static PalazzoComponentLevelBlock Block(string name, float y, BlockType type)
     {
         var block = Add<PalazzoComponentLevelBlock>(name, y);

@@ -131,30 +131,20 @@ public sealed class LevelTests : IDisposable
     }
 
     [Fact]
-    public void HealthBarsFillDropAndFaceThePlayer()
-    {
-        Enter(1);
-        Ready();
-        var damage = lc.pigs[0].levelBlock.optionalDamageComponent;
-        Assert.Equal(1f, damage.optionalHealthBar.mainProgress);
-        Launch(BlockType.Red, lc.pigs[0].transform.localPosition + new Vector3(0.6f, 0f, 0f), new Vector3(-3.5f, 0f, 0f));
-        Until(() => damage.health < damage.maxHealth, 60);
-        host.Frames(1);
-        Assert.True(damage.optionalHealthBar.mainProgress < 1f);
-        Vector3 toHead = lc.level.transform.InverseTransformPoint(Scenes.HeadCamera.position).normalized;
-        Assert.True(Vector3.Angle(-toHead, damage.optionalHealthBar.renderer.transform.forward) < 1f);
-    }
-
-    [Fact]
     public void BirdHitsDamageScoreAndExplode()
     {
         Enter(1);
         Ready();
         var pig = lc.pigs.Single(p => p.transform.localPosition.x > 0f);
         var damage = pig.levelBlock.optionalDamageComponent;
+        Assert.Equal(1f, damage.optionalHealthBar.mainProgress);
         Launch(BlockType.Red, pig.transform.localPosition + new Vector3(0.6f, 0f, 0f), new Vector3(-3.5f, 0f, 0f));
         Until(() => damage.health < damage.maxHealth, 60);
         Assert.Equal(pig.halfBrokenMaterial, pig.skinnedMeshRenderer.sharedMaterial);
+        host.Frames(1);
+        Assert.True(damage.optionalHealthBar.mainProgress < 1f);
+        Vector3 toHead = lc.level.transform.InverseTransformPoint(Scenes.HeadCamera.position).normalized;
+        Assert.True(Vector3.Angle(-toHead, damage.optionalHealthBar.renderer.transform.forward) < 1f);
 
         // Into the TNT under the pig: it blows up, kills what is close and hurts and pushes the rest.
         var tnt = lc.blocks.Single(b => b.BlockType == BlockType.Tnt);
@@ -230,6 +220,7 @@ public sealed class LevelTests : IDisposable
         host.Frames(1);
         Assert.Equal(PigReactionState.Scared, pig.reactionState);
         Assert.True(pig.scaredParticleSystem.isPlaying);
+        Until(() => Fabric.EventManager.Instance.Posted.Contains("minionpig/idle/scared"), 60);
         host.Run("hand right 0.25 1.3 -0.3");
         host.Frames(1);
         Assert.Equal(PigReactionState.Wait, pig.reactionState);
@@ -251,6 +242,7 @@ public sealed class LevelTests : IDisposable
         Until(() => pig.anim.TriggersSet.Contains("Flinch"), 120);
         Until(() => pig.anim.TriggersSet.Contains("Mad"), 60);
         Until(() => pig.anim.TriggersSet.Contains("Taunt"), 700);
+        Until(() => Fabric.EventManager.Instance.Posted.Contains("minionpig/idle/taunt"), 30);
     }
 
     [Fact]
@@ -259,13 +251,16 @@ public sealed class LevelTests : IDisposable
         Enter(0);
         Play();
         var character = lc.pigs[0].character;
-        Quaternion eye = character.leftEye.rotation, neck = character.neck.rotation;
-        host.Frames(10);
-        Assert.Equal((eye, neck), (character.leftEye.rotation, character.neck.rotation));
-        character.LookAtPlayer();
-        host.Frames(60);
-        Assert.NotEqual(eye, character.leftEye.rotation);
-        Vector3 toHead = Scenes.HeadCamera.position - character.neck.position;
-        Assert.True(Vector3.Angle(toHead, neck * Vector3.forward) > Vector3.Angle(toHead, character.neck.rotation * Vector3.forward));
+        Until(() => character.anim.GetBool("LookAtPlayer"), 120);
+        Array.Fill(Ep<Transform[]>("characterLookAtTargets"), Scenes.HeadCamera);
+        foreach (string head in new[] { "head -3 1.7 0", "head 3 1.7 0", "head 0 0.2 0" })
+        {
+            Quaternion eye = character.leftEye.rotation, neck = character.neck.rotation;
+            host.Run(head);
+            host.Frames(60);
+            Vector3 eyeToHead = Scenes.HeadCamera.position - character.leftEye.position, neckToHead = Scenes.HeadCamera.position - character.neck.position;
+            Assert.True(Vector3.Angle(eyeToHead, eye * Vector3.forward) > Vector3.Angle(eyeToHead, character.leftEye.forward));
+            Assert.True(Vector3.Angle(neckToHead, neck * Vector3.forward) > Vector3.Angle(neckToHead, character.neck.forward));
+        }
     }
 }
