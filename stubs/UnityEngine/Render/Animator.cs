@@ -84,6 +84,14 @@ namespace UnityEngine
             reactions.Add(new Reaction { trigger = trigger, triggerHash = StableHash.Of(trigger), afterSeconds = afterSeconds, animationEvent = animationEvent });
         }
 
+        // Deactivated, the animator starts over: parameters, unused triggers and coming events are dropped.
+        private void OnDisable()
+        {
+            bools.Clear();
+            triggers.Clear();
+            pending.Clear();
+        }
+
         private void Update()
         {
             if (triggers.Count == 0 && pending.Count == 0)
@@ -92,6 +100,11 @@ namespace UnityEngine
             }
             foreach (int id in triggers)
             {
+                // A trigger that starts a clip with events interrupts the clip before it, whose events no longer come.
+                if (reactions.Exists(r => r.triggerHash == id))
+                {
+                    pending.Clear();
+                }
                 foreach (Reaction reaction in reactions)
                 {
                     if (reaction.triggerHash == id)
