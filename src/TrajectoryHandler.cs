@@ -49,7 +49,10 @@ public sealed class TrajectoryHandler
             velocity += gravity * s.timeStep - Vector3.ClampMagnitude(drag * velocity.magnitude * velocity, velocity.magnitude) * (s.timeStep / Time.fixedDeltaTime);
             var segment = velocity * s.timeStep;
             hit = isIntersecting(position, segment.normalized, segment.magnitude);
-            position += hit ? Vector3.zero : segment;
+            if (!hit)
+            {
+                position += segment;
+            }
         }
         EndPoint = position;
 
