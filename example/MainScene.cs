@@ -66,13 +66,13 @@ namespace Example
             };
 
             // Hands: the slingshot and the tension hand follow the controllers in camera-root space.
-            GameObject slingshotGo = Go("Slingshot", cameraRoot.transform, V(0.25f, 1.2f, 0.3f));
+            GameObject slingshotGo = Go("Slingshot", cameraRoot.transform, V(-0.25f, 1.2f, 0.3f));
             var slingshot = Add<PalazzoComponentSlingshot>(slingshotGo);
             slingshot.anim = Add<Animator>(slingshotGo);
             slingshot.projectileLocation = Go("ProjectileLocation", slingshotGo.transform, V(0f, 0.15f, 0.02f)).transform;
             slingshot.pulseFX = Particles(slingshotGo.transform, "PulseFX");
             Visual(Go("Fork", slingshotGo.transform), V(0.12f, 0.2f, 0.03f), Mat("Slingshot", new Color(0.5f, 0.3f, 0.1f)));
-            GameObject tensionHandGo = Go("TensionHand", cameraRoot.transform, V(-0.25f, 1.2f, 0.3f));
+            GameObject tensionHandGo = Go("TensionHand", cameraRoot.transform, V(0.25f, 1.2f, 0.3f));
             var tensionHand = Add<TensionHand>(tensionHandGo);
 
             GameObject ambient = Go("AmbientAudio", cameraRoot.transform, V(0f, 1.7f, 0f));

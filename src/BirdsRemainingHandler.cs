@@ -134,7 +134,7 @@ public sealed class BirdsRemainingHandler
 
 			case BirdMoveState.RotateToMoveEnter:
 
-				RotateToTargetEnter(bird, transform.position, targetPosition);
+				RotateToTargetEnter(bird, transform.localRotation * Vector3.forward, targetPosition - transform.position);
 				bird.moveState = BirdMoveState.RotateToMove;
 
 				if (i == deadBirds)

@@ -104,15 +104,17 @@ public class CharacterLookAtHandler
 				}
 
 				Vector3 targetPos = target.position;
+				// Tilt around the forward axis, in radians from -pi to pi.
+				float tilt = ((character.transform.eulerAngles.z + 180f) % 360f - 180f) * Mathf.Deg2Rad;
 
 				if (character.useLocal)
 				{
 					TurnPupilTowardsTargetLocal(character, character.leftEye, targetPos, character.leftEyeCenterRotation);
 					TurnPupilTowardsTargetLocal(character, character.rightEye, targetPos, character.rightEyeCenterRotation);
 				}
-				else if (character.transform.rotation.z < MAX_TILT_RADIANS_FOR_GLOBAL_LOOK_AT)
+				else if (tilt < MAX_TILT_RADIANS_FOR_GLOBAL_LOOK_AT)
 				{
-					if (character.transform.rotation.z > -MAX_TILT_RADIANS_FOR_GLOBAL_LOOK_AT)
+					if (tilt > -MAX_TILT_RADIANS_FOR_GLOBAL_LOOK_AT)
 					{
 						TurnPupilTowardsTargetGlobal(character, character.leftEye, targetPos, character.leftEyeCenterRotation);
 						TurnPupilTowardsTargetGlobal(character, character.rightEye, targetPos, character.rightEyeCenterRotation);

@@ -163,7 +163,7 @@ public sealed class DamageHandler {
                     // changes sign ever faster as t grows, so blinks speed up toward detonation;
                     // each sign change between previous and current step triggers a blink.
                     var value = 3.0f - bird.optionalExplosionCountdown;
-                    var valuePrev = 3.0f - bird.optionalExplosionCountdown + deltaTime;
+                    var valuePrev = 3.0f - bird.optionalExplosionCountdown - deltaTime;
                     var yMax = Mathf.Exp(-value) * Mathf.Sin((Mathf.PI / 2.0f) * (Mathf.Exp(value) - 1.0f));
                     var yMaxPrev = Mathf.Exp(-valuePrev) * Mathf.Sin((Mathf.PI / 2.0f) * (Mathf.Exp(valuePrev) - 1.0f));
                     // The second condition forces a blink on the first fuse step.
@@ -343,7 +343,7 @@ public sealed class DamageHandler {
         for(int i = 0, length = pigs.Count; i < length; i++){
             var pig = pigs[i];
 
-            if(pig.transform.localPosition.y < -maxDistanceBelowLevelForBlocks){
+            if(pig.transform.localPosition.y < -maxDistanceBelowLevelForBlocks && !damageBlocksToDestroy.Contains(pig.levelBlock.optionalDamageComponent)){
                 damageBlocksToDestroy.Add(pig.levelBlock.optionalDamageComponent);
             }
         }
@@ -359,8 +359,6 @@ public sealed class DamageHandler {
             }
         }
 
-        // A component listed twice in one step, such as a pig that died and also fell, would be
-        // processed twice.
         for(int i = 0, length = damageBlocksToDestroy.Count; i < length; i++){
             var damageComponent = damageBlocksToDestroy[i];
             var levelBlock = damageComponent.levelBlock;

@@ -142,13 +142,13 @@ public sealed class EnvironmentPhysicsHandler
                 // apply outwards force
                 if (invWindVortexExtent * dLocalXY > 0.2f) {
                     var pCenterLocal = fan.windVortex.transform.InverseTransformPoint(rb.transform.TransformPoint(centerOffset));
-                    var pCenterLocalXZ = PalazzoAux.x0z(pCenterLocal);
-                    var dCenterLocalXZ = pCenterLocalXZ.magnitude;
+                    var pCenterLocalXY = PalazzoAux.xy0(pCenterLocal);
+                    var dCenterLocalXY = pCenterLocalXY.magnitude;
 
-                    forceMultiplier = Mathf.Max(0f, 1f - invWindVortexExtent * dCenterLocalXZ);
+                    forceMultiplier = Mathf.Max(0f, 1f - invWindVortexExtent * dCenterLocalXY);
 
                     var outwardsForce = fan.windVortex.transform.TransformVector(PalazzoAux.xy0(pLocal)).normalized *
-                                        Mathf.Clamp(invWindVortexExtent * dCenterLocalXZ, 0f, 1f) *
+                                        Mathf.Clamp(invWindVortexExtent * dCenterLocalXY, 0f, 1f) *
                                         outwardsForceMagnitude;
 
                     localForce += outwardsForce;

@@ -32,10 +32,10 @@ public abstract class ImpactQueue<T> where T : struct
 
     protected int Allocate()
     {
-        // When full, the buffer doubles in size. Past the maximum, the last slot is overwritten
+        // When full, the buffer doubles in size. At the maximum, the last slot is overwritten
         // instead.
         if (size == capacity) {
-            if (capacity > maxCapacity) {
+            if (capacity >= maxCapacity) {
                 PalazzoDebug.Error($"[{GetType().Name}] max capacity {maxCapacity} reached. Returning last index. Godspeed");
                 return size - 1;
             }

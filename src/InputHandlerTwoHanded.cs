@@ -21,7 +21,7 @@ public class InputHandlerTwoHanded : InputHandler {
   /// apply to every input handler that reads it.
   /// </summary>
   static InputHandlerTwoHanded() {
-    handLookup[(int) InputType.SlingshotHand] = XRNode.RightHand;
+    handLookup[(int) InputType.SlingshotHand] = XRNode.LeftHand;
     handLookup[(int) InputType.TensionHand] = XRNode.RightHand;
     handLookup[(int) InputType.Head] = XRNode.LeftHand;
   }

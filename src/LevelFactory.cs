@@ -263,8 +263,11 @@ public sealed class LevelFactory
 			SpringJoint joint = balloon.joint;
 			joint.connectedBody = connectedBlock.optionalRigidbody;
 			// Anchors the rope at the bottom of the balloon's collider, and maxDistance is the
-			// current anchor gap, so the spring starts slack at the template's layout.
+			// current anchor gap, so the spring starts slack at the template's layout. A disabled
+			// collider has empty bounds, so it is on while they are read.
+			block.col.enabled = true;
 			joint.anchor = block.col.bounds.extents.y * Vector3.down;
+			block.col.enabled = false;
 			joint.connectedAnchor = blockProxyAttachment.connectedAnchor;
 			joint.maxDistance = Vector3.Magnitude(block.transform.TransformPoint(joint.anchor) - connectedBlock.transform.TransformPoint(joint.connectedAnchor));
 			balloon.startUpVector = joint.connectedBody.transform.TransformVector(Vector3.up);

@@ -33,20 +33,19 @@ public static class PalazzoDebug {
   /// </summary>
   [Conditional("DEBUG")]
   public static void Spam(string msg) {
-    // The message goes in as the format string, so braces in it are read as format items.
-    UnityEngine.Debug.unityLogger.logHandler.LogFormat(LogType.Log, null, msg);
+    UnityEngine.Debug.unityLogger.logHandler.LogFormat(LogType.Log, null, "{0}", msg);
   }
 
   public static void Log(string msg) {
-    UnityEngine.Debug.unityLogger.logHandler.LogFormat(LogType.Log, null, msg);
+    UnityEngine.Debug.unityLogger.logHandler.LogFormat(LogType.Log, null, "{0}", msg);
   }
 
   public static void Warn(string msg) {
-    UnityEngine.Debug.unityLogger.logHandler.LogFormat(LogType.Warning, null, msg);
+    UnityEngine.Debug.unityLogger.logHandler.LogFormat(LogType.Warning, null, "{0}", msg);
   }
 
   public static void Error(string msg) {
-    UnityEngine.Debug.unityLogger.logHandler.LogFormat(LogType.Error, null, msg);
+    UnityEngine.Debug.unityLogger.logHandler.LogFormat(LogType.Error, null, "{0}", msg);
   }
 
   public static bool SwitchFovMode() {

@@ -1178,17 +1178,17 @@ public sealed class PalazzoEntryPoint : MonoBehaviour
 
     private void OnClickEndPostLevelStory()
     {
-        // After the story, the game re-enters Win. Because gameStatePrev still equals Win, the
-        // one-time win processing above is not repeated.
-        ChangeState(GameState.Win);
+        // After the story, the game goes back to the scoreboard, so the one-time win processing
+        // is not repeated.
+        ChangeState(GameState.Scoreboard);
         scoreboard.disableButtons = false;
     }
 
     private void OnScoreBoardAnimationDone()
     {
-        // The post-level story is shown only once, from the Win state. The scoreboard animation
-        // finishing in any other state does nothing here.
-        if (gameState == GameState.Win && storyScreenHandler.LevelHasStory(levelContext.levelIndex))
+        // The post-level story is shown only once, from the Scoreboard state. The scoreboard
+        // animation finishing in any other state does nothing here.
+        if (gameState == GameState.Scoreboard && storyScreenHandler.LevelHasStory(levelContext.levelIndex))
         {
             ChangeState(GameState.ShowStory);
         }

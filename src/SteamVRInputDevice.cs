@@ -145,6 +145,10 @@ public sealed class SteamVRInputDevice : PalazzoInputDevice
     {
         var id = (int) hapticType * 100 + (int) hand;
         var device = hand == XRNode.LeftHand ? leftHandDevice : this.device;
+        // Nothing plays until that hand's controller has been found.
+        if (device == null) {
+            return;
+        }
         var haptic = new HapticData(device, hapticType, amplitude);
 
         // Starts a held haptic, or replaces one, with an explicit amplitude.
@@ -207,7 +211,7 @@ public sealed class SteamVRInputDevice : PalazzoInputDevice
 
     public override bool TouchpadPressDown()
     {
-        return device != null && device.GetPressUp(TOUCHPAD_BUTTON);
+        return device != null && device.GetPressDown(TOUCHPAD_BUTTON);
     }
 
     public override Vector3 TouchpadSwipeVelocity()

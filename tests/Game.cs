@@ -3,6 +3,7 @@ using System.IO;
 using System.Reflection;
 
 using Example;
+using UnityEngine;
 
 /// <summary>What the game tests share: booting to the start screen, running until a state, and the entry point's private parts.</summary>
 static class Game
@@ -38,6 +39,15 @@ static class Game
     }
 
     public static T Ep<T>(string field) => (T)typeof(PalazzoEntryPoint).GetField(field, Any).GetValue(EntryPoint);
+
+    /// <summary>Holds the slingshot (left hand) so that its pouch is at the pulling right hand, as a player does to grab.</summary>
+    public static void HoldPouchAtRightHand(Host host)
+    {
+        Vector3 pouch = Scenes.CameraRoot.InverseTransformPoint(Ep<PalazzoComponentSlingshot>("slingshot").projectileLocation.position);
+        Vector3 p = SteamVR_Controller.Input(Host.LeftDeviceIndex).transform.pos + SteamVR_Controller.Input(Host.RightDeviceIndex).transform.pos - pouch;
+        Assert.True(host.Run(FormattableString.Invariant($"hand left {p.x} {p.y} {p.z}")));
+        host.Frames(1);
+    }
 
     /// <summary>Picks a level the way level select's callback does.</summary>
     public static void SelectLevel(int levelIndex) => typeof(PalazzoEntryPoint).GetMethod("OnClickSelectLevel", Any).Invoke(EntryPoint, new object[] { levelIndex });

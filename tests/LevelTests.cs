@@ -210,6 +210,7 @@ public sealed class LevelTests : IDisposable
     {
         Enter(0);
         Play();
+        HoldPouchAtRightHand(host);
         var pig = lc.pigs[0];
         // Only an arc ending near the pig scares it: at the grab it ends at the player's feet.
         Until(() => Ep<PalazzoComponentSlingshot>("slingshot").isRubberbandInGrabRange);

@@ -264,6 +264,7 @@ public sealed class MenuTests : IDisposable
         Assert.NotNull(Scenes.FindActive("CliffEnvironment"));
 
         var slingshot = Ep<PalazzoComponentSlingshot>("slingshot");
+        HoldPouchAtRightHand(host);
         Game.Until(host, () => slingshot.isRubberbandInGrabRange, 300);
         int beach = Posted("world/beach/impact");
         host.Run("press trigger");

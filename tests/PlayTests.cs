@@ -20,12 +20,13 @@ public sealed class PlayTests : IDisposable
     LevelContext Level => Ep<LevelContext>("levelContext");
     PalazzoComponentSlingshot Slingshot => Ep<PalazzoComponentSlingshot>("slingshot");
 
-    /// <summary>Boots to the start screen and picks the level as level select does.</summary>
+    /// <summary>Boots to the start screen, picks the level as level select does and holds the pouch at the right hand.</summary>
     void Enter(int levelIndex)
     {
         host = Boot(data, false);
         SelectLevel(levelIndex);
         Game.Until(host, "Play", 900);
+        HoldPouchAtRightHand(host);
     }
 
     void Until(Func<bool> done, int frames = 300) => Game.Until(host, done, frames);
@@ -47,6 +48,9 @@ public sealed class PlayTests : IDisposable
         var platform = Ep<PalazzoComponentBirdPlatform>("birdPlatform");
         Until(() => birds[0].flightState == BirdFlightState.InSlingshot);
         Assert.True(Posted("bird/select"));
+        // The slingshot is in the left hand, the tension hand is the right one.
+        Assert.Equal(SteamVR_Controller.Input(Host.LeftDeviceIndex).transform.pos, Slingshot.transform.localPosition);
+        Assert.Equal(SteamVR_Controller.Input(Host.RightDeviceIndex).transform.pos, Ep<TensionHand>("tensionHand").transform.localPosition);
 
         host.Frames(40);
         Assert.True(Slingshot.isRubberbandInGrabRange);

@@ -35,13 +35,13 @@ public sealed class RulesTests
         Assert.Equal("1. ", PalazzoAux.CalcVisibleLevelName(2, "No-Such-Level", worlds));
     }
 
-    [Fact] // Capacity starts at a power of two, doubles when full, and past the cap reuses the last slot.
+    [Fact] // Capacity starts at a power of two, doubles when full, and at the cap reuses the last slot.
     public void ImpactQueueGrowsThenReusesTheLastSlot()
     {
         Engine.Reset();
         var q = new WindVortexImpactQueue(100);
         Assert.Equal(128, q.Buffer.Length);
-        for (int i = 0; i < 2050; i++)
+        for (int i = 0; i < 1030; i++)
         {
             q.Enqueue(null, Vector3.zero, i, 0, 0f);
             if (i == 128)
@@ -49,7 +49,7 @@ public sealed class RulesTests
                 Assert.Equal((129, 256), (q.Size, q.Buffer.Length));
             }
         }
-        Assert.Equal((2048, 2048, 2049, 2046), (q.Size, q.Buffer.Length, q.Buffer[2047].maxWindPoints, q.Buffer[2046].maxWindPoints));
+        Assert.Equal((1024, 1024, 1029, 1022), (q.Size, q.Buffer.Length, q.Buffer[1023].maxWindPoints, q.Buffer[1022].maxWindPoints));
     }
 
     [Fact] // Volume per collider kind, and mass and health read each type's own settings.

@@ -76,6 +76,8 @@ namespace EvbeDex
             RenderTexture.active = rt;
             tex.ReadPixels(new Rect(0, 0, resolution.x, resolution.y), 0, 0);
             tex.Apply();
+            RenderTexture.active = null;
+            Destroy(rt);
 
             byte[] bytesImg;
             switch (fileFormat)
@@ -94,6 +96,7 @@ namespace EvbeDex
                     Debug.LogErrorFormat("Invalid file format: {0}", fileFormat);
                     return;
             }
+            Destroy(tex);
 
 
             // The name has one-second resolution, so two captures within the same second write to

@@ -15,8 +15,11 @@ namespace EvbeDex
 
         public virtual void OnDestroy()
         {
-            // This clears the slot even when a later instance has taken it.
-            instance = null;
+            // A later instance that has taken the slot keeps it.
+            if (instance == (T)this)
+            {
+                instance = null;
+            }
         }
 
         public static T Instance

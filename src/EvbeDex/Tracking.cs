@@ -2,6 +2,7 @@ namespace EvbeDex
 {
   using System;
   using System.Collections.Generic;
+  using System.Globalization;
   using System.Text;
 
   using UnityEngine;
@@ -191,7 +192,7 @@ namespace EvbeDex
 
     public Tracking.TrackingEvent AddParameter(string name, float value)
     {
-      return AddParameter(name, value.ToString());
+      return AddParameter(name, value.ToString(CultureInfo.InvariantCulture));
     }
 
     public Tracking.TrackingEvent AddParameter(string name, bool value)
@@ -201,7 +202,7 @@ namespace EvbeDex
 
     public Tracking.TrackingEvent AddParameter(string name, double value)
     {
-      return AddParameter(name, value.ToString());
+      return AddParameter(name, value.ToString(CultureInfo.InvariantCulture));
     }
 
     public Tracking.TrackingEvent AddParameter(string name, int value)

@@ -159,11 +159,10 @@ namespace BrivaTor.Palazzo {
 
 		/// <summary>
 		/// Places the popup 1 unit from the block toward the head position and turns it to face
-		/// that direction. The head position is used as a direction from the level origin, so it is
-		/// normalised first.
+		/// that direction.
 		/// </summary>
 		ScoreEffectComponent SpawnScoreEffect( Vector3 levelLocalPosition , ScoreEffectComponent prefab ) {
-			Vector3 toCamera = inputHandler.GetHeadLevelPosition().normalized;
+			Vector3 toCamera = ( inputHandler.GetHeadLevelPosition() - levelLocalPosition ).normalized;
 			ComponentPrefabPool<ScoreEffectComponent> pool = this.scoreEffectPrefabPoolLookup[prefab.prefabPoolToken];
 			// The pool is picked by the prefab's token, but the popup is spawned from the pool,
 			// not from the prefab.

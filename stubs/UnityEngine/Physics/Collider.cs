@@ -44,10 +44,11 @@ namespace UnityEngine
             }
         }
 
-        // World-space axis-aligned box around the collider (lossy scale and rotation applied).
+        // World-space axis-aligned box around the collider (lossy scale and rotation applied);
+        // empty while the collider is disabled or its object inactive.
         public Bounds bounds
         {
-            get { return ComputeWorldBounds(); }
+            get { return m_Enabled && gameObject.activeInHierarchy ? ComputeWorldBounds() : new Bounds(Vector3.zero, Vector3.zero); }
         }
 
         internal virtual Bounds ComputeWorldBounds()
