@@ -75,21 +75,25 @@ public sealed class EndTests
         Saved.levelStarCount.Add(3);
         Level.level.levelSettings.scoreStar2 = 60000;
         Level.level.levelSettings.scoreStar3 = 80000;
+        var levels = Ep<PalazzoComponentLevel[]>("levelPrefabs");
+        levels[2].levelSettings.story = levels[1].levelSettings.story; // a story due once the level is won
         KillPigs();
         Until(host, "Scoreboard", 300);
         host.Frames(1);
         var board = Ep<Scoreboard>("scoreboard");
         Assert.True(board.gameObject.activeSelf);
         Assert.Equal("1. Gusty Ledge", board.levelName.text);
-        board.disableButtons = true;
         host.Frames(80);
         // One pig at 5000 x 10 and two unlaunched birds at 10000 each: 70000 lights two stars.
         Assert.Equal(("50000", "20000", "70000"), (board.pigScore.scoreText.text, board.unusedBirdScore.scoreText.text, board.totalScoreText.text));
         Assert.Equal(new[] { true, true, false }, Array.ConvertAll(board.stars, Lit));
         var posted = string.Join(",", Fabric.EventManager.Instance.Posted);
         Assert.Matches("Win,tutorialshow,OnScaleScoreObject,scoreboardstart,.*scoreboardpause,.*scoreboardstop", posted);
-        Assert.All(board.buttons, b => Assert.False(b.isEnabled));
-        board.disableButtons = false;
+        // The story due after the level follows the count, then the board takes input.
+        Assert.Equal("ShowStory", Host.GameState());
+        Click(host, "StoryNextButton");
+        Click(host, "StoryNextButton");
+        Assert.Equal("Scoreboard", Host.GameState());
         host.Frames(1);
         Assert.All(board.buttons, b => Assert.True(b.isEnabled));
 

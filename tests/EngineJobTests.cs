@@ -160,6 +160,7 @@ public sealed class EngineJobTests
             SKImageInfo info = format == FileFormat.EXR ? default : SKCodec.Create(new MemoryStream(b)).Info;
             Assert.StartsWith(magic, hex);
             Assert.Equal((64, 32), info.Width > 0 ? (info.Width, info.Height) : (BitConverter.ToInt32(b, box) + 1, BitConverter.ToInt32(b, box + 4) + 1));
+            Assert.Null(RenderTexture.active); // the capture's target is let go after the read
         }
         Directory.SetCurrentDirectory(cwd);
         Directory.Delete(dir, true);

@@ -194,6 +194,7 @@ public sealed class LevelTests : IDisposable
         Assert.True(pig.transform.localPosition.x > x);
 
         var balloon = lc.balloons[0];
+        Assert.Equal(-balloon.rb.GetComponent<Collider>().bounds.extents.y, balloon.joint.anchor.y, 3); // the rope hangs from its bottom
         float top = balloon.transform.localPosition.y;
         balloon.transform.localPosition -= new Vector3(0f, 0.4f, 0f);
         host.Seconds(2f);
@@ -203,6 +204,19 @@ public sealed class LevelTests : IDisposable
         Assert.Equal(0f, Vector3.Distance(balloon.rb.position, rope[0]), 2);
         Assert.Equal(0f, Vector3.Distance(anchor, rope[9]), 2);
         Assert.True(Vector3.Cross(rope[9] - rope[0], rope[4] - rope[0]).magnitude > 0.01f);
+
+        // The outward push grows with the distance from the wind axis alone, wherever the body is along it.
+        Transform vortex = lc.fans[0].windVortex.transform;
+        float Push(float r)
+        {
+            pig.rb.position = pig.transform.position = vortex.position + vortex.forward + r * vortex.right;
+            pig.rb.velocity = Vector3.zero;
+            pig.rb.WakeUp();
+            host.Frames(2);
+            return Vector3.Dot(pig.rb.velocity, vortex.right);
+        }
+        float near = Push(0.2f), far = Push(0.6f);
+        Assert.True(far > 2f * near, $"{far} vs {near}");
     }
 
     [Fact]

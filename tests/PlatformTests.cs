@@ -12,7 +12,7 @@ using Object = UnityEngine.Object;
 // Issue 4: starting the game (entitlement, save data, recenter, focus, head fade, DRM, AR room).
 public sealed class PlatformTests : IDisposable
 {
-    readonly string data = Directory.CreateTempSubdirectory().FullName;
+    readonly string data = Directory.CreateTempSubdirectory("palazzo-{profile}-").FullName;
 
     public void Dispose() => Directory.Delete(data, true);
 

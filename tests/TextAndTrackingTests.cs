@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -71,18 +72,20 @@ public sealed class TextAndTrackingTests
         }
     }
 
-    [Fact] // An event reaches the listener as a GET with the device id and escaped values, past a tracker that throws.
+    [Fact] // An event reaches the listener as a GET with the device id and escaped values (numbers as written in any locale), past a tracker that throws.
     public void HttpTrackingSendsPastAFailingTracker()
     {
         Engine.Reset();
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         try
         {
             Tracking.RegisterTracker(new GameObject("Firebase").AddComponent<FirebaseTracking>());
             var http = new GameObject("Http").AddComponent<HTTPTracking>();
             Scenes.Set(http, "address", "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/events/");
-            Tracking.Track("level_won").AddParameter("level", "Beach & 1").AddParameter("stars", 3).Submit();
+            Tracking.Track("level_won").AddParameter("level", "Beach & 1").AddParameter("stars", 3).AddParameter("time", 1.5f).Submit();
             for (int i = 0; i < 300 && !listener.Pending(); i++)
             {
                 Engine.Step(1f / 60f);
@@ -91,10 +94,11 @@ public sealed class TextAndTrackingTests
             using TcpClient client = listener.AcceptTcpClient();
             string line = new StreamReader(client.GetStream()).ReadLine();
             Assert.StartsWith("GET /events/", line);
-            Assert.Contains("?event_name=level_won&http_device_uid=" + WWW.EscapeURL(SystemInfo.deviceUniqueIdentifier) + "&level=Beach+%26+1&stars=3 ", line);
+            Assert.Contains("?event_name=level_won&http_device_uid=" + WWW.EscapeURL(SystemInfo.deviceUniqueIdentifier) + "&level=Beach+%26+1&stars=3&time=1.5 ", line);
         }
         finally
         {
+            CultureInfo.CurrentCulture = culture;
             listener.Stop();
         }
     }
