@@ -51,8 +51,7 @@ public static class PalazzoLoadSave {
     }
 
     /// <summary>
-    /// The message logged on failure names only the exception type: the log treats a message as a
-    /// format string, so braces from an exception text would break it.
+    /// The message logged on failure names only the exception type.
     /// </summary>
     public static bool TrySave(PalazzoGameDataPersistent data) {
         try {

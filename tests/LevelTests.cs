@@ -205,7 +205,8 @@ public sealed class LevelTests : IDisposable
         Assert.Equal(0f, Vector3.Distance(anchor, rope[9]), 2);
         Assert.True(Vector3.Cross(rope[9] - rope[0], rope[4] - rope[0]).magnitude > 0.01f);
 
-        // The outward push grows with the distance from the wind axis alone, wherever the body is along it.
+        // The outward push grows with the distance from the wind axis alone, not with the way along it:
+        // three times as far out, it is many times as strong.
         Transform vortex = lc.fans[0].windVortex.transform;
         float Push(float r)
         {
@@ -215,8 +216,9 @@ public sealed class LevelTests : IDisposable
             host.Frames(2);
             return Vector3.Dot(pig.rb.velocity, vortex.right);
         }
+        Push(0.4f); // back in the wind
         float near = Push(0.2f), far = Push(0.6f);
-        Assert.True(far > 2f * near, $"{far} vs {near}");
+        Assert.True(far > 8f * near, $"{far} vs {near}");
     }
 
     [Fact]
