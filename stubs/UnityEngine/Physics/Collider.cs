@@ -48,7 +48,7 @@ namespace UnityEngine
         // empty while the collider is disabled or its object inactive.
         public Bounds bounds
         {
-            get { return m_Enabled && gameObject.activeInHierarchy ? ComputeWorldBounds() : new Bounds(Vector3.zero, Vector3.zero); }
+            get { return Participates ? ComputeWorldBounds() : new Bounds(Vector3.zero, Vector3.zero); }
         }
 
         internal virtual Bounds ComputeWorldBounds()
